@@ -1,0 +1,100 @@
+using Ixtenex.Quantum.Api.Models.APIRequest;
+using Ixtenex.Quantum.Api.Repositories;
+using System.Data;
+using Microsoft.Extensions.Configuration;
+using Ixtenex.Service.Common.CommonService;
+using Ixtenex.Quantum.Api.Enums;
+using Ixtenex.Service.Common.ApiResponse;
+
+namespace Ixtenex.Quantum.Api.Services
+{
+    /// <summary>
+    /// Product, stock, rate, master and address lookups. Only the product list is cached. All other
+    /// calls go straight to the repository.
+    /// </summary>
+    public class TagService : ITagService
+    {
+        private readonly ITagRepository _tagRepository;
+        private readonly IConfiguration _configuration;
+        private readonly IRequestCache _cache;
+        
+        public TagService(ITagRepository tagRepository,IConfiguration configuration, IRequestCache cache)
+        {
+            _tagRepository = tagRepository;
+            _configuration = configuration;
+            _cache = cache;
+        }
+        public async Task<DataTable> GetTagList(TagListRequest tagListRequest)
+        {
+            var data = await _tagRepository.GetTagList(tagListRequest);
+            return data;
+        }
+        public async Task<DataTable> GetProductUnit(ProductUnitRequest request)
+        {
+            var data = await _tagRepository.GetProductUnit(request);
+            return data;
+        }
+        public async Task<DataTable> GetStock(StockRequest request)
+        {
+            var data = await _tagRepository.GetStock(request);
+            return data;
+        }
+        public async Task<DataTable> GetMasterDetails(MasterDetailsRequest request)
+        {
+            var data = await _tagRepository.GetMasterDetails(request);
+            return data;
+        }
+        public async Task<DataTable> GetProductRate(ProductRateRequest request)
+        {
+            var data = await _tagRepository.GetProductRate(request);
+            return data;
+        }
+        public async Task<object> GetProducts(ProductSummaryRequest summaryRequest)
+        {
+            // Sliding expiry comes from the same setting used by transaction lists. A missing key
+            // converts to 0.
+            int timeLimit = Convert.ToInt32(_configuration.GetSection("CacheSlidingExpirationMinutes").Value);
+            // The key joins ProductList and Category, so each category keeps its own cached
+            // product list.
+            string cacheKey = $"{CacheKeys.ProductList.ToString() }{summaryRequest.Category}";
+
+            // RefreshFlag removes the category's entry first, forcing a fresh repository query.
+            if (summaryRequest.RefreshFlag)
+            {
+                _cache.ClearCache(cacheKey);
+            }
+
+            // The repository query runs only on a cache miss. Page number, page size and search
+            // are handed to the cache call, which works over the stored result.
+            var data = await _cache.GetOrExecute(
+                   cacheKey,
+                   async () =>
+                   {
+                       string result = await _tagRepository.GetProducts(summaryRequest);
+                       return result;
+                   },
+                   summaryRequest.PageNumber, summaryRequest.PageSize, timeLimit, "", summaryRequest.Search
+               );
+            return data;
+        }
+        public async Task<DataTable> GetSubcategoryByCategory(int be,int category)
+        {
+            var data = await _tagRepository.GetSubcategoryByCategory(be,category);
+            return data;
+        }
+        /// <summary>
+        /// The repository response is returned as is, including failures.
+        /// </summary>
+        public async Task<RepositoryResponse> UpsertAddress(AddressRequest request)
+        {
+            var data = await _tagRepository.UpsertAddress(request);
+            return data;
+        }
+        public async Task<DataTable> GetAddressDetails(AddressDetailsRequest request)
+        {
+            var data = await _tagRepository.GetAddressDetails(request);
+            return data;
+        }
+
+    }
+}
