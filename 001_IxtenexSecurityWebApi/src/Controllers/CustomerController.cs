@@ -2,6 +2,7 @@ using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
 using Newtonsoft.Json;
 using Ixtenex.Security.WebApi.CommonService;
+using Ixtenex.Service.Common.CommonService;
 using Ixtenex.Security.WebApi.Models;
 using Ixtenex.Security.WebApi.Services;
 

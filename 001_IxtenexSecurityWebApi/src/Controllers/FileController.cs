@@ -1,6 +1,7 @@
 using FluentValidation;
 using Microsoft.AspNetCore.Mvc;
 using Ixtenex.Security.WebApi.CommonService;
+using Ixtenex.Service.Common.CommonService;
 using Ixtenex.Security.WebApi.Models.ApiResponse;
 using Ixtenex.Security.WebApi.Services;
 using System.ComponentModel.DataAnnotations;

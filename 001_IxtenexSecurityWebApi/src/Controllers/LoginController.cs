@@ -4,7 +4,7 @@ using Ixtenex.Security.WebApi.Authentication;
 using Ixtenex.Security.WebApi.Models;
 using Ixtenex.Security.WebApi.Models.ApiResponse;
 using Ixtenex.Security.WebApi.Services;
-using Ixtenex.Security.WebApi.UtilityManager;
+using Ixtenex.Service.Common.UtilityManager;
 
 namespace Ixtenex.Security.WebApi.Controllers;
 

@@ -1,10 +1,11 @@
 using Microsoft.AspNetCore.Http.HttpResults;
 using Microsoft.AspNetCore.Mvc;
 using Ixtenex.Security.WebApi.CommonService;
+using Ixtenex.Service.Common.CommonService;
 using Ixtenex.Security.WebApi.Models;
 using Ixtenex.Security.WebApi.Models.ApiResponse;
 using Ixtenex.Security.WebApi.Services;
-using Ixtenex.Security.WebApi.UtilityManager;
+using Ixtenex.Service.Common.UtilityManager;
 
 namespace Ixtenex.Security.WebApi.Controllers
 {

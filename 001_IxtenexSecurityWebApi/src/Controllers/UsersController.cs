@@ -1,6 +1,5 @@
 using Microsoft.AspNetCore.Http.HttpResults;
 using Microsoft.AspNetCore.Mvc;
-using Microsoft.OpenApi.Services;
 using Ixtenex.Security.WebApi.Enums;
 using Ixtenex.Security.WebApi.Models;
 using Ixtenex.Security.WebApi.Models.ApiResponse;

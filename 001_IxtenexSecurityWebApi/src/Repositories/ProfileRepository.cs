@@ -5,7 +5,7 @@ using Ixtenex.Security.WebApi.CommonService;
 using Ixtenex.Security.WebApi.Models;
 using Ixtenex.Security.WebApi.Repositories.DataScripts;
 using Ixtenex.Security.WebApi.Services;
-using Ixtenex.Security.WebApi.UtilityManager;
+using Ixtenex.Service.Common.UtilityManager;
 
 namespace Ixtenex.Security.WebApi.Repositories;
 

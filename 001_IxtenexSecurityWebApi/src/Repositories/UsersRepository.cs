@@ -5,7 +5,7 @@ using Ixtenex.Security.WebApi.Services;
 using System.Data;
 using System.Data.SqlClient;
 using Ixtenex.Security.WebApi.Enums;
-using Ixtenex.Security.WebApi.UtilityManager;
+using Ixtenex.Service.Common.UtilityManager;
 
 namespace Ixtenex.Security.WebApi.Repositories
 {

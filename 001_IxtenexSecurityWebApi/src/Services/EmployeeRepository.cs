@@ -3,7 +3,7 @@ using Ixtenex.Security.WebApi.CommonService;
 using Ixtenex.Security.WebApi.Enums;
 using Ixtenex.Security.WebApi.Models;
 using Ixtenex.Security.WebApi.Repositories.DataScripts;
-using Ixtenex.Security.WebApi.UtilityManager;
+using Ixtenex.Service.Common.UtilityManager;
 using System.Data;
 using System.Data.Common;
 using System.IO;

@@ -1,6 +1,6 @@
 using Ixtenex.Security.WebApi.CommonService;
 using Ixtenex.Security.WebApi.Models;
-using Ixtenex.Security.WebApi.UtilityManager;
+using Ixtenex.Service.Common.UtilityManager;
 using Ixtenex.Security.WebApi.Repositories.DataScripts;
 using Newtonsoft.Json;
 using System.Data;

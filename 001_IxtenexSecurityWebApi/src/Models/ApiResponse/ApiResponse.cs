@@ -33,3 +33,27 @@ public sealed class ApiResponse<T>
         };
     }
 }
+
+/// <summary>
+/// Envelope of the controllers: StatusCode repeats the HTTP status that each factory stands for.
+/// </summary>
+public sealed class ApiResponse
+{
+    public ResponseStatus Status { get; set; }
+    public int StatusCode { get; set; }
+    public string? Message { get; set; }
+    public object? Result { get; set; }
+
+    public static ApiResponse Success(object? data) => new() { StatusCode = 200, Result = data };
+
+    public static ApiResponse Created(string message, object? data = null) => new() { StatusCode = 201, Message = message, Result = data };
+
+    public static ApiResponse Delete(string? message) => new() { StatusCode = 200, Message = message };
+
+    public static ApiResponse NotFound(string? message = null) => new() { Status = ResponseStatus.Failure, StatusCode = 404, Message = message };
+
+    public static ApiResponse BadRequest(string message) => new() { Status = ResponseStatus.Failure, StatusCode = 400, Message = message };
+
+    public static ApiResponse Failure(ErrorType errorType, string? message) =>
+        new() { Status = ResponseStatus.Failure, StatusCode = errorType == ErrorType.CONFLICT ? 409 : 400, Message = message };
+}

@@ -1,7 +1,8 @@
+using Microsoft.Extensions.Configuration;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Mvc.Filters;
 
-namespace Ixtenex.Security.WebApi.CommonService
+namespace Ixtenex.Service.Common.CommonService
 {
     /// <summary>
     /// Action filter: when the flag is true, every action it decorates answers 404 without running.

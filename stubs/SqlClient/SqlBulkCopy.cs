@@ -1,0 +1,48 @@
+// Replaces SQL Server's System.Data.SqlClient here, handing on to MySqlConnector/MariaDB.
+namespace System.Data.SqlClient;
+
+/// <summary>Inserts a DataTable's rows into DestinationTableName, columns matched by name, 1000 rows a statement.</summary>
+public sealed class SqlBulkCopy : IDisposable
+{
+    private readonly SqlConnection connection;
+    private readonly bool ownsConnection;
+
+    public SqlBulkCopy(SqlConnection connection) => this.connection = connection;
+
+    public SqlBulkCopy(string connectionString)
+    {
+        connection = new SqlConnection(connectionString);
+        ownsConnection = true;
+    }
+
+    public string DestinationTableName { get; set; } = "";
+
+    public void WriteToServer(DataTable table) => Write(table, false).GetAwaiter().GetResult();
+
+    public Task WriteToServerAsync(DataTable table) => Write(table, true);
+
+    public void Dispose()
+    {
+        if (ownsConnection)
+            connection.Dispose();
+    }
+
+    private async Task Write(DataTable table, bool async)
+    {
+        if (connection.State != ConnectionState.Open && async)
+            await connection.OpenAsync();
+        else if (connection.State != ConnectionState.Open)
+            connection.Open();
+        string columns = string.Join(", ", table.Columns.Cast<DataColumn>().Select(c => $"`{c.ColumnName}`"));
+        foreach (DataRow[] rows in table.Rows.Cast<DataRow>().Chunk(1000))
+        {
+            SqlCommand command = new($"INSERT INTO `{SqlCommand.BareName(DestinationTableName)}` ({columns}) VALUES ", connection);
+            command.CommandText += string.Join(", ", rows.Select(row => "(" + string.Join(", ", row.ItemArray.Select(value =>
+            {
+                command.Parameters.AddWithValue("@b" + command.Parameters.Count, value);
+                return "@b" + (command.Parameters.Count - 1);
+            })) + ")"));
+            await (async ? command.ExecuteNonQueryAsync() : Task.FromResult(command.ExecuteNonQuery()));
+        }
+    }
+}
