@@ -1,4 +1,5 @@
 using System.Data;
+using Newtonsoft.Json.Linq;
 
 namespace Ixtenex.Service.Common.UtilityManager
 {
@@ -14,8 +15,25 @@ namespace Ixtenex.Service.Common.UtilityManager
             foreach (var property in properties)
                 table.Columns.Add(property.Name, Nullable.GetUnderlyingType(property.PropertyType) ?? property.PropertyType);
             foreach (var item in items)
-                table.Rows.Add(properties.Select(p => p.GetValue(item) ?? DBNull.Value).ToArray());
+                table.Rows.Add(properties.Select(p => (item == null ? null : p.GetValue(item)) ?? DBNull.Value).ToArray());
             return table;
+        }
+
+        /// <summary>
+        /// The first line of a database message, for the client; the full text is logged by the caller.
+        /// </summary>
+        public static string ExtractMessage(this string? message)
+        {
+            return (message ?? string.Empty).Split('\n', 2)[0].Trim();
+        }
+
+        /// <summary>
+        /// Strings stay as they are; other values (a DataTable, say) become JSON tokens, so any
+        /// serializer writes them as JSON.
+        /// </summary>
+        public static object? SerializeData(object? value)
+        {
+            return value is null or string ? value : JToken.FromObject(value);
         }
     }
 }

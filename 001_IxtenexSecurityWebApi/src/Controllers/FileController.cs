@@ -5,6 +5,7 @@ using Ixtenex.Service.Common.CommonService;
 using Ixtenex.Security.WebApi.Models.ApiResponse;
 using Ixtenex.Security.WebApi.Services;
 using System.ComponentModel.DataAnnotations;
+using IFileService = Ixtenex.Security.WebApi.Services.IFileService;
 
 namespace Ixtenex.Security.WebApi.Controllers;
 
@@ -132,7 +133,7 @@ public class FileController : ControllerBase
     {
         try
         {
-            var items = await _fileService.DownloadFilesById(id);
+            var items = await _fileService.DownloadFileById(id);
             return items;
         }
         catch (FileNotFoundException)

@@ -23,7 +23,7 @@ public class Employee
     public int CityId { get; set; }
     [JsonProperty("iCountryId")]
     public int CountryId { get; set; }
-    [JsonProperty("iId")]
+    [JsonProperty("iPinCode")]
     public int PinCode { get; set; }
     [JsonProperty("dDateofJoining")]
     [DataType(DataType.Date)]

@@ -240,7 +240,7 @@ namespace Ixtenex.Security.WebApi.Services
                     object DepertmentTemType = new object();
                     // An empty attachment list is sent as a null table-valued parameter instead of
                     // an empty table, so the procedure must accept null here.
-                    if (employeeDetails.Attachments.Count > 0)
+                    if (employeeDetails.Attachments?.Count > 0)
                     {
                         // Converts the list into the table shape expected by the procedure's
                         // table-valued parameter type.
@@ -252,7 +252,7 @@ namespace Ixtenex.Security.WebApi.Services
                         AttachementTemType = null;
                     }
                     // Same rule as the attachments: an empty department list is sent as null.
-                    if (employeeDetails.DepartmentDetails.Count > 0)
+                    if (employeeDetails.DepartmentDetails?.Count > 0)
                     {
                         DepertmentTemType = Utils.ToTableValuedParameter(employeeDetails.DepartmentDetails);
 
