@@ -28,13 +28,7 @@ builder.Services.AddFluentValidationAutoValidation();
 builder.Services.AddValidatorsFromAssemblyContaining<FileValidator>();
 builder.Services.AddAuthentication(JwtBearerDefaults.AuthenticationScheme).AddJwtBearer(options =>
 {
-    options.TokenValidationParameters = new TokenValidationParameters
-    {
-        ValidateIssuer = false,
-        ValidateAudience = false,
-        ClockSkew = TimeSpan.Zero,
-        IssuerSigningKey = TokenService.SigningKey(authenticationSettings.TokenKey)
-    };
+    options.TokenValidationParameters = Ixtenex.Service.Common.Authentication.TokenService.ValidationParameters(configuration);
     options.Events = new JwtBearerEvents
     {
         OnAuthenticationFailed = context =>

@@ -1,6 +1,5 @@
 using System.Net;
 using System.Net.Http.Headers;
-using Ixtenex.Security.WebApi.Authentication;
 using Ixtenex.Security.WebApi.Models;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Options;
@@ -36,7 +35,7 @@ public class SecurityTests(SecurityApi api)
             Claims = new Dictionary<string, object> { ["TokenType"] = "Refresh" },
             NotBefore = DateTime.UtcNow.AddMinutes(-10),
             Expires = DateTime.UtcNow.AddMinutes(-5),
-            SigningCredentials = new SigningCredentials(TokenService.SigningKey(key), SecurityAlgorithms.HmacSha256)
+            SigningCredentials = new SigningCredentials(new SymmetricSecurityKey(System.Text.Encoding.UTF8.GetBytes(key)), SecurityAlgorithms.HmacSha256)
         });
 
         var byAccess = await client.GetAsync($"/Security/RegenerateTokens?refershToken={access}");

@@ -1,32 +1,30 @@
-using Ixtenex.Security.WebApi.Authentication;
 using Ixtenex.Security.WebApi.Services;
+using CommonAuthenticationContext = Ixtenex.Service.Common.CommonService.AuthenticationContext;
 
 namespace Ixtenex.Security.WebApi.CommonService
 {
     /// <summary>
-    /// Reads the caller's values from the claims of the bearer token that TokenService made.
+    /// Reads the caller's values from the claims of the bearer token, through the shared library.
     /// </summary>
     public class AuthenticationContext : IAuthenticationContext
     {
-        private readonly IHttpContextAccessor _contextAccessor;
+        private readonly CommonAuthenticationContext _authenticationContext;
         private readonly IDefaultDbRepository _defaultDbRepository;
 
         public AuthenticationContext(IHttpContextAccessor contextAccessor, IDefaultDbRepository defaultDbRepository)
         {
-            _contextAccessor = contextAccessor;
+            _authenticationContext = new CommonAuthenticationContext(contextAccessor);
             _defaultDbRepository = defaultDbRepository;
         }
 
         public async Task<string> GetConnection()
         {
-            return await _defaultDbRepository.GetConnectionString(Claim(TokenService.DataBaseClaim));
+            return await _defaultDbRepository.GetConnectionString(await _authenticationContext.GetDatabase());
         }
 
         public Task<int> GetUserId()
         {
-            return Task.FromResult(int.TryParse(Claim(TokenService.UserIdClaim), out int userId) ? userId : 0);
+            return _authenticationContext.GetUserId();
         }
-
-        private string? Claim(string type) => _contextAccessor.HttpContext?.User.FindFirst(type)?.Value;
     }
 }

@@ -112,7 +112,6 @@ public class DocumentService : IDocumentService
             {
                 throw new FileNotFoundException($"{template} Template not found", resourcePath);
             }
-            ExcelPackage.LicenseContext = LicenseContext.Commercial;
             
             using var package = new ExcelPackage(new FileInfo(resourcePath));
             var worksheet = package.Workbook.Worksheets[0];
@@ -422,7 +421,6 @@ public class DocumentService : IDocumentService
         using var stream = new MemoryStream();
         await excelFile.FileContent.CopyToAsync(stream);
         stream.Position = 0;
-        ExcelPackage.LicenseContext = LicenseContext.Commercial;
         using var package = new ExcelPackage(stream);
         
         // The uploaded workbook must contain a sheet named exactly after the DocType, for example
@@ -606,7 +604,6 @@ public class DocumentService : IDocumentService
         using var stream = new MemoryStream();
         await excelFile.FileContent.CopyToAsync(stream);
         stream.Position = 0;
-        ExcelPackage.LicenseContext = LicenseContext.Commercial;
         using var package = new ExcelPackage(stream);
         
         var sheet = package.Workbook.Worksheets[$"{docType}"] 

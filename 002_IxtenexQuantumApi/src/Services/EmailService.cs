@@ -25,7 +25,7 @@ namespace Ixtenex.Quantum.Api.Services
         /// Returns (null, true) only when the client reports success. Every other path returns
         /// false with a partial success that keeps the procedure's OutputId.
         /// </summary>
-        public async Task<(RepositoryResponse? Response, bool sendEmail)> EmailContent(RepositoryResponse response)
+        public async Task<(RepositoryResponse? repositoryResponse, bool isSent)> EmailContent(RepositoryResponse response)
         {
             // Expects a ProcedureResponse whose Data is a DataTable.
             var mailDetails = ((ProcedureResponse)response).Data as DataTable;

@@ -50,8 +50,8 @@ namespace Ixtenex.Quantum.Api.Validators
                 .When(request => !string.IsNullOrEmpty(request.Phone));            
 
             RuleFor(x => x.Email)
-                .NotEmpty().WithMessage("Email address is required.")
                 .Cascade(CascadeMode.Stop)
+                .NotEmpty().WithMessage("Email address is required.")
                 .Matches(@"^[^@\s]+@[^@\s]+\.(com|net|org|gov|in|co\.in)$")
                 .WithMessage("A valid email address is required.");
 
