@@ -107,10 +107,9 @@ namespace Ixtenex.Quantum.Api.Controllers
         {
             try
             {
-                // Enum.IsDefined is needed because model binding accepts any integer for an enum,
-                // so a value such as 999 binds without error and would otherwise reach the
-                // service.
-                if (!Enum.IsDefined(typeof(DocType), summaryRequest.DocType))
+                // Model binding turns an undefined number such as 999 into a ModelState error and
+                // leaves DocType at its default (Vendor), so ModelState is checked with the value.
+                if (!ModelState.IsValid || !Enum.IsDefined(typeof(DocType), summaryRequest.DocType))
                 {
                     return BadRequest(ApiResponse.Failure(-5, "Please provide valid DocType."));
                 }
@@ -167,10 +166,10 @@ namespace Ixtenex.Quantum.Api.Controllers
         {
             try
             {
-                // The DocType parameter is bound from the query string, and an undefined number
-                // still binds, so the value is checked against the declared members here and not
+                // The DocType parameter is bound from the query string; an undefined number fails
+                // binding (ModelState) and leaves the default, so both are checked here and not
                 // only by the Required attribute.
-                if (id <= 0 || !Enum.IsDefined(typeof(DocType), docType))
+                if (id <= 0 || !ModelState.IsValid || !Enum.IsDefined(typeof(DocType), docType))
                 {
                     string validationError = id <= 0 ? "Please provide Id." : "Please provide valid DocType.";
                     return BadRequest(ApiResponse.Failure(-5, validationError));
@@ -212,7 +211,7 @@ namespace Ixtenex.Quantum.Api.Controllers
         {
             try
             {
-                if (!Enum.IsDefined(typeof(DocType), request.docType))
+                if (!ModelState.IsValid || !Enum.IsDefined(typeof(DocType), request.docType))
                 {
                     return BadRequest(ApiResponse.Failure(-5, "Please provide valid DocType."));
                 }
@@ -442,7 +441,7 @@ namespace Ixtenex.Quantum.Api.Controllers
                     // The messages are picked in field order, TransId first, then DocType, then
                     // SlNo, so only one problem is reported for each request.
                     string validationError = deleteRequest.TransId <= 0 ? "Please provide a valid TransId." :
-                                             (int)deleteRequest.DocType <= 0 ? "Please provide a valid DocType." :
+                                             (int)deleteRequest.DocType < 0 ? "Please provide a valid DocType." :
                                              "Please provide a valid SlNo.";
                     return BadRequest(ApiResponse.Failure(-5, validationError));
                 }

@@ -315,6 +315,7 @@ namespace Ixtenex.Quantum.Api.Controllers
                 {
                     case ErrorType.ValidationError:
                         return BadRequest(ApiResponse.Failure(0, result.Message, result.Result));
+                    case ErrorType.Failed:
                     case ErrorType.Exception:
                         return BadRequest(ApiResponse.Failure(-6, result.Message, result.Result));
                     default:

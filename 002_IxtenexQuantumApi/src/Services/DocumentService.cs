@@ -742,8 +742,7 @@ public class DocumentService : IDocumentService
             }
             
             var pdfBytes = report.Render("PDF");
-            // This does not create the database folder, unlike GenerateExcel, so the directory
-            // must already exist.
+            Directory.CreateDirectory(Path.GetDirectoryName(pdfFilePath)!);
             await File.WriteAllBytesAsync(pdfFilePath, pdfBytes);
             
             _logger.LogInformation("{DocType} PDF generated and saved successfully at Path - {PdfFilePath}", docType, pdfFilePath);

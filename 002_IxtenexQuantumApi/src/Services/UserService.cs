@@ -135,7 +135,7 @@ namespace Ixtenex.Quantum.Api.Services
         {
             var userDetailsTable = await _userRepository.GetUserDetails(id);
 
-            if (userDetailsTable.Rows.Count > 0)
+            if (userDetailsTable?.Rows.Count > 0)
             {
                 userDetailsTable.Columns.Add("ImagePath", typeof(string));
                 userDetailsTable.Columns.Add("SignaturePath", typeof(string));

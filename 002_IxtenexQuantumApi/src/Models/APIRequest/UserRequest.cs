@@ -13,5 +13,7 @@ namespace Ixtenex.Quantum.Api.Models.APIRequest
         public int Role { get; set; }
         public int UserType { get; set; }
         public string Email { get; set; }
+        public string? UserName { get; set; }
+        public int? TimeZone { get; set; }
     }
 }

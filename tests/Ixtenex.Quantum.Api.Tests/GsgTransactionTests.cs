@@ -1,0 +1,53 @@
+using System.Net;
+using System.Net.Http.Json;
+
+namespace Ixtenex.Quantum.Api.Tests;
+
+public class GsgTransactionTests(StandInsApi standIns) : IClassFixture<StandInsApi>
+{
+    private async Task<(HttpClient Client, int Product, string Code)> Start()
+    {
+        var product = Random.Shared.Next(1_000_000, int.MaxValue);
+        var code = "GSG-" + product;
+        await standIns.Sql("INSERT INTO t_m_Product (Id, Code, Name) VALUES (@Id, @Code, @Code)", ("@Id", product), ("@Code", code));
+        var client = standIns.CreateClient();
+        var token = (string?)(await QuantumApi.Json(await QuantumApi.Login(client)))["Response"]!["AccessToken"];
+        client.DefaultRequestHeaders.Authorization = new("Bearer", token);
+        return (client, product, code);
+    }
+
+    [Fact]
+    public async Task An_order_is_saved_posted_to_Focus_listed_read_and_deleted()
+    {
+        var (client, product, code) = await Start();
+        var order = new { TransId = 0, Date = "2025-03-01", Country = 1, BE = 77, EventName = code, Body = new[] { new { Product = product, Qty = 4m, Rate = 2.5m } } };
+
+        var saved = await client.PostAsJsonAsync("/GsgTransaction/UpsertOrder", order);
+
+        Assert.Equal(HttpStatusCode.Created, saved.StatusCode);
+        var id = (int)(await QuantumApi.Json(saved))["Response"]!;
+        var postings = File.ReadAllText(Path.Combine(Path.GetDirectoryName(standIns.Outbox)!, "postings", "postings.jsonl"));
+        Assert.Contains($"\"transId\":\"{id}\"", postings);
+        var summary = await QuantumApi.Json(await client.GetAsync($"/GsgTransaction/GetTransactionSummary?DocType=1&Be=77&Search={code}&RefreshFlag=true"));
+        Assert.Equal(10m, (decimal)summary["Response"]!.Single()["NetAmount"]!);
+        var details = await QuantumApi.Json(await client.GetAsync($"/GsgTransaction/GetTransactionDetails?id={id}&docType=1&be=77"));
+        Assert.Equal(code, (string?)details["Response"]!["Body"]![0]!["ProductName"]);
+
+        var delete = new HttpRequestMessage(HttpMethod.Delete, "/GsgTransaction/DeleteTransaction")
+        { Content = JsonContent.Create(new { DocType = 1, BE = 77, IdCollection = new[] { new { Id = id } } }) };
+        Assert.Equal(HttpStatusCode.OK, (await client.SendAsync(delete)).StatusCode);
+        Assert.Equal(HttpStatusCode.BadRequest, (await client.GetAsync($"/GsgTransaction/GetTransactionDetails?id={id}&docType=1&be=77")).StatusCode);
+    }
+
+    [Fact]
+    public async Task A_cart_line_is_saved_and_a_product_is_wished_for_once()
+    {
+        var (client, product, _) = await Start();
+        var cart = new { TransId = 0, Date = "2025-03-01", Customer = 1, Warehouse = 1, Product = product, Qty = 2m, Rate = 3m, Unit = 1, TotalRate = 6m, BE = 77 };
+        var wish = new { TransId = 0, Product = product, Quantity = 1m, Customer = 1, BE = 77 };
+
+        Assert.Equal(HttpStatusCode.Created, (await client.PostAsJsonAsync("/GsgTransaction/UpsertCart", cart)).StatusCode);
+        Assert.Equal(HttpStatusCode.Created, (await client.PostAsJsonAsync("/GsgTransaction/UpsertWishList", wish)).StatusCode);
+        Assert.Equal(HttpStatusCode.Conflict, (await client.PostAsJsonAsync("/GsgTransaction/UpsertWishList", wish)).StatusCode);
+    }
+}
