@@ -163,6 +163,20 @@ public class TransactionTests(StandInsApi standIns) : IClassFixture<StandInsApi>
     }
 
     [Fact]
+    public async Task A_cached_summary_answers_only_the_business_entity_it_was_made_for()
+    {
+        var client = await SignIn(standIns.CreateClient(), "admin", "Admin@123");
+        var be = Random.Shared.Next(1_000_000, int.MaxValue - 1);
+        var pr = (int)(await Post(client, "/Transaction/UpsertPurchaseRequest",
+            new { TransId = 0, Date = "2025-01-10", Draft = true, BE = be, Body = new[] { new { Product = 11, Qty = 1m } } }))["Response"]!;
+        Assert.Contains(pr.ToString(), (await Get(client, $"/Transaction/GetTransactionSummary?DocType=1&Be={be}&RefreshFlag=true"))["Response"]!.ToString());
+
+        var other = (await Get(client, $"/Transaction/GetTransactionSummary?DocType=1&Be={be + 1}&RefreshFlag=false"))["Response"]!;
+
+        Assert.DoesNotContain(other, row => (int?)row["Id"] == pr);
+    }
+
+    [Fact]
     public async Task An_unknown_document_type_is_refused()
     {
         var client = await SignIn(standIns.CreateClient(), "admin", "Admin@123");

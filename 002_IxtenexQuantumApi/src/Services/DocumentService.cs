@@ -142,9 +142,7 @@ public class DocumentService : IDocumentService
 
             var database = await _authenticationContext.GetDatabase();
             
-            // The file name uses a timestamp with second precision, so two exports of the same
-            // type in the same second within one database would share a name.
-            var fileName = $"{template}_{DateTime.UtcNow:yyyyMMddHHmmss}.xlsx";
+            var fileName = $"{template}_{DateTime.UtcNow:yyyyMMddHHmmss}_{Guid.NewGuid():N}.xlsx";
             
             var directoryPath = Path.Combine(_documentSettings.DocumentPath, database);
             Directory.CreateDirectory(directoryPath);
@@ -707,7 +705,7 @@ public class DocumentService : IDocumentService
         {
             var database = await _authenticationContext.GetDatabase();
             
-            var fileName = $"{pdfName ?? docType.ToString()}_{DateTime.UtcNow:yyyyMMddHHmmss}.pdf";
+            var fileName = $"{pdfName ?? docType.ToString()}_{DateTime.UtcNow:yyyyMMddHHmmss}_{Guid.NewGuid():N}.pdf";
             var pdfFilePath = Path.Combine(_documentSettings.DocumentPath, database, fileName);
             var getPdfFilePath = Path.Combine(_documentSettings.GetDocumentPath, database, fileName);
 

@@ -49,9 +49,9 @@ namespace Ixtenex.Quantum.Api.Services
         {
             // Sliding expiry is read from configuration. A missing key converts to 0.
             int timeLimit = Convert.ToInt32(_configuration.GetSection("CacheSlidingExpirationMinutes").Value);
-            // The key joins the list name and DocType, so each document type gets its own cache
-            // entry.
-            string cacheKey = $"{CacheKeys.GsgTransactionList.ToString()}{summaryRequest.DocType}";
+            // The key joins the list name, DocType, Be, the caller and the channel, so each list
+            // that the procedure can answer gets its own cache entry.
+            string cacheKey = $"{CacheKeys.GsgTransactionList.ToString()}{summaryRequest.DocType}_{summaryRequest.Be}_{await _authenticationContext.GetUserId()}_{await _authenticationContext.GetChannelId()}";
 
             // RefreshFlag drops the cached entry so the next read runs the query again.
             if (summaryRequest.RefreshFlag)

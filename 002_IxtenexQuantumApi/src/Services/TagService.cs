@@ -54,11 +54,11 @@ namespace Ixtenex.Quantum.Api.Services
             // Sliding expiry comes from the same setting used by transaction lists. A missing key
             // converts to 0.
             int timeLimit = Convert.ToInt32(_configuration.GetSection("CacheSlidingExpirationMinutes").Value);
-            // The key joins ProductList and Category, so each category keeps its own cached
-            // product list.
-            string cacheKey = $"{CacheKeys.ProductList.ToString() }{summaryRequest.Category}";
+            // The key joins ProductList and every filter of the query, so each filtered product
+            // list keeps its own cache entry.
+            string cacheKey = $"{CacheKeys.ProductList.ToString() }{summaryRequest.Category}_{summaryRequest.SubCategory}_{summaryRequest.ItemBrand}_{summaryRequest.Type}_{summaryRequest.Be}";
 
-            // RefreshFlag removes the category's entry first, forcing a fresh repository query.
+            // RefreshFlag removes the list's entry first, forcing a fresh repository query.
             if (summaryRequest.RefreshFlag)
             {
                 _cache.ClearCache(cacheKey);

@@ -59,10 +59,9 @@ namespace Ixtenex.Quantum.Api.Services
             // The sliding expiration comes from configuration and is read on each call. A missing
             // value converts to 0.
             var cacheSlidingExpiration = Convert.ToInt32(_configuration.GetSection("CacheSlidingExpirationMinutes").Value);
-            // The cache key depends on DocType only, not on Be or Type. Requests with other Be or
-            // Type values for the same document type can therefore get a list cached by an earlier
-            // caller until it expires or is refreshed.
-            var key = $"{CacheKeys.TransactionList}{summaryRequest.DocType}";
+            // The cache key holds everything the list depends on: DocType, Be, Type and the caller,
+            // whom the summary procedures filter by.
+            var key = $"{CacheKeys.TransactionList}{summaryRequest.DocType}_{summaryRequest.Be}_{summaryRequest.Type}_{await _authenticationContext.GetUserId()}";
 
             // RefreshFlag drops the cached list so that the next fetch hits the repository.
             if (summaryRequest.RefreshFlag)
@@ -307,9 +306,8 @@ namespace Ixtenex.Quantum.Api.Services
         public async Task<object> GetQuotationHistory(QuotationHistoryRequest summaryRequest)
         {
             var cacheSlidingExpiration = Convert.ToInt32(_configuration.GetSection("CacheSlidingExpirationMinutes").Value);
-            // One key serves every quotation history, whatever the Id or Be. A cached history for
-            // one quotation is returned for any other until it is refreshed or expires.
-            var key = $"{CacheKeys.TransactionList}{DocType.QuotationHS}";
+            // Each quotation, business entity and caller keeps its own cached history.
+            var key = $"{CacheKeys.TransactionList}{DocType.QuotationHS}_{summaryRequest.Id}_{summaryRequest.Be}_{await _authenticationContext.GetUserId()}";
 
             if (summaryRequest.RefreshFlag)
             {
