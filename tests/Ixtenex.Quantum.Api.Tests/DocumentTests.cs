@@ -104,6 +104,18 @@ public class DocumentTests(StandInsApi standIns) : IClassFixture<StandInsApi>
     }
 
     [Fact]
+    public async Task A_workbook_without_its_RFQ_number_is_refused_for_that_reason()
+    {
+        using var workbook = new ExcelPackage();
+        workbook.Workbook.Worksheets.Add("RFQ").Cells["A1"].Value = 1;
+
+        var (response, body) = await Upload(await Login("admin", "Admin@123"), "/Document/ExtractExcel?docType=RFQ", workbook);
+
+        Assert.Equal(HttpStatusCode.BadRequest, response.StatusCode);
+        Assert.Equal("Please provide RFQNo.", (string?)body["Message"]);
+    }
+
+    [Fact]
     public async Task A_document_type_without_a_print_is_refused()
     {
         var (client, n) = await Seed();

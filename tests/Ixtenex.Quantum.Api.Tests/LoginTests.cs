@@ -67,6 +67,15 @@ public class LoginTests(QuantumApi api)
     }
 
     [Fact]
+    public async Task RegenerateTokens_without_a_refresh_token_is_a_bad_request()
+    {
+        var response = await api.CreateClient().GetAsync("/Login/RegenerateTokens?refreshToken=");
+
+        Assert.Equal(HttpStatusCode.BadRequest, response.StatusCode);
+        Assert.Equal("Please provide Refresh Token.", (string?)(await QuantumApi.Json(response))["Message"]);
+    }
+
+    [Fact]
     public async Task RegenerateTokens_refuses_an_expired_refresh_token()
     {
         var configuration = api.Services.GetRequiredService<IConfiguration>();

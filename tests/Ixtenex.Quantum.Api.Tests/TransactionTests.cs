@@ -188,6 +188,15 @@ public class TransactionTests(StandInsApi standIns) : IClassFixture<StandInsApi>
     }
 
     [Fact]
+    public async Task A_document_type_without_a_list_or_a_deletion_is_not_found()
+    {
+        var client = await SignIn(standIns.CreateClient(), "admin", "Admin@123");
+
+        await Send(client, HttpMethod.Get, "/Transaction/GetTransactionList?docType=2&BE=1", null, HttpStatusCode.NotFound);
+        await Send(client, HttpMethod.Delete, "/Transaction/DeleteTransaction", new { DocType = 3, BE = 1, IdCollection = new[] { new { Id = 1 } } }, HttpStatusCode.NotFound);
+    }
+
+    [Fact]
     public async Task An_upload_whose_files_all_fail_is_refused_with_the_failure_of_each_file()
     {
         var client = await SignIn(standIns.CreateClient(), "admin", "Admin@123");

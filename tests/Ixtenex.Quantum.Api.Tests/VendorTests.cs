@@ -77,6 +77,14 @@ public class VendorTests(StandInsApi standIns) : IClassFixture<StandInsApi>
     }
 
     [Fact]
+    public async Task GetDefaultTagList_of_a_tag_without_a_list_is_not_found()
+    {
+        var response = await standIns.CreateClient().GetAsync("/Vendor/GetDefaultTagList?TagId=5&BE=1&LanguageId=1");
+
+        Assert.Equal(HttpStatusCode.NotFound, response.StatusCode);
+    }
+
+    [Fact]
     public async Task UploadVendorAttachments_stores_the_files_and_DeleteVendorAttachments_removes_one()
     {
         var client = standIns.CreateClient();

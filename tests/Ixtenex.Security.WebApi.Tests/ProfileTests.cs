@@ -61,6 +61,18 @@ public class ProfileTests(SecurityApi api)
     }
 
     [Fact]
+    public async Task UpsertProfile_with_a_name_too_long_to_save_fails()
+    {
+        var client = await api.AdminClient();
+        var name = new string('P', 101);
+
+        var response = await client.PostAsJsonAsync($"/Profile/UpsertProfile?profileId=0&profileName={name}", Array.Empty<object>());
+
+        Assert.Equal(HttpStatusCode.BadRequest, response.StatusCode);
+        Assert.DoesNotContain((await SecurityApi.Json(await client.GetAsync("/Profile/GetProfileSummary")))["result"]!, p => (string?)p["sProfileName"] == name);
+    }
+
+    [Fact]
     public async Task UpsertProfile_of_an_unknown_profile_fails()
     {
         var client = await api.AdminClient();

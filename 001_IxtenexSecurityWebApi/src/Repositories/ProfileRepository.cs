@@ -99,8 +99,8 @@ public class ProfileRepository : IProfileRepository
     }
     /// <summary>
     /// Returns a status string rather than throwing. It can return "Exists", "Updated
-    /// Successfully", "Inserted Successfully", "Upsert Failed." or, if an exception occurs, the
-    /// exception's message. Callers must compare the text.
+    /// Successfully", "Inserted Successfully" or "Upsert Failed." (also when an exception occurs).
+    /// Callers must compare the text.
     /// </summary>
     public async Task<string> UpsertProfile(int profileId, string profileName, List<SelectedMenuActionTableType> menuAction)
     {
@@ -158,9 +158,8 @@ public class ProfileRepository : IProfileRepository
         catch (Exception ex)
         {
             _logger.LogError(ex.Message);
-            // The exception is swallowed, and its message becomes the return value instead of
-            // propagating.
-            return ex.Message;
+            // The exception is logged and reported as the failure that callers recognise.
+            return "Upsert Failed.";
         }
     }
     /// <summary>

@@ -47,7 +47,7 @@ namespace Ixtenex.Quantum.Api.Controllers
             {
                 // Validate the header ID and Doc type
 
-                if (headerId <= 0 || !ModelState.IsValid || !Enum.IsDefined(typeof(DocType), docType))
+                if (headerId <= 0 || ModelState[nameof(docType)]?.Errors.Count > 0 || !Enum.IsDefined(typeof(DocType), docType))
                 {
                     // Both checks share one branch, so when headerId and docType are both bad,
                     // only the headerId message is returned.
@@ -105,7 +105,7 @@ namespace Ixtenex.Quantum.Api.Controllers
 
                 // Validate the DocType
 
-                if (!ModelState.IsValid || !Enum.IsDefined(typeof(DocType), docType))
+                if (ModelState[nameof(docType)]?.Errors.Count > 0 || !Enum.IsDefined(typeof(DocType), docType))
                 {
                     return BadRequest(ApiResponse.Failure((int)ErrorTypes.BaseError, "Please provide valid DocType."));
                 }
@@ -193,7 +193,7 @@ namespace Ixtenex.Quantum.Api.Controllers
                 }
 
                 // Validate the DocType
-                if (!ModelState.IsValid || !Enum.IsDefined(typeof(DocType), docType))
+                if (ModelState[nameof(docType)]?.Errors.Count > 0 || !Enum.IsDefined(typeof(DocType), docType))
                 {
                     return BadRequest(ApiResponse.Failure((int)ErrorTypes.BaseError, "Please provide valid DocType."));
                 }
@@ -244,7 +244,7 @@ namespace Ixtenex.Quantum.Api.Controllers
             {
                 // Validate the header ID and Doc type
 
-                if (id <= 0 || !ModelState.IsValid || !Enum.IsDefined(typeof(DocType), docType))
+                if (id <= 0 || ModelState[nameof(docType)]?.Errors.Count > 0 || !Enum.IsDefined(typeof(DocType), docType))
                 {
                     // As in GenerateExcel, an invalid id takes priority over an invalid docType in
                     // the message.

@@ -135,9 +135,8 @@ namespace Ixtenex.Quantum.Api.Controllers
         {
             try
             {
-                // Only the empty string is rejected here; a null value is left to the [Required]
-                // model validation that [ApiController] applies before the action runs.
-                if (refreshToken == string.Empty) return BadRequest(ApiResponse.Failure(ResponseCodes.BadRequestCode, "Please provide Refresh Token."));
+                // A missing or empty token is rejected here; binding turns an empty value into null.
+                if (string.IsNullOrEmpty(refreshToken)) return BadRequest(ApiResponse.Failure(ResponseCodes.BadRequestCode, "Please provide Refresh Token."));
                 // Call a method to regenerate the tokens based on the refresh token
                 var tokens = await _tokenService.RegenerateTokens(refreshToken);
 

@@ -107,9 +107,9 @@ namespace Ixtenex.Quantum.Api.Controllers
         {
             try
             {
-                // Model binding turns an undefined number such as 999 into a ModelState error and
-                // leaves DocType at its default (Vendor), so ModelState is checked with the value.
-                if (!ModelState.IsValid || !Enum.IsDefined(typeof(DocType), summaryRequest.DocType))
+                // Model binding turns an undefined number such as 999 into a ModelState error on
+                // DocType and leaves it at its default (Vendor), so that error is checked with the value.
+                if (ModelState[nameof(summaryRequest.DocType)]?.Errors.Count > 0 || !Enum.IsDefined(typeof(DocType), summaryRequest.DocType))
                 {
                     return BadRequest(ApiResponse.Failure(-5, "Please provide valid DocType."));
                 }
@@ -167,9 +167,9 @@ namespace Ixtenex.Quantum.Api.Controllers
             try
             {
                 // The DocType parameter is bound from the query string; an undefined number fails
-                // binding (ModelState) and leaves the default, so both are checked here and not
-                // only by the Required attribute.
-                if (id <= 0 || !ModelState.IsValid || !Enum.IsDefined(typeof(DocType), docType))
+                // its binding (a ModelState error on docType) and leaves the default, so both are
+                // checked here and not only by the Required attribute.
+                if (id <= 0 || ModelState[nameof(docType)]?.Errors.Count > 0 || !Enum.IsDefined(typeof(DocType), docType))
                 {
                     string validationError = id <= 0 ? "Please provide Id." : "Please provide valid DocType.";
                     return BadRequest(ApiResponse.Failure(-5, validationError));
@@ -211,7 +211,7 @@ namespace Ixtenex.Quantum.Api.Controllers
         {
             try
             {
-                if (!ModelState.IsValid || !Enum.IsDefined(typeof(DocType), request.docType))
+                if (ModelState[nameof(request.docType)]?.Errors.Count > 0 || !Enum.IsDefined(typeof(DocType), request.docType))
                 {
                     return BadRequest(ApiResponse.Failure(-5, "Please provide valid DocType."));
                 }

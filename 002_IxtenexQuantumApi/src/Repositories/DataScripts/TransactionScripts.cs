@@ -6,7 +6,7 @@ namespace Ixtenex.Quantum.Api.Repositories.DataScripts
     {
         /// <summary>
         /// Summary lists support vendors, purchase requests, RFQs, quotations and purchase orders;
-        /// any other type throws.
+        /// any other type throws an ArgumentException.
         /// </summary>
         public static string GetTransactionSummaryProcedure(DocType docType)
         {
@@ -17,7 +17,7 @@ namespace Ixtenex.Quantum.Api.Repositories.DataScripts
                 DocType.RFQ => "ssp_t_RFQ_GS",
                 DocType.Quotation => "ssp_t_Quotation_GS",
                 DocType.PO => "ssp_t_PO_GS",
-                _ => throw new Exception($"Unsupported DocType: {docType}")
+                _ => throw new ArgumentException($"Unsupported DocType: {docType}")
             };
         }
         /// <summary>
@@ -34,12 +34,12 @@ namespace Ixtenex.Quantum.Api.Repositories.DataScripts
                 DocType.Quotation => "ssp_t_Quotation_GT",
                 DocType.QuotationHS => "ssp_t_Quotation_HS",
 				DocType.PO => "ssp_t_PO_GT",
-                _ => throw new Exception($"Unsupported DocType: {docType}")
+                _ => throw new ArgumentException($"Unsupported DocType: {docType}")
             };
         }
         /// <summary>
-        /// List lookups do not cover Vendor or RFQ, so those types throw here even though they work
-        /// for summaries.
+        /// List lookups do not cover Vendor or RFQ, so those types throw an ArgumentException here
+        /// even though they work for summaries.
         /// </summary>
         public static string GetTransactionListProcedure(DocType docType)
         {
@@ -49,7 +49,7 @@ namespace Ixtenex.Quantum.Api.Repositories.DataScripts
                 DocType.Quotation => "ssp_t_Quotation_DDL",
                 DocType.PO => "ssp_t_PO_DDL", 
                 DocType.QuotationHS => "ssp_t_Revision_DDL",
-                _ => throw new Exception($"Unsupported DocType: {docType}")
+                _ => throw new ArgumentException($"Unsupported DocType: {docType}")
             };
         }
 
@@ -62,7 +62,7 @@ namespace Ixtenex.Quantum.Api.Repositories.DataScripts
             {
                 DocType.Vendor => "ssp_m_Vendor_DL",
                 DocType.PR => "ssp_t_PR_DL",
-                _ => throw new Exception($"Unsupported DocType: {docType}")
+                _ => throw new ArgumentException($"Unsupported DocType: {docType}")
             };
         }
 

@@ -15,15 +15,15 @@ namespace Ixtenex.Quantum.Api.Repositories.DataScripts
             return "ssp_m_Vendor_Email_CHK";
         }
         /// <summary>
-        /// Only tag id 8 is mapped, and it returns the country list; any other id throws with a
-        /// message that calls the value a DocType.
+        /// Only tag id 8 is mapped, and it returns the country list; any other id throws an
+        /// ArgumentException with a message that calls the value a DocType.
         /// </summary>
         public static string GetDefaultTagListProcedure(int tagId)
         {
             return tagId switch
             {
                 8 => "ssp_m_Country_DDL",
-                _ => throw new Exception($"Unsupported DocType: {tagId}")
+                _ => throw new ArgumentException($"Unsupported DocType: {tagId}")
             };
         }
         public static string GetVendorApprovalPendingProcedure()
