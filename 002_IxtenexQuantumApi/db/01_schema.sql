@@ -46,7 +46,7 @@ CREATE TABLE IF NOT EXISTS t_s_User (
   IsDeleted TINYINT(1) NOT NULL DEFAULT 0
 );
 
--- Devices signed in by a user; registered outside this API, closed by xsp_s_Logout_DL.
+-- Devices of a user, one row per user and device; xsp_s_Logout_DL records each logout.
 CREATE TABLE IF NOT EXISTS t_s_UserDevice (
   Id INT AUTO_INCREMENT PRIMARY KEY,
   UserId INT NOT NULL,

@@ -41,13 +41,12 @@ CREATE OR REPLACE PROCEDURE xsp_s_Logout_DL(
   IN `User` INT, IN DeviceToken VARCHAR(500),
   OUT OutId BIGINT, OUT OutMsg VARCHAR(500))
 BEGIN
-  UPDATE t_s_UserDevice d SET d.LogoutOn = NOW()
-  WHERE d.UserId = `User` AND d.DeviceToken = DeviceToken AND d.LogoutOn IS NULL;
-  IF ROW_COUNT() = 0 THEN
-    SET OutId = 0, OutMsg = 'Device not found';
+  IF EXISTS (SELECT 1 FROM t_s_UserDevice d WHERE d.UserId = `User` AND d.DeviceToken = DeviceToken) THEN
+    UPDATE t_s_UserDevice d SET d.LogoutOn = NOW() WHERE d.UserId = `User` AND d.DeviceToken = DeviceToken;
   ELSE
-    SET OutId = `User`, OutMsg = 'Logged out successfully';
+    INSERT INTO t_s_UserDevice (UserId, DeviceToken, LogoutOn) VALUES (`User`, DeviceToken, NOW());
   END IF;
+  SET OutId = `User`, OutMsg = 'Logged out successfully';
 END //
 
 DELIMITER ;

@@ -2,7 +2,7 @@
 -- submitted, open to every approved vendor) -> quotations from vendors (revised after negotiation;
 -- earlier revisions kept) -> analysis and winning lines (one purchase order per winning quotation)
 -- -> order approval/confirmation -> invoices. Other files read these tables:
---   t_m_DocType       DocType as the API numbers it (0 Vendor .. 6 PI), Prefix of its numbers, ListType
+--   t_m_DocType       DocType as the API numbers it (0 Vendor .. 6 PI, 7 GSG Order), Prefix of its numbers, ListType
 --                     (1 procurement documents, 2 masters) for ssp_DocList_DDL
 --   t_t_DocSeries     last number used per DocType and BE
 --   t_t_PRHd/t_t_PRB  purchase requests; Status 0 draft, 1 submitted (RFQ issued), 2 ordered
@@ -17,7 +17,8 @@
 --   t_t_PI            purchase invoices of an order; t_t_InvoiceRequest the invoice requests mailed
 --   t_t_Atc           document attachments (DocType, TransId, TransdtId = line id, SlNo, Type 1 header
 --                     / 2 line); DocType 0 (vendors) is handed to 40's ssp_m_VendorAtc_UT/_DL
---   v_t_Document      every PR/RFQ/quotation/PO not deleted: DocType, Id, DocNo, Date, BE, Status
+--   v_t_Document      every PR/RFQ/quotation/PO and GSG order not deleted: DocType, Id, DocNo, Date,
+--                     BE, Status (made in 70, after the orders' table)
 -- TransactionRepository sends the vendor procedures of 40 these parameters: ssp_m_Vendor_GS (@User,
 -- @BE, @Type), ssp_m_Vendor_GT (@Id, @BE, @Revision, @User), ssp_m_Vendor_DL (@t_type_iId [{Id}],
 -- @BE, @User, @OutId, @OutMsg).
@@ -270,13 +271,8 @@ CREATE TABLE IF NOT EXISTS t_t_Atc (
 
 INSERT IGNORE INTO t_m_DocType (DocType, Name, Prefix, ListType) VALUES
   (0, 'Vendor', NULL, 2), (1, 'Purchase Request', 'PR', 1), (2, 'RFQ', 'RFQ', 1), (3, 'Quotation', 'QT', 1),
-  (4, 'Purchase Order', 'PO', 1), (5, 'Quotation History', NULL, 0), (6, 'Purchase Invoice', NULL, 1);
-
-CREATE OR REPLACE VIEW v_t_Document AS
-SELECT 1 AS DocType, h.Id, h.DocNo, h.`Date`, h.BE, h.Status FROM t_t_PRHd h WHERE h.IsDeleted = 0
-UNION ALL SELECT 2, r.Id, r.DocNo, r.`Date`, r.BE, r.Status FROM t_t_RFQHd r WHERE r.IsDeleted = 0
-UNION ALL SELECT 3, q.Id, q.DocNo, q.`Date`, q.BE, q.Status FROM t_t_QuotationHd q WHERE q.IsDeleted = 0
-UNION ALL SELECT 4, p.Id, p.DocNo, p.`Date`, p.BE, p.Status FROM t_t_POHd p WHERE p.IsDeleted = 0;
+  (4, 'Purchase Order', 'PO', 1), (5, 'Quotation History', NULL, 0), (6, 'Purchase Invoice', NULL, 1),
+  (7, 'Order', 'ORD', 0);
 
 DELIMITER //
 

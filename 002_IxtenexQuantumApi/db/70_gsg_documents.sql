@@ -9,6 +9,7 @@ CREATE TABLE IF NOT EXISTS t_t_Order (
   dDate DATE NOT NULL,
   iCountry INT NOT NULL,
   iBE INT NULL,
+  iChannelId INT NULL,
   iCustomer INT NULL,
   sDeliveryAddress VARCHAR(500) NULL,
   sEventName VARCHAR(200) NULL,
@@ -53,6 +54,7 @@ CREATE TABLE IF NOT EXISTS t_t_WishList (
   iCustomer INT NULL,
   sRemarks VARCHAR(1000) NULL,
   iBE INT NULL,
+  iChannelId INT NULL,
   iCreatedBy INT NULL,
   dCreatedOn DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP,
   iModifiedBy INT NULL,
@@ -81,6 +83,7 @@ CREATE TABLE IF NOT EXISTS t_t_Cart (
   fDiscountAmt DECIMAL(18,4) NULL,
   sDiscountRemarks VARCHAR(500) NULL,
   iBE INT NULL,
+  iChannelId INT NULL,
   iCreatedBy INT NULL,
   dCreatedOn DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP,
   iModifiedBy INT NULL,
@@ -88,18 +91,28 @@ CREATE TABLE IF NOT EXISTS t_t_Cart (
   bDeleted TINYINT(1) NOT NULL DEFAULT 0
 );
 
+-- 50's v_t_Document, made here once the orders' table exists: the procurement documents and the
+-- GSG orders (DocType 7, numbered by ssp_t_Order_AM).
+CREATE OR REPLACE VIEW v_t_Document AS
+SELECT 1 AS DocType, h.Id, h.DocNo, h.`Date`, h.BE, h.Status FROM t_t_PRHd h WHERE h.IsDeleted = 0
+UNION ALL SELECT 2, r.Id, r.DocNo, r.`Date`, r.BE, r.Status FROM t_t_RFQHd r WHERE r.IsDeleted = 0
+UNION ALL SELECT 3, q.Id, q.DocNo, q.`Date`, q.BE, q.Status FROM t_t_QuotationHd q WHERE q.IsDeleted = 0
+UNION ALL SELECT 4, p.Id, p.DocNo, p.`Date`, p.BE, p.Status FROM t_t_POHd p WHERE p.IsDeleted = 0
+UNION ALL SELECT 7, o.iTransId, o.sDocNo, o.dDate, o.iBE, NULL FROM t_t_Order o WHERE o.bDeleted = 0;
+
 DELIMITER //
 
 -- Orders: OutId = the order's TransId (posted to Focus by the caller), 0 when the order to update
--- is not there.
+-- is not there. A new order takes the next number of DocType 7 in its BE.
 CREATE OR REPLACE PROCEDURE ssp_t_Order_AM(
   IN t_type_OrderBody LONGTEXT, IN TransId INT, IN `Date` DATETIME, IN Country INT, IN BE INT,
   IN iCustomer INT, IN DeliveryAddress VARCHAR(500), IN EventName VARCHAR(200), IN Remarks VARCHAR(1000),
   IN DiscountType INT, IN PayTerms INT, IN DiscountCouponRef VARCHAR(100), IN DiscountRef VARCHAR(100),
   IN SampleRequestBy INT, IN DeliveryTerms VARCHAR(500), IN DeliveryDate DATETIME, IN `User` INT,
-  OUT OutId BIGINT, OUT OutMsg VARCHAR(500))
+  IN ChannelId INT, OUT OutId BIGINT, OUT OutMsg VARCHAR(500))
 proc: BEGIN
   DECLARE vId INT DEFAULT IFNULL(TransId, 0);
+  DECLARE vDocNo VARCHAR(30);
   DECLARE EXIT HANDLER FOR SQLEXCEPTION
   BEGIN
     GET DIAGNOSTICS CONDITION 1 OutMsg = MESSAGE_TEXT;
@@ -117,12 +130,12 @@ proc: BEGIN
   END IF;
   START TRANSACTION;
   IF vId = 0 THEN
-    INSERT INTO t_t_Order (dDate, iCountry, iBE, iCustomer, sDeliveryAddress, sEventName, sRemarks, iDiscountType,
+    CALL ssp_t_NextDocNo(7, BE, vDocNo);
+    INSERT INTO t_t_Order (sDocNo, dDate, iCountry, iBE, iChannelId, iCustomer, sDeliveryAddress, sEventName, sRemarks, iDiscountType,
       iPayTerms, sDiscountCouponRef, sDiscountRef, iSampleRequestBy, sDeliveryTerms, dDeliveryDate, iCreatedBy)
-    VALUES (`Date`, Country, BE, iCustomer, DeliveryAddress, EventName, Remarks, DiscountType,
+    VALUES (vDocNo, `Date`, Country, BE, ChannelId, iCustomer, DeliveryAddress, EventName, Remarks, DiscountType,
       PayTerms, DiscountCouponRef, DiscountRef, SampleRequestBy, DeliveryTerms, DeliveryDate, `User`);
     SET vId = LAST_INSERT_ID();
-    UPDATE t_t_Order o SET o.sDocNo = CONCAT('ORD-', LPAD(vId, 6, '0')) WHERE o.iTransId = vId;
   ELSE
     UPDATE t_t_Order o SET o.dDate = `Date`, o.iCountry = Country, o.iBE = BE, o.iCustomer = iCustomer,
       o.sDeliveryAddress = DeliveryAddress, o.sEventName = EventName, o.sRemarks = Remarks,
@@ -149,7 +162,7 @@ END //
 -- Wish list: OutId = the entry's TransId; -1 when the customer already wishes for the product.
 CREATE OR REPLACE PROCEDURE ssp_t_WishList_AM(
   IN TransId INT, IN Product INT, IN Quantity DECIMAL(18,4), IN Customer INT, IN Remarks VARCHAR(1000),
-  IN BE INT, IN `User` INT, OUT OutId BIGINT, OUT OutMsg VARCHAR(500))
+  IN BE INT, IN `User` INT, IN ChannelId INT, OUT OutId BIGINT, OUT OutMsg VARCHAR(500))
 proc: BEGIN
   DECLARE vId INT DEFAULT IFNULL(TransId, 0);
   IF vId > 0 AND NOT EXISTS (SELECT 1 FROM t_t_WishList w WHERE w.iTransId = vId AND w.bDeleted = 0) THEN
@@ -166,8 +179,8 @@ proc: BEGIN
     LEAVE proc;
   END IF;
   IF vId = 0 THEN
-    INSERT INTO t_t_WishList (iProduct, fQuantity, iCustomer, sRemarks, iBE, iCreatedBy)
-    VALUES (Product, Quantity, Customer, Remarks, BE, `User`);
+    INSERT INTO t_t_WishList (iProduct, fQuantity, iCustomer, sRemarks, iBE, iChannelId, iCreatedBy)
+    VALUES (Product, Quantity, Customer, Remarks, BE, ChannelId, `User`);
     SET vId = LAST_INSERT_ID();
   ELSE
     UPDATE t_t_WishList w SET w.iProduct = Product, w.fQuantity = Quantity, w.iCustomer = Customer,
@@ -183,7 +196,7 @@ CREATE OR REPLACE PROCEDURE ssp_t_Cart_AM(
   IN DiscountType INT, IN DiscountCouponRef VARCHAR(100), IN DiscountRef VARCHAR(100), IN SampleRequestedBy INT,
   IN Product INT, IN Qty DECIMAL(18,4), IN Rate DECIMAL(18,4), IN Unit INT, IN TotalRate DECIMAL(18,4),
   IN AddCharges DECIMAL(18,4), IN Discount DECIMAL(18,4), IN DiscountAmt DECIMAL(18,4),
-  IN DiscountRemarks VARCHAR(500), IN BE INT, IN `User` INT, OUT OutId BIGINT, OUT OutMsg VARCHAR(500))
+  IN DiscountRemarks VARCHAR(500), IN BE INT, IN `User` INT, IN ChannelId INT, OUT OutId BIGINT, OUT OutMsg VARCHAR(500))
 proc: BEGIN
   DECLARE vId INT DEFAULT IFNULL(TransId, 0);
   IF vId > 0 AND NOT EXISTS (SELECT 1 FROM t_t_Cart c WHERE c.iTransId = vId AND c.bDeleted = 0) THEN
@@ -197,10 +210,10 @@ proc: BEGIN
   IF vId = 0 THEN
     INSERT INTO t_t_Cart (dDate, iCustomer, iWarehouse, sRemarks, iDiscountType, sDiscountCouponRef, sDiscountRef,
       iSampleRequestedBy, iProduct, fQty, fRate, iUnit, fTotalRate, fAddCharges, fDiscount, fDiscountAmt,
-      sDiscountRemarks, iBE, iCreatedBy)
+      sDiscountRemarks, iBE, iChannelId, iCreatedBy)
     VALUES (`Date`, Customer, Warehouse, Remarks, DiscountType, DiscountCouponRef, DiscountRef,
       SampleRequestedBy, Product, Qty, Rate, Unit, TotalRate, AddCharges, Discount, DiscountAmt,
-      DiscountRemarks, BE, `User`);
+      DiscountRemarks, BE, ChannelId, `User`);
     SET vId = LAST_INSERT_ID();
   ELSE
     UPDATE t_t_Cart c SET c.dDate = `Date`, c.iCustomer = Customer, c.iWarehouse = Warehouse, c.sRemarks = Remarks,
@@ -213,8 +226,8 @@ proc: BEGIN
   SET OutId = vId, OutMsg = 'Cart saved successfully';
 END //
 
--- Summaries: every live row of the business entity (all when BE is 0); the caller caches, pages
--- and searches the list.
+-- Summaries: every live row of the business entity (all when BE is 0) that the user made on the
+-- channel; the caller caches, pages and searches the list.
 CREATE OR REPLACE PROCEDURE ssp_t_Order_GS(IN `User` INT, IN BE INT, IN ChannelId INT)
 BEGIN
   SELECT o.iTransId AS TransId, o.sDocNo AS DocNo, o.dDate AS `Date`, o.iCountry AS Country, o.iBE AS BE,
@@ -223,7 +236,7 @@ BEGIN
     SUM(IFNULL(b.fQty, 0) * IFNULL(b.fRate, 0) - IFNULL(b.fDiscountAmt, 0) + IFNULL(b.fAddcharges, 0) + IFNULL(b.fVat, 0)) AS NetAmount
   FROM t_t_Order o LEFT JOIN t_t_OrderBody b ON b.iTransId = o.iTransId
   LEFT JOIN t_m_Master cu ON cu.Id = o.iCustomer LEFT JOIN t_m_Master co ON co.Id = o.iCountry
-  WHERE o.bDeleted = 0 AND (IFNULL(BE, 0) = 0 OR o.iBE = BE)
+  WHERE o.bDeleted = 0 AND (IFNULL(BE, 0) = 0 OR o.iBE = BE) AND o.iCreatedBy = `User` AND o.iChannelId = ChannelId
   GROUP BY o.iTransId ORDER BY o.iTransId DESC;
 END //
 
@@ -232,7 +245,7 @@ BEGIN
   SELECT w.iTransId AS TransId, w.iProduct AS Product, p.Name AS ProductName, w.fQuantity AS Quantity,
     w.iCustomer AS Customer, w.sRemarks AS Remarks, w.iBE AS BE, w.dCreatedOn AS CreatedOn
   FROM t_t_WishList w LEFT JOIN t_m_Product p ON p.Id = w.iProduct
-  WHERE w.bDeleted = 0 AND (IFNULL(BE, 0) = 0 OR w.iBE = BE)
+  WHERE w.bDeleted = 0 AND (IFNULL(BE, 0) = 0 OR w.iBE = BE) AND w.iCreatedBy = `User` AND w.iChannelId = ChannelId
   ORDER BY w.iTransId DESC;
 END //
 
@@ -243,7 +256,7 @@ BEGIN
     c.fQty AS Qty, c.fRate AS Rate, c.fTotalRate AS TotalRate, c.iBE AS BE
   FROM t_t_Cart c LEFT JOIN t_m_Product p ON p.Id = c.iProduct
   LEFT JOIN t_m_Master cu ON cu.Id = c.iCustomer LEFT JOIN t_m_Master wh ON wh.Id = c.iWarehouse
-  WHERE c.bDeleted = 0 AND (IFNULL(BE, 0) = 0 OR c.iBE = BE)
+  WHERE c.bDeleted = 0 AND (IFNULL(BE, 0) = 0 OR c.iBE = BE) AND c.iCreatedBy = `User` AND c.iChannelId = ChannelId
   ORDER BY c.iTransId DESC;
 END //
 

@@ -10,11 +10,20 @@ public class GsgTransactionTests(StandInsApi standIns) : IClassFixture<StandInsA
         var product = Random.Shared.Next(1_000_000, int.MaxValue);
         var code = "GSG-" + product;
         await standIns.Sql("INSERT INTO t_m_Product (Id, Code, Name) VALUES (@Id, @Code, @Code)", ("@Id", product), ("@Code", code));
-        var client = standIns.CreateClient();
-        var token = (string?)(await QuantumApi.Json(await QuantumApi.Login(client)))["Response"]!["AccessToken"];
-        client.DefaultRequestHeaders.Authorization = new("Bearer", token);
-        return (client, product, code);
+        return (await SignIn("admin", "Admin@123", 1), product, code);
     }
+
+    private async Task<HttpClient> SignIn(string loginName, string password, int channel)
+    {
+        var client = standIns.CreateClient();
+        var login = await client.PostAsJsonAsync("/Login/Login", new { LoginName = loginName, Password = password, EntityId = 1, ChannelId = channel });
+        client.DefaultRequestHeaders.Authorization = new("Bearer", (string?)(await QuantumApi.Json(login))["Response"]!["AccessToken"]);
+        return client;
+    }
+
+    private static async Task<List<int?>> Summary(HttpClient client, int docType, int be) =>
+        (await QuantumApi.Json(await client.GetAsync($"/GsgTransaction/GetTransactionSummary?DocType={docType}&Be={be}&RefreshFlag=true")))["Response"]!
+            .Select(row => (int?)row["TransId"]).ToList();
 
     [Fact]
     public async Task An_order_is_saved_posted_to_Focus_listed_read_and_deleted()
@@ -49,5 +58,41 @@ public class GsgTransactionTests(StandInsApi standIns) : IClassFixture<StandInsA
         Assert.Equal(HttpStatusCode.Created, (await client.PostAsJsonAsync("/GsgTransaction/UpsertCart", cart)).StatusCode);
         Assert.Equal(HttpStatusCode.Created, (await client.PostAsJsonAsync("/GsgTransaction/UpsertWishList", wish)).StatusCode);
         Assert.Equal(HttpStatusCode.Conflict, (await client.PostAsJsonAsync("/GsgTransaction/UpsertWishList", wish)).StatusCode);
+    }
+
+    [Fact]
+    public async Task A_summary_lists_only_what_the_user_made_on_the_channel()
+    {
+        var (client, product, code) = await Start();
+        var be = product;
+        await standIns.Sql("INSERT INTO t_s_User (LoginName, Password) VALUES (@Login, SHA2('Other@123', 256))", ("@Login", code));
+        var cart = new { TransId = 0, Date = "2025-03-01", Customer = 1, Warehouse = 1, Product = product, Qty = 1m, Rate = 1m, TotalRate = 1m, BE = be };
+        var id = (int)(await QuantumApi.Json(await client.PostAsJsonAsync("/GsgTransaction/UpsertCart", cart)))["Response"]!;
+
+        Assert.Equal([id], await Summary(client, 3, be));
+        Assert.DoesNotContain(id, await Summary(await SignIn("admin", "Admin@123", 2), 3, be));
+        Assert.DoesNotContain(id, await Summary(await SignIn(code, "Other@123", 1), 3, be));
+    }
+
+    [Fact]
+    public async Task Orders_are_numbered_in_the_document_series_and_stepped_through_by_GetDocNo()
+    {
+        var (client, product, _) = await Start();
+        var be = product;
+        async Task<(int? Id, string? DocNo)> DocNo(int type, int transId = 0)
+        {
+            var row = (await QuantumApi.Json(await client.GetAsync($"/GsgTransaction/GetDocNo?docType=7&bE={be}&type={type}&transid={transId}")))["Response"]?.FirstOrDefault();
+            return ((int?)row?["Id"], (string?)row?["DocNo"]);
+        }
+        async Task<int> Order() => (int)(await QuantumApi.Json(await client.PostAsJsonAsync("/GsgTransaction/UpsertOrder",
+            new { TransId = 0, Date = "2025-03-01", Country = 1, BE = be, Body = new[] { new { Product = product, Qty = 1m, Rate = 1m } } })))["Response"]!;
+
+        Assert.Equal("ORD-000001", (await DocNo(1)).DocNo);
+        var (first, second) = (await Order(), await Order());
+
+        Assert.Equal("ORD-000003", (await DocNo(1)).DocNo);
+        Assert.Equal((second, "ORD-000002"), await DocNo(2));
+        Assert.Equal((first, "ORD-000001"), await DocNo(2, second));
+        Assert.Equal((second, "ORD-000002"), await DocNo(3, first));
     }
 }

@@ -27,11 +27,12 @@ public class LoginTests(QuantumApi api)
         var body = await QuantumApi.Json(await QuantumApi.Login(api.CreateClient()));
         Assert.Equal("admin", (string?)body["Response"]!["Data"]![0]!["LoginName"]);
 
-        // Logout is [Authorize]: with the token it reaches the procedure, which knows no such device;
-        // the response handler reads its OutId 0 as NotFoundError (400, code 0).
-        var response = await (await api.AuthorizedClient()).DeleteAsync("/Login/Logout?deviceToken=unknown");
-        Assert.Equal(HttpStatusCode.BadRequest, response.StatusCode);
-        Assert.Equal(0, (int)(await QuantumApi.Json(response))["Code"]!);
+        // Logout is [Authorize]: with the token it records the logout of the device, new or known.
+        var client = await api.AuthorizedClient();
+        var response = await client.DeleteAsync($"/Login/Logout?deviceToken=device-{Guid.NewGuid():N}");
+        Assert.Equal(HttpStatusCode.OK, response.StatusCode);
+        Assert.Equal("Logged out successfully", (string?)(await QuantumApi.Json(response))["Message"]);
+        Assert.Equal("DeviceToken Required", (string?)(await QuantumApi.Json(await client.DeleteAsync("/Login/Logout?deviceToken=")))["Message"]);
         Assert.Equal(HttpStatusCode.Unauthorized, (await api.CreateClient().DeleteAsync("/Login/Logout?deviceToken=unknown")).StatusCode);
     }
 

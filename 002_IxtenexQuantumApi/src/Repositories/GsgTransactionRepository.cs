@@ -158,6 +158,7 @@ namespace Ixtenex.Quantum.Api.Repositories
                 List<SqlParameter> parameters = new()
                 {
                     new SqlParameter("@t_type_OrderBody", idCollection),
+                    new SqlParameter("@ChannelId", await _authenticationContext.GetChannelId()),
                 };
 
                 var sqlParams = await _sqlParameterHelper.CreateSqlParametersAsync(request,parameters,true,true);
@@ -177,9 +178,9 @@ namespace Ixtenex.Quantum.Api.Repositories
         {
             try
             {
-                List<SqlParameter> parameters = new();
-                // With no extra parameters, every argument comes from the request object through
-                // the helper. The two true flags are the same ones UpsertOrder and UpsertCart use.
+                List<SqlParameter> parameters = new() { new SqlParameter("@ChannelId", await _authenticationContext.GetChannelId()) };
+                // Besides the channel, every argument comes from the request object through the
+                // helper. The two true flags are the same ones UpsertOrder and UpsertCart use.
                 var sqlParams = await _sqlParameterHelper.CreateSqlParametersAsync(request,parameters,true,true); 
                 var result = await _commonEntityService.ExecuteProcedureWithResult(
                     GsgTransactionScripts.UpsertWishListProcedure(), sqlParams.ToArray());
@@ -195,7 +196,7 @@ namespace Ixtenex.Quantum.Api.Repositories
         {
             try
             {
-                List<SqlParameter> parameters = new();
+                List<SqlParameter> parameters = new() { new SqlParameter("@ChannelId", await _authenticationContext.GetChannelId()) };
                 var sqlParams = await _sqlParameterHelper.CreateSqlParametersAsync(request, parameters, true, true);
                 var result = await _commonEntityService.ExecuteProcedureWithResult(
                     GsgTransactionScripts.UpsertCartProcedure(), sqlParams.ToArray());
