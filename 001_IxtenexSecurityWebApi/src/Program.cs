@@ -1,6 +1,7 @@
 using FluentValidation;
 using FluentValidation.AspNetCore;
 using Microsoft.AspNetCore.Authentication.JwtBearer;
+using Microsoft.Extensions.FileProviders;
 using Microsoft.IdentityModel.Tokens;
 using Serilog;
 using Ixtenex.Security.WebApi.Authentication;
@@ -76,6 +77,12 @@ builder.Services.AddScoped<IUsersRepository, UsersRepository>();
 var app = builder.Build();
 
 app.UseMiddleware<CorrelationIdMiddleware>();
+// The employee files that UploadFiles saves, at the paths that GetEmployeesDetails hands out.
+app.UseStaticFiles(new StaticFileOptions
+{
+    FileProvider = new PhysicalFileProvider(Directory.CreateDirectory(configuration["EmployeeApiFilePath"]!).FullName),
+    RequestPath = configuration["GetEmployeeApiFilePath"]!.TrimEnd('/')
+});
 app.UseSerilogRequestLogging();
 app.UseAuthentication();
 app.UseAuthorization();

@@ -10,6 +10,7 @@ using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.FileProviders;
 using Microsoft.Extensions.Hosting;
 using Microsoft.Extensions.Options;
 using Newtonsoft.Json.Serialization;
@@ -30,7 +31,8 @@ namespace Ixtenex.Service.Common.Extension
         /// A web host of the calling assembly's controllers (Newtonsoft JSON with names as declared,
         /// DataTable columns as the procedure names them; invalid models reach the action, which
         /// answers through HandleModelValidation), JWT bearer authentication with TokenService's
-        /// key, and the library's services.
+        /// key, and the library's services. The folders of the settings DocumentSettings:UserFilePath
+        /// and DocumentPath are served at the paths GetUserFilePath and GetDocumentPath hand out.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static IHostBuilder UseIxtenexApi(this IHostBuilder builder)
@@ -38,7 +40,9 @@ namespace Ixtenex.Service.Common.Extension
             string applicationName = Assembly.GetCallingAssembly().GetName().Name!;
             return builder
                 .ConfigureWebHostDefaults(web => web
-                    .Configure(app => app
+                    .Configure((context, app) => app
+                        .UseFolder(context.Configuration, "DocumentSettings:UserFilePath", "DocumentSettings:GetUserFilePath")
+                        .UseFolder(context.Configuration, "DocumentSettings:DocumentPath", "DocumentSettings:GetDocumentPath")
                         .UseRouting()
                         .UseAuthentication()
                         .UseAuthorization()
@@ -72,6 +76,13 @@ namespace Ixtenex.Service.Common.Extension
                         provider.GetRequiredService<IConfiguration>().GetSection("ApiSettings").Get<ApiSettings>() ?? new ApiSettings());
                 });
         }
+
+        private static IApplicationBuilder UseFolder(this IApplicationBuilder app, IConfiguration configuration, string folderKey, string pathKey) =>
+            app.UseStaticFiles(new StaticFileOptions
+            {
+                FileProvider = new PhysicalFileProvider(Directory.CreateDirectory(configuration[folderKey]!).FullName),
+                RequestPath = configuration[pathKey]!.TrimEnd('/')
+            });
 
         /// <summary>
         /// Serilog, configured by the section Serilog (console output when there is none).

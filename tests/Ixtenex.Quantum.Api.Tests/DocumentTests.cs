@@ -87,6 +87,7 @@ public class DocumentTests(StandInsApi standIns) : IClassFixture<StandInsApi>
 
         using var workbook = new ExcelPackage(new FileInfo(await Generated(excel)));
         Assert.Equal($"PO-{n}", workbook.Workbook.Worksheets["PO"].Cells["C2"].Text);
+        Assert.Equal(File.ReadAllBytes(await Generated(excel)), await client.GetByteArrayAsync((string)(await QuantumApi.Json(excel))["Response"]!));
         Assert.StartsWith("%PDF", File.ReadAllText(await Generated(pdf)));
     }
 

@@ -68,6 +68,7 @@ public class EmployeeTests(SecurityApi api)
 
         var details = (await SecurityApi.Json(await client.GetAsync($"/Employee/GetEmployeesDetails?masterId=10&employeeId={id}")))["result"]!;
         Assert.Equal($"/EmployeeFiles/10/{file}", (string?)details["table1"]![0]!["sFilePath"]);
+        Assert.Equal("content of " + file, await client.GetStringAsync((string?)details["table1"]![0]!["sFilePath"]));
         Assert.Equal(department, (string?)details["table2"]![0]!["sName"]);
     }
 
