@@ -83,7 +83,6 @@ app.UseStaticFiles(new StaticFileOptions
     FileProvider = new PhysicalFileProvider(Directory.CreateDirectory(configuration["EmployeeApiFilePath"]!).FullName),
     RequestPath = configuration["GetEmployeeApiFilePath"]!.TrimEnd('/')
 });
-app.UseSerilogRequestLogging();
 app.UseAuthentication();
 app.UseAuthorization();
 app.MapControllers();

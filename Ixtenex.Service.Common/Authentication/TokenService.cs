@@ -25,12 +25,11 @@ namespace Ixtenex.Service.Common.Authentication
     }
 
     /// <summary>
-    /// What a token carries about its user. UserName is another name for LoginName.
+    /// What a token carries about its user.
     /// </summary>
     public class TokenClaim
     {
         public string LoginName { get; set; } = string.Empty;
-        public string UserName { get => LoginName; set => LoginName = value; }
         public int UserId { get; set; }
         public string DataBase { get; set; } = string.Empty;
         public int EntityId { get; set; }

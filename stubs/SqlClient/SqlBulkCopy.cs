@@ -5,34 +5,17 @@ namespace System.Data.SqlClient;
 public sealed class SqlBulkCopy : IDisposable
 {
     private readonly SqlConnection connection;
-    private readonly bool ownsConnection;
 
     public SqlBulkCopy(SqlConnection connection) => this.connection = connection;
 
-    public SqlBulkCopy(string connectionString)
-    {
-        connection = new SqlConnection(connectionString);
-        ownsConnection = true;
-    }
-
     public string DestinationTableName { get; set; } = "";
 
-    public void WriteToServer(DataTable table) => Write(table, false).GetAwaiter().GetResult();
+    public void Dispose() { }
 
-    public Task WriteToServerAsync(DataTable table) => Write(table, true);
-
-    public void Dispose()
+    public async Task WriteToServerAsync(DataTable table)
     {
-        if (ownsConnection)
-            connection.Dispose();
-    }
-
-    private async Task Write(DataTable table, bool async)
-    {
-        if (connection.State != ConnectionState.Open && async)
+        if (connection.State != ConnectionState.Open)
             await connection.OpenAsync();
-        else if (connection.State != ConnectionState.Open)
-            connection.Open();
         string columns = string.Join(", ", table.Columns.Cast<DataColumn>().Select(c => $"`{c.ColumnName}`"));
         foreach (DataRow[] rows in table.Rows.Cast<DataRow>().Chunk(1000))
         {
@@ -42,7 +25,7 @@ public sealed class SqlBulkCopy : IDisposable
                 command.Parameters.AddWithValue("@b" + command.Parameters.Count, value);
                 return "@b" + (command.Parameters.Count - 1);
             })) + ")"));
-            await (async ? command.ExecuteNonQueryAsync() : Task.FromResult(command.ExecuteNonQuery()));
+            await command.ExecuteNonQueryAsync();
         }
     }
 }

@@ -14,19 +14,15 @@ namespace System.Data.SqlClient;
 /// caller leaves one out; OUT/INOUT through @_oN session variables, read back after the call), or a text query with
 /// <c>[dbo].</c> prefixes dropped and <c>[x]</c> quoting turned into backticks. A text that is only a name is a procedure.
 /// </summary>
-public sealed class SqlCommand : IDisposable, IAsyncDisposable
+public sealed class SqlCommand : IDisposable
 {
     private static readonly ConcurrentDictionary<string, (string Name, bool Out)[]> Declared = new();
     private static readonly Regex TextParts = new(@"('(?:[^']|'')*')|\[dbo\]\s*\.|\bdbo\.|\[([^\]]+)\]", RegexOptions.IgnoreCase);
     private static readonly Regex OnlyName = new(@"^\s*(?:\[?dbo\]?\s*\.\s*)?\[?\s*\w+\s*\]?\s*$", RegexOptions.IgnoreCase);
 
-    public SqlCommand() { }
-
     public SqlCommand(string cmdText) => CommandText = cmdText;
 
     public SqlCommand(string cmdText, SqlConnection connection) : this(cmdText) => Connection = connection;
-
-    public SqlCommand(string cmdText, SqlConnection connection, SqlTransaction? transaction) : this(cmdText, connection) => Transaction = transaction;
 
     public string CommandText { get; set; } = "";
 
@@ -39,22 +35,11 @@ public sealed class SqlCommand : IDisposable, IAsyncDisposable
 
     public SqlParameterCollection Parameters { get; } = new();
 
-    public int ExecuteNonQuery() => NonQuery(false).GetAwaiter().GetResult();
-
     public Task<int> ExecuteNonQueryAsync() => NonQuery(true);
-
-    public object? ExecuteScalar() => Scalar(false).GetAwaiter().GetResult();
 
     public Task<object?> ExecuteScalarAsync() => Scalar(true);
 
-    /// <summary>Reads every result set into memory first, so output parameters are set when this returns.</summary>
-    public DbDataReader ExecuteReader() => Reader(false).GetAwaiter().GetResult();
-
-    public Task<DbDataReader> ExecuteReaderAsync() => Reader(true);
-
     public void Dispose() { }
-
-    public ValueTask DisposeAsync() => ValueTask.CompletedTask;
 
     internal static bool SameName(string a, string b) => string.Equals(a.TrimStart('@'), b.TrimStart('@'), StringComparison.OrdinalIgnoreCase);
 
@@ -74,14 +59,6 @@ public sealed class SqlCommand : IDisposable, IAsyncDisposable
     private Task<int> NonQuery(bool async) => Run(async, (c, a) => a ? c.ExecuteNonQueryAsync() : Task.FromResult(c.ExecuteNonQuery()));
 
     private Task<object?> Scalar(bool async) => Run(async, (c, a) => a ? c.ExecuteScalarAsync() : Task.FromResult(c.ExecuteScalar()));
-
-    private Task<DbDataReader> Reader(bool async) => Read<DbDataReader>(async, reader =>
-    {
-        DataSet dataSet = SqlDataAdapter.Load(reader);
-        if (dataSet.Tables.Count == 0)
-            dataSet.Tables.Add();
-        return dataSet.CreateDataReader();
-    });
 
     private Task<T> Run<T>(bool async, Func<MySqlCommand, bool, Task<T>> execute) => SqlException.GuardAsync(async () =>
     {

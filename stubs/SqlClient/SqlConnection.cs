@@ -26,20 +26,16 @@ public sealed class SqlConnection : IDisposable, IAsyncDisposable
 
     public ConnectionState State => Inner.State;
 
-    public void Open() => SqlException.Guard(() => { Inner.Open(); return 0; });
-
     public Task OpenAsync() => SqlException.GuardAsync(async () => { await Inner.OpenAsync(); return 0; });
 
     public SqlTransaction BeginTransaction() => new(SqlException.Guard(() => Inner.BeginTransaction()));
-
-    public void Close() => Inner.Close();
 
     public void Dispose() => Inner.Dispose();
 
     public ValueTask DisposeAsync() => Inner.DisposeAsync();
 }
 
-public sealed class SqlTransaction : IDisposable, IAsyncDisposable
+public sealed class SqlTransaction : IDisposable
 {
     private readonly MySqlTransaction inner;
 
@@ -49,11 +45,5 @@ public sealed class SqlTransaction : IDisposable, IAsyncDisposable
 
     public void Rollback() => SqlException.Guard(() => { inner.Rollback(); return 0; });
 
-    public Task CommitAsync() => SqlException.GuardAsync(async () => { await inner.CommitAsync(); return 0; });
-
-    public Task RollbackAsync() => SqlException.GuardAsync(async () => { await inner.RollbackAsync(); return 0; });
-
     public void Dispose() => inner.Dispose();
-
-    public ValueTask DisposeAsync() => inner.DisposeAsync();
 }

@@ -10,16 +10,7 @@ public sealed class SqlDataAdapter : DataAdapter
 
     public SqlDataAdapter(SqlCommand selectCommand) => this.selectCommand = selectCommand;
 
-    private SqlDataAdapter() { }
-
     public override int Fill(DataSet dataSet) => selectCommand!.Read(false, reader => Fill(dataSet, "Table", reader, 0, 0)).GetAwaiter().GetResult();
 
     public int Fill(DataTable dataTable) => selectCommand!.Read(false, reader => Fill([dataTable], reader, 0, 0)).GetAwaiter().GetResult();
-
-    internal static DataSet Load(DbDataReader reader)
-    {
-        DataSet dataSet = new();
-        new SqlDataAdapter().Fill(dataSet, "Table", reader, 0, 0);
-        return dataSet;
-    }
 }

@@ -6,8 +6,6 @@ public sealed class SqlParameter
 {
     internal SqlDbType? Type;
 
-    public SqlParameter() { }
-
     public SqlParameter(string parameterName, object? value)
     {
         ParameterName = parameterName;
@@ -20,7 +18,7 @@ public sealed class SqlParameter
         Type = dbType;
     }
 
-    public SqlParameter(string parameterName, SqlDbType dbType, int size) : this(parameterName, dbType) => Size = size;
+    public SqlParameter(string parameterName, SqlDbType dbType, int size) : this(parameterName, dbType) { }
 
     public string ParameterName { get; set; } = "";
 
@@ -29,17 +27,10 @@ public sealed class SqlParameter
     public SqlDbType SqlDbType { get => Type ?? SqlDbType.NVarChar; set => Type = value; }
 
     public ParameterDirection Direction { get; set; } = ParameterDirection.Input;
-
-    public int Size { get; set; }
-
-    public string TypeName { get; set; } = "";
 }
 
 public sealed class SqlParameterCollection : List<SqlParameter>
 {
-    public SqlParameter this[string parameterName] =>
-        Find(p => SqlCommand.SameName(p.ParameterName, parameterName)) ?? throw new IndexOutOfRangeException(parameterName);
-
     public SqlParameter AddWithValue(string parameterName, object? value)
     {
         SqlParameter parameter = new(parameterName, value);

@@ -1,10 +1,8 @@
-using System.Data.SqlClient;
 using System.Net;
 using System.Net.Http.Json;
 using System.Text.RegularExpressions;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Mvc.Testing;
-using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 
 namespace Ixtenex.Quantum.Api.Tests;
@@ -32,15 +30,7 @@ public sealed class StandInsApi : IDisposable
 
     public string Outbox => Path.Combine(root, "outbox");
 
-    public async Task Sql(string text, params (string Name, object Value)[] values)
-    {
-        await using var connection = new SqlConnection(routed.Services.GetRequiredService<IConfiguration>().GetConnectionString("DefaultDBConnection")!);
-        await connection.OpenAsync();
-        var command = new SqlCommand(text, connection);
-        foreach (var (name, value) in values)
-            command.Parameters.AddWithValue(name, value);
-        await command.ExecuteNonQueryAsync();
-    }
+    public Task Sql(string text, params (string Name, object? Value)[] values) => QuantumApi.Sql(routed.Services, text, values);
 
     public void Dispose()
     {

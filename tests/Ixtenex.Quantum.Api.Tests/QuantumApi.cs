@@ -1,6 +1,9 @@
 using System.Net.Http.Headers;
 using System.Net.Http.Json;
 using Microsoft.AspNetCore.Mvc.Testing;
+using Microsoft.Extensions.Configuration;
+using Microsoft.Extensions.DependencyInjection;
+using MySqlConnector;
 using Newtonsoft.Json.Linq;
 
 namespace Ixtenex.Quantum.Api.Tests;
@@ -16,6 +19,19 @@ public sealed class QuantumApi : IDisposable
     public IServiceProvider Services => factory.Services;
 
     public HttpClient CreateClient() => factory.CreateClient();
+
+    /// <summary>
+    /// Runs SQL on the service's database with the named values bound; answers the first cell.
+    /// </summary>
+    public static async Task<object?> Sql(IServiceProvider services, string text, params (string Name, object? Value)[] values)
+    {
+        await using var connection = new MySqlConnection(services.GetRequiredService<IConfiguration>().GetConnectionString("DefaultDBConnection"));
+        await connection.OpenAsync();
+        var command = new MySqlCommand(text, connection);
+        foreach (var (name, value) in values)
+            command.Parameters.AddWithValue(name, value ?? DBNull.Value);
+        return await command.ExecuteScalarAsync();
+    }
 
     public static async Task<JObject> Json(HttpResponseMessage response) => JObject.Parse(await response.Content.ReadAsStringAsync());
 

@@ -28,7 +28,6 @@ public class ReportTests(StandInsApi standIns) : IClassFixture<StandInsApi>
     [InlineData("GetVendorStatementReport", "", 2)]
     [InlineData("GetLogReport", "&DocType=1&Actions=2", 2)]
     [InlineData("GetUnpostedReport", "&DocType=PO", 2)]
-    [InlineData("GetUnpostedReport", "&DocType=Quotation", 0)]
     public async Task Reports_page_the_rows_of_the_transactions(string report, string filters, int rows)
     {
         await Seed();

@@ -1,8 +1,5 @@
-using System.Data.SqlClient;
 using System.Net;
 using System.Net.Http.Json;
-using Microsoft.Extensions.Configuration;
-using Microsoft.Extensions.DependencyInjection;
 using Newtonsoft.Json.Linq;
 
 namespace Ixtenex.Quantum.Api.Tests;
@@ -16,15 +13,8 @@ public class TagTests(QuantumApi api)
     private readonly string tag = Guid.NewGuid().ToString("N")[..8];
 
     /// <summary>Runs an INSERT and answers the id it gave.</summary>
-    private async Task<int> Insert(string sql, params object?[] values)
-    {
-        await using var connection = new SqlConnection(api.Services.GetRequiredService<IConfiguration>().GetConnectionString("DefaultDBConnection")!);
-        await connection.OpenAsync();
-        var command = new SqlCommand(sql + "; SELECT LAST_INSERT_ID()", connection);
-        for (int i = 0; i < values.Length; i++)
-            command.Parameters.AddWithValue("@p" + i, values[i] ?? DBNull.Value);
-        return Convert.ToInt32(await command.ExecuteScalarAsync());
-    }
+    private async Task<int> Insert(string sql, params object?[] values) =>
+        Convert.ToInt32(await QuantumApi.Sql(api.Services, sql + "; SELECT LAST_INSERT_ID()", values.Select((value, i) => ("@p" + i, value)).ToArray()));
 
     private Task<int> Entry(int tagId, string name, int? parent = null) =>
         Insert("INSERT INTO t_m_Master (TagId, Code, Name, ParentId) VALUES (@p0, @p1, @p2, @p3)", tagId, name[..3], $"{name} {tag}", parent);

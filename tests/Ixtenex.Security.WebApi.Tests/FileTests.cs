@@ -1,7 +1,7 @@
-using System.Data.SqlClient;
 using System.Net;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
+using MySqlConnector;
 
 namespace Ixtenex.Security.WebApi.Tests;
 
@@ -13,9 +13,9 @@ public class FileTests(SecurityApi api)
     /// </summary>
     internal static async Task<object?> Sql(SecurityApi api, string text, string name)
     {
-        using var connection = new SqlConnection(api.Services.GetRequiredService<IConfiguration>().GetConnectionString("DBConnection")!);
+        await using var connection = new MySqlConnection(api.Services.GetRequiredService<IConfiguration>().GetConnectionString("DBConnection"));
         await connection.OpenAsync();
-        var command = new SqlCommand(text, connection);
+        var command = new MySqlCommand(text, connection);
         command.Parameters.AddWithValue("@name", name);
         return await command.ExecuteScalarAsync();
     }

@@ -136,14 +136,11 @@ namespace Ixtenex.Quantum.Api.Repositories
         {
             try
             {
-                                List<SqlParameter> parameters =
+                var parameters = await _sqlParameterHelper.CreateSqlParametersAsync<object?>(null,
                 [
                     new SqlParameter("@t_type_iId", Table(request.IdCollection)),
-                    new SqlParameter("@BE", request.BE),
-                    new SqlParameter("@User", await _authenticationContext.GetUserId()),
-                    new SqlParameter("@OutId", SqlDbType.BigInt) { Direction = ParameterDirection.Output },
-                    new SqlParameter("@OutMsg", SqlDbType.NVarChar, 500) { Direction = ParameterDirection.Output }
-                ];
+                    new SqlParameter("@BE", request.BE)
+                ]);
                 var result = await _commonEntityService.ExecuteProcedureWithResult(TransactionScripts.DeleteTransactionProcedure(request.DocType), parameters.ToArray());
                 return _responseHandler.ValidateFetchResults(result);
             }
@@ -178,16 +175,13 @@ namespace Ixtenex.Quantum.Api.Repositories
         {
             try
             {
-                                List<SqlParameter> parameters =
+                var parameters = await _sqlParameterHelper.CreateSqlParametersAsync<object?>(null,
                 [
                     new SqlParameter("@TransId", request.TransId),
                     new SqlParameter("@DocType", (int)request.DocType),
-                    new SqlParameter("@User", await _authenticationContext.GetUserId()),
                     new SqlParameter("@BE", request.BE),
-                    new SqlParameter("@t_type_Atc", Table(transactionAttachments)),
-                    new SqlParameter("@OutId", SqlDbType.BigInt) { Direction = ParameterDirection.Output },
-                    new SqlParameter("@OutMsg", SqlDbType.NVarChar, 500) { Direction = ParameterDirection.Output }
-                ];
+                    new SqlParameter("@t_type_Atc", Table(transactionAttachments))
+                ]);
                 var result = await _commonEntityService.ExecuteProcedureWithResult(TransactionScripts.TransactionAttachmentProcedure(), parameters.ToArray());
                 return _responseHandler.ValidateFetchResults(result);
             }
@@ -202,18 +196,15 @@ namespace Ixtenex.Quantum.Api.Repositories
         {
             try
             {
-                List<SqlParameter> parameters =
+                var parameters = await _sqlParameterHelper.CreateSqlParametersAsync<object?>(null,
                 [
                     new SqlParameter("@TransId", deleteRequest.TransId),
                     new SqlParameter("@TransdtId", deleteRequest.TransdtId),
                     new SqlParameter("@SLNo", deleteRequest.SlNo),
                     new SqlParameter("@DocType", (int)deleteRequest.DocType),
-                    new SqlParameter("@User", await _authenticationContext.GetUserId()),
                     new SqlParameter("@BE", deleteRequest.BE),
-                    new SqlParameter("@Type", deleteRequest.Type),
-                    new SqlParameter("@OutId", SqlDbType.BigInt) { Direction = ParameterDirection.Output },
-                    new SqlParameter("@OutMsg", SqlDbType.NVarChar, 500) { Direction = ParameterDirection.Output }
-                ];
+                    new SqlParameter("@Type", deleteRequest.Type)
+                ]);
                 var result = await _commonEntityService.ExecuteProcedureWithResult(TransactionScripts.DeleteTransactionAttachmentsProcedure(), parameters.ToArray());
                 return _responseHandler.ValidateFetchResults(result);
             }
@@ -269,14 +260,11 @@ namespace Ixtenex.Quantum.Api.Repositories
         {
             try
             {
-                List<SqlParameter> parameters =
+                var parameters = await _sqlParameterHelper.CreateSqlParametersAsync<object?>(null,
                 [
                     new SqlParameter("@BE", be),
-                    new SqlParameter("@t_type_IdQty", Table(idCollection)),
-                    new SqlParameter("@User", await _authenticationContext.GetUserId()),
-                    new SqlParameter("@OutId", SqlDbType.BigInt) { Direction = ParameterDirection.Output },
-                    new SqlParameter("@OutMsg", SqlDbType.NVarChar, 500) { Direction = ParameterDirection.Output }
-                ];
+                    new SqlParameter("@t_type_IdQty", Table(idCollection))
+                ]);
                 var result = await _commonEntityService.ExecuteProcedureWithResult(TransactionScripts.UpdateWinningQuotationProcedure(), parameters.ToArray());
                 return _responseHandler.ValidateFetchResults(result);
             }
