@@ -35,9 +35,9 @@ public sealed class SqlCommand : IDisposable
 
     public SqlParameterCollection Parameters { get; } = new();
 
-    public Task<int> ExecuteNonQueryAsync() => NonQuery(true);
+    public Task<int> ExecuteNonQueryAsync() => Run(true, (command, _) => command.ExecuteNonQueryAsync());
 
-    public Task<object?> ExecuteScalarAsync() => Scalar(true);
+    public Task<object?> ExecuteScalarAsync() => Run(true, (command, _) => command.ExecuteScalarAsync());
 
     public void Dispose() { }
 
@@ -55,10 +55,6 @@ public sealed class SqlCommand : IDisposable
         using DbDataReader reader = a ? await command.ExecuteReaderAsync() : command.ExecuteReader();
         return consume(reader);
     });
-
-    private Task<int> NonQuery(bool async) => Run(async, (c, a) => a ? c.ExecuteNonQueryAsync() : Task.FromResult(c.ExecuteNonQuery()));
-
-    private Task<object?> Scalar(bool async) => Run(async, (c, a) => a ? c.ExecuteScalarAsync() : Task.FromResult(c.ExecuteScalar()));
 
     private Task<T> Run<T>(bool async, Func<MySqlCommand, bool, Task<T>> execute) => SqlException.GuardAsync(async () =>
     {
