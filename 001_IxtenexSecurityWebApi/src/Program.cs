@@ -1,9 +1,9 @@
 using FluentValidation;
 using FluentValidation.AspNetCore;
 using Microsoft.AspNetCore.Authentication.JwtBearer;
-using Microsoft.Extensions.FileProviders;
 using Microsoft.IdentityModel.Tokens;
 using Serilog;
+using Ixtenex.Service.Common.Extension;
 using Ixtenex.Security.WebApi.Authentication;
 using Ixtenex.Security.WebApi.CommonService;
 using Ixtenex.Security.WebApi.Models;
@@ -78,11 +78,7 @@ var app = builder.Build();
 
 app.UseMiddleware<CorrelationIdMiddleware>();
 // The employee files that UploadFiles saves, at the paths that GetEmployeesDetails hands out.
-app.UseStaticFiles(new StaticFileOptions
-{
-    FileProvider = new PhysicalFileProvider(Directory.CreateDirectory(configuration["EmployeeApiFilePath"]!).FullName),
-    RequestPath = configuration["GetEmployeeApiFilePath"]!.TrimEnd('/')
-});
+app.UseFolder(configuration, "EmployeeApiFilePath", "GetEmployeeApiFilePath");
 app.UseAuthentication();
 app.UseAuthorization();
 app.MapControllers();

@@ -77,7 +77,11 @@ namespace Ixtenex.Service.Common.Extension
                 });
         }
 
-        private static IApplicationBuilder UseFolder(this IApplicationBuilder app, IConfiguration configuration, string folderKey, string pathKey) =>
+        /// <summary>
+        /// Serves the folder of the setting folderKey (made when missing) at the request path of the
+        /// setting pathKey.
+        /// </summary>
+        public static IApplicationBuilder UseFolder(this IApplicationBuilder app, IConfiguration configuration, string folderKey, string pathKey) =>
             app.UseStaticFiles(new StaticFileOptions
             {
                 FileProvider = new PhysicalFileProvider(Directory.CreateDirectory(configuration[folderKey]!).FullName),
