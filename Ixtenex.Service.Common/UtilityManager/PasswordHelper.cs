@@ -22,13 +22,6 @@ namespace Ixtenex.Service.Common.UtilityManager
             return Convert.ToBase64String(aes.EncryptCbc(bytes, IV));
         }
 
-        public static string Decrypt(string cipherText)
-        {
-            using Aes aes = Aes.Create();
-            aes.Key = Key;
-            return Encoding.UTF8.GetString(aes.DecryptCbc(Convert.FromBase64String(cipherText), IV));
-        }
-
         public static bool VerifyPassword(string? plainText, string? storedPassword)
         {
             return storedPassword != null && Encrypt(plainText) == storedPassword;

@@ -73,9 +73,12 @@ public class EmployeeTests(SecurityApi api)
     }
 
     [Fact]
-    public async Task Employee_details_without_lists_are_saved_and_unknown_details_are_not_found()
+    public async Task Employee_details_without_lists_are_saved_and_only_details_without_any_row_are_not_found()
     {
         var client = await api.AdminClient();
+        var onlyAttachments = Random.Shared.Next(1_000_000, int.MaxValue - 1).ToString();
+        await FileTests.Sql(api, "INSERT INTO t_m_EmployeeAttachment (iEmployeeId, sFileName) VALUES (@name, 'only.pdf')", onlyAttachments);
+        Assert.Equal(HttpStatusCode.OK, (await client.GetAsync($"/Employee/GetEmployeesDetails?masterId=10&employeeId={onlyAttachments}")).StatusCode);
 
         var created = await client.PostAsJsonAsync("/Employee/UpsertEmployeesDetails", new { iId = 0, sName = "Employee " + Guid.NewGuid().ToString("N") });
         Assert.Equal(HttpStatusCode.Created, created.StatusCode);

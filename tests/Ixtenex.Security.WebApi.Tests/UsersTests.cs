@@ -21,7 +21,8 @@ public class UsersTests(SecurityApi api)
         Assert.Equal("User Inserted", (string?)inserted["message"]);
         Assert.Equal("User Updated", (string?)updated["message"]);
         Assert.Equal(user.UserName + "x", (string?)details["sUserName"]);
-        Assert.Equal("Changed@2", (string?)details["sPassword"]);
+        Assert.Null(details["sPassword"]);
+        Assert.Equal(HttpStatusCode.OK, (await client.PostAsJsonAsync("/Login/login", new { Username = user.UserName + "x", Password = "Changed@2", Database = "IxtenexSecurity" })).StatusCode);
         Assert.Contains(summary, u => (int)u["iId"]! == id && (string?)u["sRoleName"] == "Administrator");
         Assert.Contains(summary, u => (int)u["iId"]! == 1);
     }

@@ -10,7 +10,7 @@ namespace Ixtenex.Security.WebApi.CommonService
     {
         private readonly DatabaseConfiguration _dbConfiguration;
 
-        public CommonEntityService(IOptions<DatabaseConfiguration> dbConfiguration)
+        public CommonEntityService(IOptionsSnapshot<DatabaseConfiguration> dbConfiguration)
         {
             _dbConfiguration = dbConfiguration.Value;
         }

@@ -14,7 +14,7 @@ namespace Ixtenex.Security.WebApi.CommonService
 
         private ILogger<DbTransactionService> _logger;
 
-        public DbTransactionService(IOptions<DatabaseConfiguration> dbConfiguration, ILogger<DbTransactionService> logger)
+        public DbTransactionService(IOptionsSnapshot<DatabaseConfiguration> dbConfiguration, ILogger<DbTransactionService> logger)
         {
             this._dbConfiguration = dbConfiguration.Value;
             _logger = logger;

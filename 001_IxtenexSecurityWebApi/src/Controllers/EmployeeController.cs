@@ -270,6 +270,7 @@ public class EmployeeController : ControllerBase
             {
                 if (table != null && table.Rows.Count > 0)
                 {
+                    hasValidData = true;
                     break;
                 }
                 hasValidData = false;

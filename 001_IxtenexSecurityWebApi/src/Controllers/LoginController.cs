@@ -20,7 +20,7 @@ public class LoginController : ControllerBase
     private readonly IHttpContextAccessor _contextAccessor;
 
     public LoginController(IDefaultDbService defaultDbService, IHttpContextAccessor contextAccessor, ITokenService tokenService,
-        IOptions<DatabaseConfiguration> dbConfiguration, ILogger<LoginController> logger, IUserService userService)
+        IOptionsSnapshot<DatabaseConfiguration> dbConfiguration, ILogger<LoginController> logger, IUserService userService)
     {
         _defaultDbService = defaultDbService;
         _tokenService = tokenService;
@@ -57,10 +57,11 @@ public class LoginController : ControllerBase
             if (loginRequest.Username != null)
             {
                 var connectionString = await _defaultDbService.GetConnectionString(loginRequest.Database);
-                if (!string.IsNullOrEmpty(connectionString))
+                if (string.IsNullOrEmpty(connectionString))
                 {
-                    _dbConfiguration.DBConnection = connectionString;
+                    return NotFound(ApiResponse.NotFound("Database Not Found"));
                 }
+                _dbConfiguration.DBConnection = connectionString;
                 var response = await _userService.GetUser(loginRequest.Username);
                 if (response == null)
                 {

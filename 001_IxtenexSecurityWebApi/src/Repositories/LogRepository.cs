@@ -27,9 +27,9 @@ namespace Ixtenex.Security.WebApi.Repositories
                 directory = directory + DateTime.Now.Year.ToString() + "\\" + DateTime.Now.Month.ToString();
 
                 Directory.CreateDirectory(directory);
-                // The file name follows the current culture's short date format. Its separators
-                // must be valid in file names.
-                directory = Path.Combine(directory, DateTime.Now.Date.ToShortDateString() + ".log");
+                // The file name follows the current culture's short date format, with any slash
+                // turned into a dash so that it stays a file name.
+                directory = Path.Combine(directory, DateTime.Now.Date.ToShortDateString().Replace('/', '-') + ".log");
 
                 // The timestamp inside the file is UTC, while the folder and file name use local
                 // time.

@@ -78,11 +78,8 @@ namespace Ixtenex.Security.WebApi.Repositories
                 });
                 if (userDetails != null)
                 {
-                    foreach (DataRow row in userDetails.Rows)
-                    {
-                        var decryptedPassword = PasswordHelper.Decrypt((string)row["sPassword"]);
-                        row["sPassword"] = decryptedPassword;
-                    }
+                    // The stored password never leaves the service.
+                    userDetails.Columns.Remove("sPassword");
                 }
                 return userDetails;
             }

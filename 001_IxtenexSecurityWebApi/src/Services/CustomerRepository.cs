@@ -66,7 +66,7 @@ namespace Ixtenex.Security.WebApi.Services
             {
                 optionList = new List<string>
                 {
-                     "SELECT * FROM Customers",
+                     "SELECT * FROM Customers where iCustomerId=@iCustomerId",
                      "select * from Orders where iOrderId in (select distinct iOrderId from Customers where iCustomerId=@iCustomerId)",
                      "select * from Products where  iProductId in (select distinct iProductId from Orders where iOrderId in (select distinct iOrderId from Customers where iCustomerId=@iCustomerId))"
                 };
@@ -80,10 +80,10 @@ namespace Ixtenex.Security.WebApi.Services
                     "select * from Products",
                 };
             }
-            var customers = await _commonEntityService.GetAllEntitiesAsync<Customer>(optionList[0]);
-            var newList =await _commonEntityService.GetAllEntitiesAsync<Order>(optionList[1]);
+            var customers = await _commonEntityService.GetAllEntitiesAsync<Customer>(optionList[0], [new SqlParameter("@iCustomerId", customerId)]);
+            var newList =await _commonEntityService.GetAllEntitiesAsync<Order>(optionList[1], [new SqlParameter("@iCustomerId", customerId)]);
 
-            var productsList = await _commonEntityService.GetAllEntitiesAsync<Product>(optionList[2]);
+            var productsList = await _commonEntityService.GetAllEntitiesAsync<Product>(optionList[2], [new SqlParameter("@iCustomerId", customerId)]);
             
             return customers;
         }

@@ -376,9 +376,9 @@ namespace Ixtenex.Security.WebApi.Services
                         throw new IOException($"The file {filename} already exists.");
                     }
 
-                    // FileMode.Create is reached only after the existence check above, so in
-                    // practice it creates a new file rather than replacing one.
-                    using (var fileStream = new FileStream(filePath, FileMode.Create))
+                    // FileMode.CreateNew also refuses a file that another upload wrote after the
+                    // existence check above, so no file is ever replaced.
+                    using (var fileStream = new FileStream(filePath, FileMode.CreateNew))
                     {
                         await fileStream.WriteAsync(fileContent, 0, fileContent.Length);
                     }

@@ -43,18 +43,18 @@ namespace Ixtenex.Security.WebApi.Services
                 // folder.
                 var filePath = GetPathInFolder(uploadsFolder, fileName);
                 // Existing files are never overwritten. A duplicate name throws before anything is
-                // written.
+                // written, and CreateNew refuses a file that another upload wrote since the check.
                 if (File.Exists(filePath))
                 {
                     throw new IOException($"The file {fileName} already exists.");
 
                 }
-                using (var fileStream = new FileStream(filePath, FileMode.Create))
+                using (var fileStream = new FileStream(filePath, FileMode.CreateNew))
                 {
                     fileStream.Write(fileContent, 0, fileContent.Length);
 
                     // The database insert happens after the bytes are written. A false result
-                    // returns false but leaves the file on disk.
+                    // removes the file again, so that the upload can be retried, and returns false.
                     var result = await _fileRepository.InsertFile(fileName);
                     if (result)
                     {
@@ -64,7 +64,8 @@ namespace Ixtenex.Security.WebApi.Services
                     else
                     {
                         _logger.LogInformation($"Inserting file {fileName} failed");
-
+                        fileStream.Dispose();
+                        File.Delete(filePath);
                         return false;
                     }
 
@@ -112,7 +113,7 @@ namespace Ixtenex.Security.WebApi.Services
                         throw new IOException($"The file {fileName} already exists.");
                     }
 
-                    using (var fileStream = new FileStream(filePath, FileMode.Create))
+                    using (var fileStream = new FileStream(filePath, FileMode.CreateNew))
                     {
                         await fileStream.WriteAsync(fileContent, 0, fileContent.Length);
                     }
@@ -178,7 +179,8 @@ namespace Ixtenex.Security.WebApi.Services
             }
         }
         /// <summary>
-        /// Copies every found file into a fresh GUID-named temp folder and zips that folder.
+        /// Copies every found file into a fresh GUID-named temp folder and zips that folder; the
+        /// folder is removed once zipped, and the zip once its stream is closed.
         /// Missing files are skipped with a warning, so the zip can be empty or partial.
         /// </summary>
         public async Task<FileStreamResult> DownloadFilesById(int id)
@@ -215,14 +217,15 @@ namespace Ixtenex.Security.WebApi.Services
                     }
                 }
 
-                // The timestamp uses local time to the second, for example
-                // Files_7_20240101093000.zip. Two calls in the same second for the same id would
-                // collide, and CreateFromDirectory throws if the zip already exists.
+                // The download name uses local time to the second, for example
+                // Files_7_20240101093000.zip; the zip itself is stored beside the GUID-named
+                // folder, so two calls in the same second for the same id do not collide.
                 var zipFileName = $"Files_{id}_{DateTime.Now:yyyyMMddHHmmss}.zip";
-                var zipFilePath = Path.Combine(Path.GetTempPath(), zipFileName);
+                var zipFilePath = tempFolderPath + ".zip";
                 ZipFile.CreateFromDirectory(tempFolderPath, zipFilePath);
+                Directory.Delete(tempFolderPath, true);
 
-                var zipFileStream = System.IO.File.OpenRead(zipFilePath);
+                var zipFileStream = new FileStream(zipFilePath, FileMode.Open, FileAccess.Read, FileShare.Read, 4096, FileOptions.DeleteOnClose);
                 return new FileStreamResult(zipFileStream, "application/zip")
                 {
                     FileDownloadName = zipFileName

@@ -66,15 +66,17 @@ namespace Ixtenex.Security.WebApi.Validators
         {
             if (context.Request.Method == "POST" || context.Request.Method == "PUT" || context.Request.Method == "GET")
             {
+                // Buffering makes the request body seekable, so that rewinding lets later handlers
+                // read it again.
+                context.Request.EnableBuffering();
                 var reader = new StreamReader(context.Request.Body);
                 var body = await reader.ReadToEndAsync();
-                // Rewinding lets later handlers read the body again. This needs a seekable request
-                // body stream.
                 context.Request.Body.Position = 0;
 
-                // Validate the request using FluentValidation
+                // Validate the request using FluentValidation; a request without a body, such as
+                // an ordinary GET, has nothing to validate.
                 var requestObject = JsonConvert.DeserializeObject<T>(body);
-                var validationResult = _validator.Validate(requestObject);
+                var validationResult = requestObject == null ? new FluentValidation.Results.ValidationResult() : _validator.Validate(requestObject);
 
                 // On failure, responds with 400 and a JSON array of the FluentValidation errors,
                 // and stops the pipeline here.
