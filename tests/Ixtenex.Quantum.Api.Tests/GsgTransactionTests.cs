@@ -34,6 +34,8 @@ public class GsgTransactionTests(StandInsApi standIns) : IClassFixture<StandInsA
         var saved = await client.PostAsJsonAsync("/GsgTransaction/UpsertOrder", order);
 
         Assert.Equal(HttpStatusCode.Created, saved.StatusCode);
+        var withoutBody = await client.PostAsJsonAsync("/GsgTransaction/UpsertOrder", order with { Body = null! });
+        Assert.Equal(HttpStatusCode.BadRequest, withoutBody.StatusCode);
         var id = (int)(await QuantumApi.Json(saved))["Response"]!;
         var postings = File.ReadAllText(Path.Combine(Path.GetDirectoryName(standIns.Outbox)!, "postings", "postings.jsonl"));
         Assert.Contains($"\"transId\":\"{id}\"", postings);

@@ -116,11 +116,13 @@ public class UserTests(QuantumApi api)
     {
         var admin = await api.AuthorizedClient();
         var (id, login) = await AddUser(admin);
-        Assert.Equal(HttpStatusCode.Created, (await admin.PostAsync($"/User/UpdateUserPassword?password=Second@123&userId={id}", null)).StatusCode);
+        // The passwords travel in the form body, not in the address.
+        static FormUrlEncodedContent Form(params (string Name, string Value)[] fields) => new(fields.Select(field => KeyValuePair.Create(field.Name, field.Value)));
+        Assert.Equal(HttpStatusCode.Created, (await admin.PostAsync($"/User/UpdateUserPassword?userId={id}", Form(("password", "Second@123")))).StatusCode);
 
         var user = await api.AuthorizedClient(login, "Second@123");
-        Assert.Equal(HttpStatusCode.BadRequest, (await user.PostAsync("/User/UpdatePassword?oldPassword=Wrong@123&newPassword=Third@123", null)).StatusCode);
-        Assert.Equal(HttpStatusCode.Created, (await user.PostAsync("/User/UpdatePassword?oldPassword=Second@123&newPassword=Third@123", null)).StatusCode);
+        Assert.Equal(HttpStatusCode.BadRequest, (await user.PostAsync("/User/UpdatePassword", Form(("oldPassword", "Wrong@123"), ("newPassword", "Third@123")))).StatusCode);
+        Assert.Equal(HttpStatusCode.Created, (await user.PostAsync("/User/UpdatePassword", Form(("oldPassword", "Second@123"), ("newPassword", "Third@123")))).StatusCode);
         Assert.Equal(HttpStatusCode.OK, (await QuantumApi.Login(user, login, "Third@123")).StatusCode);
         Assert.Equal(HttpStatusCode.BadRequest, (await QuantumApi.Login(user, login, "Second@123")).StatusCode);
     }

@@ -139,9 +139,10 @@ namespace Ixtenex.Quantum.Api.Controllers
 
                 var details = await _transactionService.GetTransactionDetails(id, docType, be);
 
-                // The reply is "does not exist" both when no result sets come back and when every
-                // result set has zero rows, so a header with no lines still counts as found.
-                if (details?.Tables.Count == 0 || details.Tables.Cast<DataTable>().All(table => table?.Rows.Count == 0))
+                // The reply is "does not exist" when no result comes back, when no result sets
+                // come back and when every result set has zero rows, so a header with no lines
+                // still counts as found.
+                if ((details?.Tables.Count ?? 0) == 0 || details.Tables.Cast<DataTable>().All(table => table?.Rows.Count == 0))
                 {
                     return BadRequest(ApiResponse.Failure(0, $"{docType} details does not exist."));
                 }

@@ -92,11 +92,9 @@ namespace Ixtenex.Quantum.Api.Controllers
                 }
                 var res = await _roleService.GetRoleDetails(role);
 
-                // A null result skips the first test (null == 0 is false) and reaches res.Tables,
-                // which throws; that lands in the general catch as a 500, not the "Role does not
-                // exist" reply. A set whose every table is empty counts as missing, so a role id
-                // with no rows anywhere gets 400 with code 0.
-                if (res?.Tables.Count == 0 || res.Tables.Cast<DataTable>().All(table => table?.Rows.Count == 0))
+                // A null result or a set whose every table is empty counts as missing, so a role
+                // id with no rows anywhere gets 400 with code 0.
+                if ((res?.Tables.Count ?? 0) == 0 || res.Tables.Cast<DataTable>().All(table => table?.Rows.Count == 0))
                 {
                     return BadRequest(ApiResponse.Failure(0, "Role does not exist."));
                 }

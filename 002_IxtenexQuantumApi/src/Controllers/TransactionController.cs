@@ -176,10 +176,10 @@ namespace Ixtenex.Quantum.Api.Controllers
                 }
 
                 var result = await _transactionService.GetTransactionDetails(id, docType, be, revision);
-                // A result counts as missing when it has no tables or when every table it holds
-                // has no rows, so a set made only of empty tables gets a 400 with code 0 here
-                // rather than a success with empty data.
-                if (result?.Tables.Count == 0 || result.Tables.Cast<System.Data.DataTable>().All(table => table?.Rows.Count == 0))
+                // A result counts as missing when there is none, when it has no tables or when
+                // every table it holds has no rows, so a set made only of empty tables gets a 400
+                // with code 0 here rather than a success with empty data.
+                if ((result?.Tables.Count ?? 0) == 0 || result.Tables.Cast<System.Data.DataTable>().All(table => table?.Rows.Count == 0))
                 {
                     return BadRequest(ApiResponse.Failure(0, $"{docType} details does not exist."));
                 }
@@ -938,9 +938,9 @@ namespace Ixtenex.Quantum.Api.Controllers
                     case Ixtenex.Service.Common.Enums.ErrorType.TransactionFailed:
                         {
                             var errorResponse = ApiResponse.Failure(-6, response.OutputMessage, response.OutputId);
-                            // The Created result for a failed transaction names the
-                            // UpdatePurchaseOrder action for its location.
-                            return CreatedAtAction(nameof(UpdatePurchaseOrder), errorResponse);
+                            // The Created result for a failed transaction names this
+                            // action for its location, as the success below does.
+                            return CreatedAtAction(nameof(ProccessPurchaseOrder), errorResponse);
                         }
                     case Ixtenex.Service.Common.Enums.ErrorType.Validation:
                         return BadRequest(ApiResponse.Failure(response.OutputId, response.OutputMessage));

@@ -376,7 +376,7 @@ namespace Ixtenex.Quantum.Api.Controllers
 
         [HttpPost("UpdatePassword")]
         [Authorize()]
-        public async Task<IActionResult> UpdatePassword([Required] string oldPassword, [Required] string newPassword)
+        public async Task<IActionResult> UpdatePassword([Required][FromForm] string oldPassword, [Required][FromForm] string newPassword)
         {
             try
             {
@@ -425,7 +425,7 @@ namespace Ixtenex.Quantum.Api.Controllers
 
         [HttpPost("UpdateUserPassword")]
         [Authorize()]
-        public async Task<IActionResult> UpdateUserPassword([Required] string password, [Required] int userId)
+        public async Task<IActionResult> UpdateUserPassword([Required][FromForm] string password, [Required] int userId)
         {
             try
             {
@@ -495,7 +495,7 @@ namespace Ixtenex.Quantum.Api.Controllers
 
                     default:
                         var successResponse = ApiResponse.Created(result.OutputMessage, result.OutputId);
-                        return CreatedAtAction("UpsertUser", successResponse);
+                        return CreatedAtAction("UpsertUserDocMap", successResponse);
                 }
             }
             catch (SqlException sqlEx)

@@ -117,14 +117,13 @@ public class DocumentService : IDocumentService
             var worksheet = package.Workbook.Worksheets[0];
 
             // This is a plain text substitution on every string cell of the first sheet. A cell
-            // can hold several placeholders, but each Replace starts from the original cellValue,
-            // so only the last matching placeholder ends up applied to a cell.
+            // can hold several placeholders; each Replace continues from the previous one's text.
             foreach (var cell in worksheet.Cells)
             {
                 if (cell.Value is not string cellValue) continue;
                 foreach (var keyValue in replacements.Where(keyValue => cellValue.Contains(keyValue.Key)))
                 {
-                    cell.Value = cellValue.Replace(keyValue.Key, keyValue.Value);
+                    cell.Value = cellValue = cellValue.Replace(keyValue.Key, keyValue.Value);
                 }
             }
 

@@ -125,9 +125,9 @@ namespace Ixtenex.Quantum.Api.Services
             var database = await _authenticationContext.GetDatabase();
             var folder = Path.Combine(fileFolder, database, $"{request.DocType}");
 
-            // With no attachments, uploadResults stays null. The helper checks below enumerate it
-            // without a null check.
-            var uploadResults = request.AttachmentsRequest.Count == 0 ? null : await _fileService.UploadTransactionAttachments(request.AttachmentsRequest, folder);
+            // With no attachments, uploadResults is empty, and the checks below answer that
+            // uploading failed.
+            var uploadResults = request.AttachmentsRequest.Count == 0 ? [] : await _fileService.UploadTransactionAttachments(request.AttachmentsRequest, folder);
 
             var results = new MultiFileUploadResults();
 

@@ -213,7 +213,7 @@ namespace Ixtenex.Quantum.Api.Services
 
             var fullPath = Path.Combine(basePath, tenant);
 
-            List<FileUploadResponse>? userFileResults = userFiles.Count != 0 ? await _fileService.UploadFiles(userFiles, fullPath) : null;
+            List<FileUploadResponse>? userFileResults = userFiles.Count != 0 ? await _fileService.UploadFiles(userFiles, fullPath) : [];
 
             var fileNameInfo = (string?)((ProcedureResponse?)userFileResults?.FirstOrDefault(x => x.ErrorType == ErrorType.Success && x.FieldType == FieldType.File_Image))?.Data;
 

@@ -154,7 +154,7 @@ namespace Ixtenex.Quantum.Api.Services
         {
             var fullPath = Path.Combine(_documentSettings.UserFilePath!, $"{request.DocType}");
 
-            List<TransactionUploadResponse>? uploadResult = request.AttachmentsRequest.Count != 0 ? await _fileService.UploadTransactionAttachments(request.AttachmentsRequest, fullPath) : null;
+            List<TransactionUploadResponse>? uploadResult = request.AttachmentsRequest.Count != 0 ? await _fileService.UploadTransactionAttachments(request.AttachmentsRequest, fullPath) : [];
 
             if (IsFullyFailed(uploadResult!))
             {

@@ -35,10 +35,10 @@ namespace Ixtenex.Quantum.Api.Validators
                 .SetValidator(new OrderRequestBodyValidator());
 
             // Duplicate check by Product id: three lines for products 5, 5 and 7 give two distinct
-            // ids against a count of three, so it fails. An empty body passes this rule and fails
-            // only the NotEmpty rule above.
+            // ids against a count of three, so it fails. A missing or empty body passes this rule
+            // and fails only the NotEmpty rule above.
             RuleFor(x => x.Body)
-                .Must(body => body.Select(b => b.Product).Distinct().Count() == body.Count)
+                .Must(body => body == null || body.Select(b => b.Product).Distinct().Count() == body.Count)
                 .WithMessage("Each Product in the order body must be unique.");
         }
 
