@@ -164,7 +164,7 @@ public class ProfileRepository : IProfileRepository
     }
     /// <summary>
     /// Returns true whenever the check procedure yields any table, even one with no rows. Any
-    /// exception is logged and returns false, so a failed check lets the insert go ahead.
+    /// exception is logged and rethrown, so a failed check stops the insert.
     /// </summary>
     public async Task<bool> ProfileExists(string profileName)
     {
@@ -188,7 +188,7 @@ public class ProfileRepository : IProfileRepository
         catch (Exception ex)
         {
             _logger.LogError(ex.Message);
-            return false;
+            throw;
         }
     }
     public async Task<DataSet> GetProfileDetails(int profileId)

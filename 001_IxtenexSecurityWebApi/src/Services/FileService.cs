@@ -101,6 +101,7 @@ namespace Ixtenex.Security.WebApi.Services
                 }
 
 
+                bool allInserted = true;
                 foreach (var fileKvp in files)
                 {
                     var fileName = fileKvp.Key;
@@ -118,8 +119,8 @@ namespace Ixtenex.Security.WebApi.Services
                         await fileStream.WriteAsync(fileContent, 0, fileContent.Length);
                     }
 
-                    // A failed database insert is only logged. The method still returns true, so
-                    // callers cannot detect per-file failures.
+                    // A failed database insert removes that file again and makes the method
+                    // return false once every file has been tried.
                     var result = await _fileRepository.InsertFile(fileName);
                     if (result)
                     {
@@ -128,10 +129,12 @@ namespace Ixtenex.Security.WebApi.Services
                     else
                     {
                         _logger.LogInformation($"Inserting File {fileName} failed");
+                        File.Delete(filePath);
+                        allInserted = false;
                     }
                 }
 
-                return true;
+                return allInserted;
             }
             catch (Exception ex)
             {

@@ -74,9 +74,17 @@ namespace Ixtenex.Security.WebApi.Validators
                 context.Request.Body.Position = 0;
 
                 // Validate the request using FluentValidation; a request without a body, such as
-                // an ordinary GET, has nothing to validate.
-                var requestObject = JsonConvert.DeserializeObject<T>(body);
-                var validationResult = requestObject == null ? new FluentValidation.Results.ValidationResult() : _validator.Validate(requestObject);
+                // an ordinary GET, has nothing to validate, and a body that is not JSON of T fails.
+                FluentValidation.Results.ValidationResult validationResult;
+                try
+                {
+                    var requestObject = JsonConvert.DeserializeObject<T>(body);
+                    validationResult = requestObject == null ? new FluentValidation.Results.ValidationResult() : _validator.Validate(requestObject);
+                }
+                catch (JsonException ex)
+                {
+                    validationResult = new FluentValidation.Results.ValidationResult(new[] { new FluentValidation.Results.ValidationFailure(string.Empty, ex.Message) });
+                }
 
                 // On failure, responds with 400 and a JSON array of the FluentValidation errors,
                 // and stops the pipeline here.
