@@ -166,14 +166,14 @@ public class EmployeeController : ControllerBase
         try
         {
             //Fetch the document types from the database by calling stored procedures of the underlying class and call method of repository   
-            var employees = await _employeeService.GetDocumentTypeAsync(search);
+            var documentTypes = await _employeeService.GetDocumentTypeAsync(search);
             //If no matching records found return not found status -404
-            if (employees is null)
+            if (documentTypes is null)
             {
                 return NotFound(Models.ApiResponse.ApiResponse.NotFound());
             }
             //returning content along with OK status 200-object successfully returned from the server
-            return Ok(Models.ApiResponse.ApiResponse.Success(employees));
+            return Ok(Models.ApiResponse.ApiResponse.Success(documentTypes));
 
         }
         catch (Exception ex)

@@ -84,12 +84,12 @@ namespace Ixtenex.Security.WebApi.Controllers
         {
             try
             {
-                var user = await _usersService.DeleteUsers(userId);
-                if (user.ErrorType == ErrorType.INVALID)
+                var result = await _usersService.DeleteUsers(userId);
+                if (result.ErrorType == ErrorType.INVALID)
                 {
-                    return Conflict(Ixtenex.Security.WebApi.Models.ApiResponse.ApiResponse.Failure(user.ErrorType,user.ErrorMessage));
+                    return Conflict(Ixtenex.Security.WebApi.Models.ApiResponse.ApiResponse.Failure(result.ErrorType,result.ErrorMessage));
                 }
-                return Ok(Ixtenex.Security.WebApi.Models.ApiResponse.ApiResponse.Delete(user.ErrorMessage));
+                return Ok(Ixtenex.Security.WebApi.Models.ApiResponse.ApiResponse.Delete(result.ErrorMessage));
             }catch (Exception ex)
             {
                 _logger.LogError($"Deleting Roles failed {ex}");

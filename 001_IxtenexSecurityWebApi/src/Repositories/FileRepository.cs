@@ -61,10 +61,10 @@ namespace Ixtenex.Security.WebApi.Repositories
         {
             try
             {
-                var parrameter = new List<SqlParameter>();
-                parrameter.Add(new SqlParameter("id", id));
+                var parameters = new List<SqlParameter>();
+                parameters.Add(new SqlParameter("id", id));
 
-                var file = await _commonEntityService.GetDataTable(FileScripts.GetFileByIdSql(), parrameter.ToArray());
+                var file = await _commonEntityService.GetDataTable(FileScripts.GetFileByIdSql(), parameters.ToArray());
                 // A null table and an empty table both surface as FileNotFoundException. When
                 // several rows match, only the first is used.
                 if (file == null || file.Rows.Count == 0)

@@ -164,10 +164,10 @@ public class RoleRepository : IRoleRepository
         try
         {
             _logger.LogInformation("Fetching All Masters ");
-            DataTable roleSummaryData = new DataTable();
+            DataTable mastersData = new DataTable();
             DataTable commonEntityData = await _commonEntityService.GetDataTable(RoleScripts.GetMastersProcedure(), null);
-            roleSummaryData = commonEntityData;
-            return roleSummaryData;
+            mastersData = commonEntityData;
+            return mastersData;
         }
         catch (Exception ex)
         {

@@ -41,11 +41,11 @@ namespace Ixtenex.Security.WebApi.Services
             var response = await _commonEntityService.GetAllEntitiesAsync<Customer>("SELECT * FROM Customers");
             return response;
         }
-        public async Task<IEnumerable<Order>> GetOrdersByCustomer(int orderId)
+        public async Task<IEnumerable<Order>> GetOrdersByCustomer(int customerId)
         {
             var parameters = new List<SqlParameter>
               {
-                  new("@iCustomerId", orderId),
+                  new("@iCustomerId", customerId),
               };
             var response = await _commonEntityService.GetAllEntitiesAsync<Order>("select * from Orders");
             return response;
@@ -81,7 +81,7 @@ namespace Ixtenex.Security.WebApi.Services
                 };
             }
             var customers = await _commonEntityService.GetAllEntitiesAsync<Customer>(optionList[0], [new SqlParameter("@iCustomerId", customerId)]);
-            var newList =await _commonEntityService.GetAllEntitiesAsync<Order>(optionList[1], [new SqlParameter("@iCustomerId", customerId)]);
+            var ordersList =await _commonEntityService.GetAllEntitiesAsync<Order>(optionList[1], [new SqlParameter("@iCustomerId", customerId)]);
 
             var productsList = await _commonEntityService.GetAllEntitiesAsync<Product>(optionList[2], [new SqlParameter("@iCustomerId", customerId)]);
             

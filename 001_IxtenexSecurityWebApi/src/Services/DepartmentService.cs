@@ -17,9 +17,9 @@ namespace Ixtenex.Security.WebApi.Services
             _departmentRepository = departmentRepository;
         }
 
-        public async Task<RepositoryResponse> UpsertDepartment(Department cepartment)
+        public async Task<RepositoryResponse> UpsertDepartment(Department department)
         {
-            return await _departmentRepository.UpsertDepartment(cepartment);
+            return await _departmentRepository.UpsertDepartment(department);
         }
         public async Task<DataTable> GetDepartment(string search)
         {

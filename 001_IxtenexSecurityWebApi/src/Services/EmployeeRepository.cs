@@ -188,7 +188,7 @@ namespace Ixtenex.Security.WebApi.Services
                         {
                             foreach (var relation in employeeDetails.EmployeeRelation)
                             {
-                                var parameters1 = new List<SqlParameter>
+                                var relationParameters = new List<SqlParameter>
                         {
                             new SqlParameter("@iId", relation.Id),
                             new SqlParameter("@iEmployeeId", empId),
@@ -200,7 +200,7 @@ namespace Ixtenex.Security.WebApi.Services
                                 // Each relation is sent in its own procedure call, in list order.
                                 // Only the last result is kept, and the validation below ignores
                                 // it.
-                                nestedValue = _commonEntityService.ExecuteAndFetchDataTable(connection, transaction, EmployeeScripts.InsertEmployeeRelation(), parameters1.ToArray());
+                                nestedValue = _commonEntityService.ExecuteAndFetchDataTable(connection, transaction, EmployeeScripts.InsertEmployeeRelation(), relationParameters.ToArray());
 
                             }
                         }
@@ -236,30 +236,30 @@ namespace Ixtenex.Security.WebApi.Services
 
                 await _dbTransactionService.ExecuteTransactionAsync(async (connection, transaction) =>
                 {
-                    object AttachementTemType = new object();
-                    object DepertmentTemType = new object();
+                    object attachmentTableType = new object();
+                    object departmentTableType = new object();
                     // An empty attachment list is sent as a null table-valued parameter instead of
                     // an empty table, so the procedure must accept null here.
                     if (employeeDetails.Attachments?.Count > 0)
                     {
                         // Converts the list into the table shape expected by the procedure's
                         // table-valued parameter type.
-                        AttachementTemType = Utils.ToTableValuedParameter(employeeDetails.Attachments);
+                        attachmentTableType = Utils.ToTableValuedParameter(employeeDetails.Attachments);
 
                     }
                     else
                     {
-                        AttachementTemType = null;
+                        attachmentTableType = null;
                     }
                     // Same rule as the attachments: an empty department list is sent as null.
                     if (employeeDetails.DepartmentDetails?.Count > 0)
                     {
-                        DepertmentTemType = Utils.ToTableValuedParameter(employeeDetails.DepartmentDetails);
+                        departmentTableType = Utils.ToTableValuedParameter(employeeDetails.DepartmentDetails);
 
                     }
                     else
                     {
-                        DepertmentTemType = null;
+                        departmentTableType = null;
                     }
 
 
@@ -278,8 +278,8 @@ namespace Ixtenex.Security.WebApi.Services
                         new SqlParameter("@nCurrentSalary", employeeDetails.CurrentSalary),
                         new SqlParameter("@iDepartmentRadio", employeeDetails.DepartmentRadio),
                         new SqlParameter("@bSingleCheck", employeeDetails.SingleCheck),
-                        new SqlParameter("@t_type_EMPAttachment", AttachementTemType),
-                        new SqlParameter("@t_type_EMPDepartment", DepertmentTemType)
+                        new SqlParameter("@t_type_EMPAttachment", attachmentTableType),
+                        new SqlParameter("@t_type_EMPDepartment", departmentTableType)
 
                      };
                     // The employee row and its attachment and department tables are sent in one

@@ -60,9 +60,9 @@ namespace Ixtenex.Security.WebApi.Services
 
                 return groupedData;
             }
-            catch (Exception dt)
+            catch (Exception ex)
             {
-                _logger.LogError(dt.Message);
+                _logger.LogError(ex.Message);
                 throw;
             }
         }

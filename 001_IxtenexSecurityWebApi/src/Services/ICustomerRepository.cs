@@ -13,7 +13,7 @@ namespace Ixtenex.Security.WebApi.Services
 
         Task<IEnumerable<Customer>> GetAllCustomers();
 
-        Task<IEnumerable<Order>> GetOrdersByCustomer(int orderId);
+        Task<IEnumerable<Order>> GetOrdersByCustomer(int customerId);
 
         Task<IEnumerable<Product>> GetProductsByOrder(int productId);
 

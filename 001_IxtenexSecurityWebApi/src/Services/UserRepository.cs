@@ -61,11 +61,11 @@ namespace Ixtenex.Security.WebApi.Services
                 _logger.LogInformation("Transaction completed successfully");
                 return returnValue;
             }
-            catch (Exception dt)
+            catch (Exception ex)
             {
                 // Only the message is logged and the exception is rethrown unchanged, so callers
                 // still see the original error.
-                _logger.LogError(dt.Message);
+                _logger.LogError(ex.Message);
                 throw;
             }
         }
@@ -115,9 +115,9 @@ namespace Ixtenex.Security.WebApi.Services
                 _logger.LogInformation("Transaction completed successfully");
                 return ValidateFetchResults(returnValue);
             }
-            catch (Exception dt)
+            catch (Exception ex)
             {
-                _logger.LogError(dt.Message);
+                _logger.LogError(ex.Message);
                 throw;
             }
         }
@@ -173,9 +173,9 @@ namespace Ixtenex.Security.WebApi.Services
                 _logger.LogInformation("Transaction completed successfully");
                 return resultdata;
             }
-            catch (Exception dt)
+            catch (Exception ex)
             {
-                _logger.LogError(dt.Message);
+                _logger.LogError(ex.Message);
                 throw;
             }
         }
@@ -194,9 +194,9 @@ namespace Ixtenex.Security.WebApi.Services
                 _logger.LogInformation("Transaction completed successfully");
                 return json;
             }
-            catch (Exception dt)
+            catch (Exception ex)
             {
-                _logger.LogError(dt.Message);
+                _logger.LogError(ex.Message);
                 throw;
             }
         } 

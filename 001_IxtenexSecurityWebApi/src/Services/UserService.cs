@@ -17,7 +17,7 @@ public class UserService : IUserService
     private readonly IRequestCache _cache;
     private readonly CacheSettings _cacheSettings;
 
-    public UserService(IRequestCache cache, IMemoryCache cache1, IUserRepository userRepository, IOptions<CacheSettings> cacheSettings, ILogger<UserService> logger)
+    public UserService(IRequestCache cache, IMemoryCache memoryCache, IUserRepository userRepository, IOptions<CacheSettings> cacheSettings, ILogger<UserService> logger)
     {
         _userRepository = userRepository;
         _logger = logger;
