@@ -54,8 +54,7 @@ public class CountryController : ControllerBase
             {
                 return BadRequest(ApiResponse.Failure(status.ErrorType, status.ErrorMessage));
             }
-            var apiResponse = ApiResponse.Created("Country Upserted", status.Data);
-            return CreatedAtAction(nameof(UpsertCountry), apiResponse);
+            return CreatedAtAction(nameof(UpsertCountry), ApiResponse.Created("Country Upserted", status.Data));
         }
         catch (Exception ex)
         {

@@ -53,8 +53,7 @@ public class DepartmentController : ControllerBase
             {
                 return BadRequest(ApiResponse.Failure(status.ErrorType, status.ErrorMessage));
             }
-            var apiResponse = ApiResponse.Created("Department Upserted", status.Data);
-            return CreatedAtAction(nameof(UpsertDepartment), apiResponse);
+            return CreatedAtAction(nameof(UpsertDepartment), ApiResponse.Created("Department Upserted", status.Data));
         }
         catch (Exception ex)
         {

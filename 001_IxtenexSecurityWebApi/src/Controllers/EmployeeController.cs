@@ -53,8 +53,7 @@ public class EmployeeController : ControllerBase
             {
                 return BadRequest(ApiResponse.Failure(status.ErrorType, status.ErrorMessage));
             }
-            var apiResponse = ApiResponse.Created("Employee Upserted", status.Data);
-            return CreatedAtAction(nameof(UpsertEmployee), apiResponse);
+            return CreatedAtAction(nameof(UpsertEmployee), ApiResponse.Created("Employee Upserted", status.Data));
         }
         catch (Exception ex)
         {
@@ -148,8 +147,7 @@ public class EmployeeController : ControllerBase
             {
                 return BadRequest(ApiResponse.Failure(status.ErrorType, status.ErrorMessage));
             }
-            var apiResponse = ApiResponse.Created("Employee Upserted", status.Data);
-            return CreatedAtAction(nameof(UpsertEmployee), apiResponse);
+            return CreatedAtAction(nameof(UpsertEmployee), ApiResponse.Created("Employee Upserted", status.Data));
         }
         catch (Exception ex)
         {

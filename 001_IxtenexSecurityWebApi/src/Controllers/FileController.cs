@@ -133,8 +133,7 @@ public class FileController : ControllerBase
     {
         try
         {
-            var items = await _fileService.DownloadFileById(id);
-            return items;
+            return await _fileService.DownloadFileById(id);
         }
         catch (FileNotFoundException)
         {

@@ -73,8 +73,7 @@ public class LoginController : ControllerBase
                 }
 
                 var token = _tokenService.CreateToken(loginRequest.Username, loginRequest.Database,response.Id);
-                var ok = new SuccessResponse<string, Tokens>("Login successful", token);
-                return Ok(ok);
+                return Ok(new SuccessResponse<string, Tokens>("Login successful", token));
             }
             return Unauthorized(new ErrorResponse<string>("Invalid credentials"));
         }

@@ -98,8 +98,7 @@ public class ProfileController : ControllerBase
             {
                 return BadRequest(ApiResponse.Failure(Enums.ErrorType.INVALID, response));
             }
-            var responce = ApiResponse.Created(response);
-            return CreatedAtAction("UpsertProfile", responce);
+            return CreatedAtAction("UpsertProfile", ApiResponse.Created(response));
         }
         catch (Exception ex)
         {

@@ -13,48 +13,42 @@ public class ResponseTestController: ControllerBase
     [HttpGet("GetData")]
     public async Task<IActionResult> OKResponse()
     {
-        var response = ApiResponse.Success("Summury Details");
-        return Ok(response);
+        return Ok(ApiResponse.Success("Summury Details"));
     }
 
     [Authorize]
     [HttpGet("Delete")]
     public async Task<IActionResult> DeletedResponse()
     {
-        var response = ApiResponse.Delete("Deleted message");
-        return Ok(response);
+        return Ok(ApiResponse.Delete("Deleted message"));
     }
 
     [Authorize]
     [HttpGet("Created")]
     public async Task<IActionResult> CreatedResponse()
     {
-        var response = ApiResponse.Created("Upserted Message", "Upserted deatails");
-        return CreatedAtAction("CreatedResponse", response);
+        return CreatedAtAction("CreatedResponse", ApiResponse.Created("Upserted Message", "Upserted deatails"));
     }
 
     [Authorize]
     [HttpGet("BadRequest")]
     public async Task<IActionResult> BadRequestResponse()
     {
-        var response = ApiResponse.BadRequest("BadRequest message");
-        return BadRequest(response);
+        return BadRequest(ApiResponse.BadRequest("BadRequest message"));
     }
 
     [Authorize]
     [HttpGet("NotFound")]
     public async Task<IActionResult> NotFoundResponse()
     {
-        var response = ApiResponse.NotFound("NotFound message");
-        return NotFound(response);
+        return NotFound(ApiResponse.NotFound("NotFound message"));
     }
 
     [Authorize]
     [HttpGet("Conflict")]
     public async Task<IActionResult> ConflictResponse()
     {
-        var response = ApiResponse.Failure(ErrorType.CONFLICT, "Conflicted message");
-        return Conflict(response);
+        return Conflict(ApiResponse.Failure(ErrorType.CONFLICT, "Conflicted message"));
     }
 
 

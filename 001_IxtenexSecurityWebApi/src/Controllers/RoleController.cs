@@ -239,8 +239,7 @@ public class RoleController : ControllerBase
             {
                 return Conflict(ApiResponse.Failure(response.ErrorType, response.ErrorMessage));
             }
-            var resp = ApiResponse.Delete("Role(s) deleted successfully.");
-            return Ok(resp);
+            return Ok(ApiResponse.Delete("Role(s) deleted successfully."));
         }
         catch(Exception ex)
         {

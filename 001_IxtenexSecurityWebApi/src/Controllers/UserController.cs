@@ -68,8 +68,7 @@ namespace Ixtenex.Security.WebApi.Controllers
         [HttpGet("HashPassword")]
         public async Task<string> GetPassword(string password,int channelId)
         {
-            var data = PasswordHelper.HashPasswordWithChannelId(password, channelId);
-            return data;
+            return PasswordHelper.HashPasswordWithChannelId(password, channelId);
         }
 
         [Microsoft.AspNetCore.Authorization.Authorize]
@@ -83,8 +82,7 @@ namespace Ixtenex.Security.WebApi.Controllers
                 {
                     return Conflict(ApiResponse.Failure(data.ErrorType, data.ErrorMessage));
                 }
-                var response = ApiResponse.Created("User Upserted", data.Data);
-                return CreatedAtAction(nameof(InsertUser), response);
+                return CreatedAtAction(nameof(InsertUser), ApiResponse.Created("User Upserted", data.Data));
             }
             catch (Exception ex)
             {

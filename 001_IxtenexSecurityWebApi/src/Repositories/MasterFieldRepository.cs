@@ -34,8 +34,7 @@ namespace Ixtenex.Security.WebApi.Repositories
                 // The enum is passed directly as the masterId parameter value.
                 parameters.Add(new SqlParameter("masterId", master));
 
-                var returnValue = await _commonEntityService.GetDataTable(MasterFieldScripts.GetMastersField(), parameters.ToArray());
-                masterFields = returnValue;
+                masterFields = await _commonEntityService.GetDataTable(MasterFieldScripts.GetMastersField(), parameters.ToArray());
                 return masterFields;
             }
             catch (Exception ex)

@@ -44,8 +44,7 @@ public class ProfileRepository : IProfileRepository
             DataTable profileSummaryData = new DataTable();
             // A null parameter array is passed because the summary procedure takes no arguments.
             // The table is returned exactly as the common entity service builds it.
-            DataTable commonEntityData = await _commonEntityService.GetDataTable(ProfileScripts.GetProfileSummaryProcedure(), null);
-            profileSummaryData = commonEntityData;
+            profileSummaryData = await _commonEntityService.GetDataTable(ProfileScripts.GetProfileSummaryProcedure(), null);
             return profileSummaryData;
         }
         catch (Exception ex)
@@ -87,8 +86,7 @@ public class ProfileRepository : IProfileRepository
         {
             _logger.LogInformation("Fetching Menu Data ");
             DataTable menuData = new DataTable();
-            DataTable commonEntityData = await _commonEntityService.GetDataTable(ProfileScripts.GetMenuDataProcedure(), null);
-            menuData = commonEntityData;
+            menuData = await _commonEntityService.GetDataTable(ProfileScripts.GetMenuDataProcedure(), null);
             return menuData;
         }
         catch (Exception ex)
@@ -114,8 +112,7 @@ public class ProfileRepository : IProfileRepository
             // never rejected here for reusing a name.
             if (profileId == 0)
             {
-                bool profileExists = await ProfileExists(profileName);
-                isProfileAlreadyExist = profileExists;
+                isProfileAlreadyExist = await ProfileExists(profileName);
                 if (isProfileAlreadyExist)
                 {
                     returningMessage = "Exists";

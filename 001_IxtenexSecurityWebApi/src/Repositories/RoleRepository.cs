@@ -39,8 +39,7 @@ public class RoleRepository : IRoleRepository
         {
             _logger.LogInformation("Fetching Role Summary ");
             DataTable roleSummaryData = new DataTable();
-            DataTable commonEntityData = await _commonEntityService.GetDataTable(RoleScripts.GetRoleSummaryProcedure(), null);
-            roleSummaryData = commonEntityData;
+            roleSummaryData = await _commonEntityService.GetDataTable(RoleScripts.GetRoleSummaryProcedure(), null);
             return roleSummaryData;
         }
         catch (Exception ex)
@@ -165,8 +164,7 @@ public class RoleRepository : IRoleRepository
         {
             _logger.LogInformation("Fetching All Masters ");
             DataTable mastersData = new DataTable();
-            DataTable commonEntityData = await _commonEntityService.GetDataTable(RoleScripts.GetMastersProcedure(), null);
-            mastersData = commonEntityData;
+            mastersData = await _commonEntityService.GetDataTable(RoleScripts.GetMastersProcedure(), null);
             return mastersData;
         }
         catch (Exception ex)
@@ -414,13 +412,12 @@ public class RoleRepository : IRoleRepository
             return null;
         }
 
-        RepositoryResponse response = new RepositoryResponse()
+        return new RepositoryResponse()
         {
             Data = data,
             ErrorType = errorType,
             ErrorMessage = message
         };
-        return response;
     }
 
 }

@@ -33,8 +33,7 @@ namespace Ixtenex.Security.WebApi.Repositories
                 _logger.LogInformation($"Fetching User Summary ");
                 var userSummary = new DataTable();
                 var commandText = UsersScripts.GetUserSummaryProcedure();
-                var dataTable = await _commonEntityService.GetDataTable(commandText);
-                userSummary = dataTable;
+                userSummary = await _commonEntityService.GetDataTable(commandText);
                 return userSummary;
             }
             catch (Exception ex)
@@ -51,8 +50,7 @@ namespace Ixtenex.Security.WebApi.Repositories
                 _logger.LogInformation($"Fetching All Roles ");
                 var roles = new DataTable();
                 var commandText = UsersScripts.GetRolesProcedure();
-                var dataTable = await _commonEntityService.GetDataTable(commandText);
-                roles = dataTable;
+                roles = await _commonEntityService.GetDataTable(commandText);
                 return roles;
             }
             catch (Exception ex)
@@ -141,8 +139,7 @@ namespace Ixtenex.Security.WebApi.Repositories
         {
             try
             {
-                var result = await _userRepository.InsertUser(user);
-                return result;
+                return await _userRepository.InsertUser(user);
             }
             catch (Exception ex)
             {

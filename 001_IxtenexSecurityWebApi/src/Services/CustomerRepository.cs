@@ -26,8 +26,7 @@ namespace Ixtenex.Security.WebApi.Services
                 var customer = new DataTable();
 
                 var query = "SELECT * FROM View_01_CustomerDetails";
-                var dataTable = await _commonEntityService.GetDataTable(query);
-                customer = dataTable;
+                customer = await _commonEntityService.GetDataTable(query);
                 return customer;
             }
             catch (Exception ex)
@@ -38,8 +37,7 @@ namespace Ixtenex.Security.WebApi.Services
         }
         public async Task<IEnumerable<Customer>> GetAllCustomers()
         {
-            var response = await _commonEntityService.GetAllEntitiesAsync<Customer>("SELECT * FROM Customers");
-            return response;
+            return await _commonEntityService.GetAllEntitiesAsync<Customer>("SELECT * FROM Customers");
         }
         public async Task<IEnumerable<Order>> GetOrdersByCustomer(int customerId)
         {
@@ -47,8 +45,7 @@ namespace Ixtenex.Security.WebApi.Services
               {
                   new("@iCustomerId", customerId),
               };
-            var response = await _commonEntityService.GetAllEntitiesAsync<Order>("select * from Orders");
-            return response;
+            return await _commonEntityService.GetAllEntitiesAsync<Order>("select * from Orders");
         }
         public async Task<IEnumerable<Product>> GetProductsByOrder(int productId)
         {
@@ -56,8 +53,7 @@ namespace Ixtenex.Security.WebApi.Services
               {
                   new("@iCustomerId", productId),
               };
-            var response = await _commonEntityService.GetAllEntitiesAsync<Product>("select * from Products");
-            return response;
+            return await _commonEntityService.GetAllEntitiesAsync<Product>("select * from Products");
         }
         public async Task<IEnumerable<Customer>> GetCustomerNestedData(int customerId = 0)
         {

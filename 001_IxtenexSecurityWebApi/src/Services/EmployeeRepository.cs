@@ -435,14 +435,12 @@ namespace Ixtenex.Security.WebApi.Services
 
         public async Task<IEnumerable<Employee>> GetAllEmployees()
         {
-            var result = await _commonEntityService.GetAllEntitiesAsync<Employee>(EmployeeScripts.GetEmployeeSql());
-            return result;
+            return await _commonEntityService.GetAllEntitiesAsync<Employee>(EmployeeScripts.GetEmployeeSql());
         }
 
         public async Task<IEnumerable<EmployeeRelation>> GetEmployeeRelation()
         {
-            var result = await _commonEntityService.GetAllEntitiesAsync<EmployeeRelation>(EmployeeScripts.GetEmployeeRelationSql());
-            return result;
+            return await _commonEntityService.GetAllEntitiesAsync<EmployeeRelation>(EmployeeScripts.GetEmployeeRelationSql());
         }
 
         /// <summary>

@@ -150,10 +150,7 @@ namespace Ixtenex.Security.WebApi.Services
         {
             try
             {
-                string fileName;
-                var retData = await _fileRepository.GetFile(Id);
-          
-                fileName = retData;
+                string fileName = await _fileRepository.GetFile(Id);
 
                 if (string.IsNullOrWhiteSpace(_hostingEnvironment.WebRootPath))
                 {

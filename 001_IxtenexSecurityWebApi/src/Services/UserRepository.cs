@@ -71,8 +71,7 @@ namespace Ixtenex.Security.WebApi.Services
         }
         public async Task<IEnumerable<User>> GetAllUsers()
         {
-            IEnumerable<User>? collection = await _commonEntityService.GetAllEntitiesAsync<User>(UserScripts.GetUserSql(),null);
-            return collection;
+            return await _commonEntityService.GetAllEntitiesAsync<User>(UserScripts.GetUserSql(),null);
         }
         public async Task<IEnumerable<UserResponse>> GetUser(string username)
         {
@@ -80,8 +79,7 @@ namespace Ixtenex.Security.WebApi.Services
                 {
                    new("@sUserName", username)
                 };
-            IEnumerable<UserResponse> u=await _commonEntityService.GetAllEntitiesAsync<UserResponse>(UserScripts.GetUserByNameSql(), parameter.ToArray());
-            return u;
+            return await _commonEntityService.GetAllEntitiesAsync<UserResponse>(UserScripts.GetUserByNameSql(), parameter.ToArray());
         }
         /// <summary>
         /// Uses the same upsert procedure as UpsertUserDetails but fetches the result table, so
@@ -168,8 +166,7 @@ namespace Ixtenex.Security.WebApi.Services
             try
             {
                 DataTable resultdata = new DataTable();
-                var data = await _commonEntityService.GetDataTable(UserScripts.GetUserSql(), null);
-                resultdata = data;
+                resultdata = await _commonEntityService.GetDataTable(UserScripts.GetUserSql(), null);
                 _logger.LogInformation("Transaction completed successfully");
                 return resultdata;
             }
@@ -188,8 +185,7 @@ namespace Ixtenex.Security.WebApi.Services
             try
             {
                 DataTable resultdata = new DataTable();
-                var data = await _commonEntityService.GetDataTable(UserScripts.GetUserSql(), null);
-                resultdata = data;
+                resultdata = await _commonEntityService.GetDataTable(UserScripts.GetUserSql(), null);
                 string json = JsonConvert.SerializeObject(resultdata);
                 _logger.LogInformation("Transaction completed successfully");
                 return json;

@@ -76,8 +76,7 @@ public class UserService : IUserService
                     CacheKeys.UserList.ToString(),
                     async () =>
                     {
-                        var data = await _userRepository.GetUserCacheData();
-                        return data;
+                        return await _userRepository.GetUserCacheData();
                     },
                     pageNumber,
                     pageSize,
