@@ -50,7 +50,7 @@ namespace Ixtenex.Quantum.Api.Controllers
             {
                 _logger.LogError($"Getting DashBoard Details failed {ex}");
                 var apiResponseFail = ApiResponse.Failure((int)ResultType.CommonError, ex.ExtractError());
-                return StatusCode(500, apiResponseFail);
+                return StatusCode(StatusCodes.Status500InternalServerError, apiResponseFail);
             }
         }
 
@@ -76,7 +76,7 @@ namespace Ixtenex.Quantum.Api.Controllers
             {
                  _logger.LogError($"Getting Notification details Failed: {ex}");
                 var apiResponseFail = ApiResponse.Failure((int)ResultType.CommonError, ex.ExtractError());
-                return StatusCode(500, apiResponseFail);
+                return StatusCode(StatusCodes.Status500InternalServerError, apiResponseFail);
             }
         }
         [HttpPost("UpdateNotification")]
@@ -126,7 +126,7 @@ namespace Ixtenex.Quantum.Api.Controllers
             {
                 _logger.LogError($"Updating Notification Status failed.{ex}");
                 var fResponse = ApiResponse.Failure((int)ResultType.CommonError, ex.ExtractError());
-                return StatusCode(500, fResponse);
+                return StatusCode(StatusCodes.Status500InternalServerError, fResponse);
             }
 
         }
@@ -153,7 +153,7 @@ namespace Ixtenex.Quantum.Api.Controllers
             {
                 _logger.LogError($"Getting Notification details Failed: {ex}");
                 var apiResponseFail = ApiResponse.Failure((int)ResultType.CommonError, ex.ExtractError());
-                return StatusCode(500, apiResponseFail);
+                return StatusCode(StatusCodes.Status500InternalServerError, apiResponseFail);
             }
         }
 
@@ -202,7 +202,7 @@ namespace Ixtenex.Quantum.Api.Controllers
             {
                 _logger.LogError($"Updating Notification Status failed.{ex}");
                 var fResponse = ApiResponse.Failure((int)ResultType.CommonError, ex.ExtractError());
-                return StatusCode(500, fResponse);
+                return StatusCode(StatusCodes.Status500InternalServerError, fResponse);
             }
         }
     }

@@ -4,6 +4,7 @@ using Ixtenex.Quantum.Api.Enums;
 using Ixtenex.Quantum.Api.Models.APIRequest;
 using Ixtenex.Quantum.Api.Services;
 using Ixtenex.Service.Common.ApiResponse;
+using Ixtenex.Service.Common.Constants;
 using Ixtenex.Service.Common.CommonService;
 using Ixtenex.Service.Common.Controller;
 using Ixtenex.Service.Common.Enums;
@@ -56,7 +57,7 @@ namespace Ixtenex.Quantum.Api.Controllers
                             ? "Please provide valid Business Entity."
                             : type < 0 || type > 3 ? "Type must be 1 (New), 2 (Previous), or 3 (Next)." : "Transid is mandatory when type is 3.";
 
-                    return BadRequest(ApiResponse.Failure(-5, message));
+                    return BadRequest(ApiResponse.Failure(ResponseCodes.BadRequestCode, message));
                 }
 
                 // A null result means no document number exists for this combination, and it is
@@ -73,12 +74,12 @@ namespace Ixtenex.Quantum.Api.Controllers
             catch (SqlException sqlEx)
             {
                 _logger.LogError($"SQL Exception occurred {sqlEx}");
-                return BadRequest(ApiResponse.Failure(-4, sqlEx.ExtractError()));
+                return BadRequest(ApiResponse.Failure(ResponseCodes.SqlError, sqlEx.ExtractError()));
             }
             catch (Exception ex)
             {
                 _logger.LogError($"Getting DocNo Failed {ex}");
-                var errorResponse = ApiResponse.Failure(-6, ex.ExtractError());
+                var errorResponse = ApiResponse.Failure(ResponseCodes.ExceptionCode, ex.ExtractError());
                 return StatusCode(StatusCodes.Status500InternalServerError, errorResponse);
             }
         }
@@ -95,7 +96,7 @@ namespace Ixtenex.Quantum.Api.Controllers
                 // rejected unless it is itself declared.
                 if (!Enum.IsDefined(typeof(GsgDocType), summaryRequest.DocType))
                 {
-                    return BadRequest(ApiResponse.Failure(-5, "Please provide valid DocType."));
+                    return BadRequest(ApiResponse.Failure(ResponseCodes.BadRequestCode, "Please provide valid DocType."));
                 }
 
                 var summaryList = await _transactionService.GetTransactionSummary(summaryRequest);
@@ -112,12 +113,12 @@ namespace Ixtenex.Quantum.Api.Controllers
             catch (SqlException sqlEx)
             {
                 _logger.LogError($"SQL Exception occurred {sqlEx}");
-                return BadRequest(ApiResponse.Failure(-4, sqlEx.ExtractError()));
+                return BadRequest(ApiResponse.Failure(ResponseCodes.SqlError, sqlEx.ExtractError()));
             }
             catch (Exception ex)
             {
                 _logger.LogError($"Getting {summaryRequest.DocType} Summary Failed {ex}");
-                var errorResponse = ApiResponse.Failure(-6, ex.ExtractError());
+                var errorResponse = ApiResponse.Failure(ResponseCodes.ExceptionCode, ex.ExtractError());
                 return StatusCode(StatusCodes.Status500InternalServerError, errorResponse);
             }
         }
@@ -134,7 +135,7 @@ namespace Ixtenex.Quantum.Api.Controllers
                 {
                     // When both values are wrong, only the Id message is returned.
                     string message = (id <= 0 ? "Please provide Id." : "Please provide valid DocType.");
-                    return BadRequest(ApiResponse.Failure(-5, message));
+                    return BadRequest(ApiResponse.Failure(ResponseCodes.BadRequestCode, message));
                 }
 
                 var details = await _transactionService.GetTransactionDetails(id, docType, be);
@@ -152,12 +153,12 @@ namespace Ixtenex.Quantum.Api.Controllers
             catch (SqlException sqlEx)
             {
                 _logger.LogError($"SQL Exception occurred {sqlEx}");
-                return BadRequest(ApiResponse.Failure(-4, sqlEx.ExtractError()));
+                return BadRequest(ApiResponse.Failure(ResponseCodes.SqlError, sqlEx.ExtractError()));
             }
             catch (Exception ex)
             {
                 _logger.LogError($"Getting {docType} Details failed {ex}");
-                var errorResponse = ApiResponse.Failure(-6, ex.ExtractError());
+                var errorResponse = ApiResponse.Failure(ResponseCodes.ExceptionCode, ex.ExtractError());
                 return StatusCode(StatusCodes.Status500InternalServerError, errorResponse);
             }
         }
@@ -176,7 +177,7 @@ namespace Ixtenex.Quantum.Api.Controllers
                     // The DocType check is tested first, so a bad DocType is reported even when
                     // the Id list is also empty.
                     string message = !Enum.IsDefined(typeof(GsgDocType), request.DocType) ? "Please provide a valid DocType." : "Please provide valid Id(s) for deletion.";
-                    return BadRequest(ApiResponse.Failure(-5, message));
+                    return BadRequest(ApiResponse.Failure(ResponseCodes.BadRequestCode, message));
                 }
 
                 var response = await _transactionService.DeleteTransaction(request);
@@ -206,7 +207,7 @@ namespace Ixtenex.Quantum.Api.Controllers
             catch (SqlException sqlEx)
             {
                 _logger.LogError($"SQL Exception occurred For DocType:{request.DocType}: {sqlEx}");
-                return BadRequest(ApiResponse.Failure(-4, sqlEx.ExtractError()));
+                return BadRequest(ApiResponse.Failure(ResponseCodes.SqlError, sqlEx.ExtractError()));
             }
             catch (ArgumentException argEx)
             {
@@ -216,7 +217,7 @@ namespace Ixtenex.Quantum.Api.Controllers
             catch (Exception ex)
             {
                 _logger.LogError($"Deleting Failed For DocType:{request.DocType}:{ex}");
-                var errorResponse = ApiResponse.Failure(-6, ex.ExtractError());
+                var errorResponse = ApiResponse.Failure(ResponseCodes.ExceptionCode, ex.ExtractError());
                 return StatusCode(StatusCodes.Status500InternalServerError, errorResponse);
             }
         }
@@ -251,7 +252,7 @@ namespace Ixtenex.Quantum.Api.Controllers
                     // A warning means the order was saved. It is returned as 201 with code -6 and
                     // the OutputId, so the caller gets both the new id and the warning text.
                     case ErrorType.Warning:
-                        var warningResponse = ApiResponse.Failure(-6, response.OutputMessage, response.OutputId);
+                        var warningResponse = ApiResponse.Failure(ResponseCodes.ExceptionCode, response.OutputMessage, response.OutputId);
                         return CreatedAtAction(nameof(UpsertOrder), warningResponse);
                 }
 
@@ -263,12 +264,12 @@ namespace Ixtenex.Quantum.Api.Controllers
             catch (SqlException sqlEx)
             {
                 _logger.LogError($"SQL Exception occurred {sqlEx}");
-                return BadRequest(ApiResponse.Failure(-4, sqlEx.ExtractError()));
+                return BadRequest(ApiResponse.Failure(ResponseCodes.SqlError, sqlEx.ExtractError()));
             }
             catch (Exception ex)
             {
                 _logger.LogError($"Order Upsertion failed.{ex}");
-                var errorResponse = ApiResponse.Failure(-6, ex.ExtractError());
+                var errorResponse = ApiResponse.Failure(ResponseCodes.ExceptionCode, ex.ExtractError());
                 return StatusCode(StatusCodes.Status500InternalServerError, errorResponse);
             }
         }
@@ -307,12 +308,12 @@ namespace Ixtenex.Quantum.Api.Controllers
             catch (SqlException sqlEx)
             {
                 _logger.LogError($"SQL Exception occurred {sqlEx}");
-                return BadRequest(ApiResponse.Failure(-4, sqlEx.ExtractError()));
+                return BadRequest(ApiResponse.Failure(ResponseCodes.SqlError, sqlEx.ExtractError()));
             }
             catch (Exception ex)
             {
                 _logger.LogError($"WishList Upsertion failed.{ex}");
-                var errorResponse = ApiResponse.Failure(-6, ex.ExtractError());
+                var errorResponse = ApiResponse.Failure(ResponseCodes.ExceptionCode, ex.ExtractError());
                 return StatusCode(StatusCodes.Status500InternalServerError, errorResponse);
             }
         }
@@ -351,12 +352,12 @@ namespace Ixtenex.Quantum.Api.Controllers
             catch (SqlException sqlEx)
             {
                 _logger.LogError($"SQL Exception occurred {sqlEx}");
-                return BadRequest(ApiResponse.Failure(-4, sqlEx.ExtractError()));
+                return BadRequest(ApiResponse.Failure(ResponseCodes.SqlError, sqlEx.ExtractError()));
             }
             catch (Exception ex)
             {
                 _logger.LogError($"Cart Upsertion failed.{ex}");
-                var errorResponse = ApiResponse.Failure(-6, ex.ExtractError());
+                var errorResponse = ApiResponse.Failure(ResponseCodes.ExceptionCode, ex.ExtractError());
                 return StatusCode(StatusCodes.Status500InternalServerError, errorResponse);
             }
         }

@@ -55,7 +55,7 @@ namespace Ixtenex.Quantum.Api.Controllers
             {
                 _logger.LogError($"Getting Company Failed {ex}");
                 var response = ApiResponse.Failure(ResponseCodes.ExceptionCode, ExceptionExtensions.ExtractError(ex));
-                return StatusCode(500, response);
+                return StatusCode(StatusCodes.Status500InternalServerError, response);
             }
         }
 
@@ -126,7 +126,7 @@ namespace Ixtenex.Quantum.Api.Controllers
             {
                 _logger.LogError($"Login Failed {ex}");
                 var response = ApiResponse.Failure(ResponseCodes.ExceptionCode, ExceptionExtensions.ExtractError(ex));
-                return StatusCode(500, response);
+                return StatusCode(StatusCodes.Status500InternalServerError, response);
             }
         }
 
@@ -165,7 +165,7 @@ namespace Ixtenex.Quantum.Api.Controllers
 
                 _logger.LogError($"Token Regeneration failed {ex}");
                 var response = ApiResponse.Failure(ResponseCodes.ExceptionCode, ExceptionExtensions.ExtractError(ex));
-                return StatusCode(500, response);
+                return StatusCode(StatusCodes.Status500InternalServerError, response);
             }
         }
         #region Public APIs
@@ -213,7 +213,7 @@ namespace Ixtenex.Quantum.Api.Controllers
                 _logger.LogError($"Logout Failed {ex}");
 
                 var response = ApiResponse.Failure(ResponseCodes.ExceptionCode, ExceptionExtensions.ExtractError(ex));
-                return StatusCode(500, response);
+                return StatusCode(StatusCodes.Status500InternalServerError, response);
             }
         }
 
@@ -279,7 +279,7 @@ namespace Ixtenex.Quantum.Api.Controllers
             {
                 _logger.LogError($"Initiating Forgot Password Failed {ex}");
                 var response = ApiResponse.Failure(ResponseCodes.ExceptionCode, ExceptionExtensions.ExtractError(ex));
-                return StatusCode(500, response);
+                return StatusCode(StatusCodes.Status500InternalServerError, response);
             }
         }
 
@@ -328,7 +328,7 @@ namespace Ixtenex.Quantum.Api.Controllers
             {
                 _logger.LogError($"Reset Password Failed {ex}");
                 var response = ApiResponse.Failure(ResponseCodes.ExceptionCode, ExceptionExtensions.ExtractError(ex));
-                return StatusCode(500, response);
+                return StatusCode(StatusCodes.Status500InternalServerError, response);
             }
         }
 
@@ -397,7 +397,7 @@ namespace Ixtenex.Quantum.Api.Controllers
             {
                 _logger.LogError($"Login Failed {ex}");
                 var response = ApiResponse.Failure(ResponseCodes.ExceptionCode, ExceptionExtensions.ExtractError(ex));
-                return StatusCode(500, response);
+                return StatusCode(StatusCodes.Status500InternalServerError, response);
             }
         }
 

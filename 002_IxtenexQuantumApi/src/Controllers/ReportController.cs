@@ -5,6 +5,7 @@ using Ixtenex.Quantum.Api.Services;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.Extensions.Logging;
 using Ixtenex.Service.Common.ApiResponse;
+using Ixtenex.Service.Common.Constants;
 using Ixtenex.Service.Common.Controller;
 using Ixtenex.Service.Common.Extension;
 using System.Data.SqlClient;
@@ -69,15 +70,15 @@ public class ReportController : IxtenexApiController
             _logger.LogError($"SQL Exception occurred {ex}");
             // Database failures go back as 400 with code -4, and the extracted error text is sent
             // to the caller as well as logged.
-            return BadRequest(ApiResponse.Failure(-4, ex.ExtractError()));
+            return BadRequest(ApiResponse.Failure(ResponseCodes.SqlError, ex.ExtractError()));
         }
         catch (Exception ex)
         {
             _logger.LogError($"Getting Purchase Request Report Failed {ex}");
-            var response = ApiResponse.Failure(-6, ex.ExtractError());
+            var response = ApiResponse.Failure(ResponseCodes.ExceptionCode, ex.ExtractError());
             // Any other failure is a 500 with code -6, keeping it distinct from the database code
             // -4.
-            return StatusCode(500, response);
+            return StatusCode(StatusCodes.Status500InternalServerError, response);
         }
     }
 
@@ -106,13 +107,13 @@ public class ReportController : IxtenexApiController
         catch (SqlException ex)
         {
             _logger.LogError($"SQL Exception occurred {ex}");
-            return BadRequest(ApiResponse.Failure(-4, ex.ExtractError()));
+            return BadRequest(ApiResponse.Failure(ResponseCodes.SqlError, ex.ExtractError()));
         }
         catch (Exception ex)
         {
             _logger.LogError($"Getting RFQ Report Failed {ex}");
-            var response = ApiResponse.Failure(-6, ex.ExtractError());
-            return StatusCode(500, response);
+            var response = ApiResponse.Failure(ResponseCodes.ExceptionCode, ex.ExtractError());
+            return StatusCode(StatusCodes.Status500InternalServerError, response);
         }
     }
 
@@ -141,13 +142,13 @@ public class ReportController : IxtenexApiController
         catch (SqlException ex)
         {
             _logger.LogError($"SQL Exception occurred {ex}");
-            return BadRequest(ApiResponse.Failure(-4, ex.ExtractError()));
+            return BadRequest(ApiResponse.Failure(ResponseCodes.SqlError, ex.ExtractError()));
         }
         catch (Exception ex)
         {
             _logger.LogError($"Getting Quotation Report Failed {ex}");
-            var response = ApiResponse.Failure(-6, ex.ExtractError());
-            return StatusCode(500, response);
+            var response = ApiResponse.Failure(ResponseCodes.ExceptionCode, ex.ExtractError());
+            return StatusCode(StatusCodes.Status500InternalServerError, response);
         }
     }
 
@@ -176,13 +177,13 @@ public class ReportController : IxtenexApiController
         catch (SqlException ex)
         {
             _logger.LogError($"SQL Exception occurred {ex}");
-            return BadRequest(ApiResponse.Failure(-4, ex.ExtractError()));
+            return BadRequest(ApiResponse.Failure(ResponseCodes.SqlError, ex.ExtractError()));
         }
         catch (Exception ex)
         {
             _logger.LogError($"Getting Purchase Order Report Failed {ex}");
-            var response = ApiResponse.Failure(-6, ex.ExtractError());
-            return StatusCode(500, response);
+            var response = ApiResponse.Failure(ResponseCodes.ExceptionCode, ex.ExtractError());
+            return StatusCode(StatusCodes.Status500InternalServerError, response);
         }
     }
 
@@ -211,13 +212,13 @@ public class ReportController : IxtenexApiController
         catch (SqlException ex)
         {
             _logger.LogError($"SQL Exception occurred {ex}");
-            return BadRequest(ApiResponse.Failure(-4, ex.ExtractError()));
+            return BadRequest(ApiResponse.Failure(ResponseCodes.SqlError, ex.ExtractError()));
         }
         catch (Exception ex)
         {
             _logger.LogError($"Getting Vendor Statement Report Failed {ex}");
-            var response = ApiResponse.Failure(-6, ex.ExtractError());
-            return StatusCode(500, response);
+            var response = ApiResponse.Failure(ResponseCodes.ExceptionCode, ex.ExtractError());
+            return StatusCode(StatusCodes.Status500InternalServerError, response);
         }
     }
 
@@ -246,13 +247,13 @@ public class ReportController : IxtenexApiController
         catch (SqlException ex)
         {
             _logger.LogError($"SQL Exception occurred {ex}");
-            return BadRequest(ApiResponse.Failure(-4, ex.ExtractError()));
+            return BadRequest(ApiResponse.Failure(ResponseCodes.SqlError, ex.ExtractError()));
         }
         catch (Exception ex)
         {
             _logger.LogError($"Getting Log Report Failed {ex}");
-            var response = ApiResponse.Failure(-6, ex.ExtractError());
-            return StatusCode(500, response);
+            var response = ApiResponse.Failure(ResponseCodes.ExceptionCode, ex.ExtractError());
+            return StatusCode(StatusCodes.Status500InternalServerError, response);
         }
     }
 
@@ -285,13 +286,13 @@ public class ReportController : IxtenexApiController
         catch (SqlException ex)
         {
             _logger.LogError($"SQL Exception occurred {ex}");
-            return BadRequest(ApiResponse.Failure(-4, ex.ExtractError()));
+            return BadRequest(ApiResponse.Failure(ResponseCodes.SqlError, ex.ExtractError()));
         }
         catch (Exception ex)
         {
             _logger.LogError($"Getting Purchase Request Posting Report Failed {ex}");
-            var response = ApiResponse.Failure(-6, ex.ExtractError());
-            return StatusCode(500, response);
+            var response = ApiResponse.Failure(ResponseCodes.ExceptionCode, ex.ExtractError());
+            return StatusCode(StatusCodes.Status500InternalServerError, response);
         }
     }
 
@@ -322,15 +323,15 @@ public class ReportController : IxtenexApiController
         catch (SqlException ex)
         {
             _logger.LogError($"SQL Exception occurred {ex}");
-            return BadRequest(ApiResponse.Failure(-4, ex.ExtractError()));
+            return BadRequest(ApiResponse.Failure(ResponseCodes.SqlError, ex.ExtractError()));
         }
         catch (Exception ex)
         {
             // report is used inside the catch; it is bound before the action body runs, so it is
             // available here even when the failure came from the service call.
             _logger.LogError($"Getting {report.DocType} Unposted Report Failed {ex}");
-            var response = ApiResponse.Failure(-6, ex.ExtractError());
-            return StatusCode(500, response);
+            var response = ApiResponse.Failure(ResponseCodes.ExceptionCode, ex.ExtractError());
+            return StatusCode(StatusCodes.Status500InternalServerError, response);
         }
     }
 }

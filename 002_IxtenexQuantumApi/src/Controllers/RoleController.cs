@@ -4,6 +4,7 @@ using System.ComponentModel.DataAnnotations;
 using System.Data;
 using System.Data.SqlClient;
 using Ixtenex.Service.Common.ApiResponse;
+using Ixtenex.Service.Common.Constants;
 using Ixtenex.Service.Common.Controller;
 using Ixtenex.Service.Common.Extension;
 using Ixtenex.Service.Common.UtilityManager;
@@ -48,7 +49,7 @@ namespace Ixtenex.Quantum.Api.Controllers
                 if (pageNo < 0 || pageSize < 0)
                 {
                     var message = pageNo < 0 ? "Please provide a valid PageNo." : "Please provide a valid PageSize.";
-                    return BadRequest(ApiResponse.Failure(-5, message));
+                    return BadRequest(ApiResponse.Failure(ResponseCodes.BadRequestCode, message));
                 }
                 var res = await _roleService.GetRoleSummary(pageNo, pageSize, search);
 
@@ -64,13 +65,13 @@ namespace Ixtenex.Quantum.Api.Controllers
             catch (SqlException ex)
             {
                 _logger.LogError($"SQL Exception occurred {ex}");
-                return BadRequest(ApiResponse.Failure(-4, ex.ExtractError()));
+                return BadRequest(ApiResponse.Failure(ResponseCodes.SqlError, ex.ExtractError()));
             }
             catch (Exception ex)
             {
                 _logger.LogError($"Getting Role Summary Failed {ex}");
-                var response = ApiResponse.Failure(-6, ex.ExtractError());
-                return StatusCode(500, response);
+                var response = ApiResponse.Failure(ResponseCodes.ExceptionCode, ex.ExtractError());
+                return StatusCode(StatusCodes.Status500InternalServerError, response);
             }
         }
 
@@ -88,7 +89,7 @@ namespace Ixtenex.Quantum.Api.Controllers
                 // Zero and negative ids are rejected before any database call.
                 if (role <= 0)
                 {
-                    return BadRequest(ApiResponse.Failure(-5, "Please provide valid roleId."));
+                    return BadRequest(ApiResponse.Failure(ResponseCodes.BadRequestCode, "Please provide valid roleId."));
                 }
                 var res = await _roleService.GetRoleDetails(role);
 
@@ -104,13 +105,13 @@ namespace Ixtenex.Quantum.Api.Controllers
             catch (SqlException ex)
             {
                 _logger.LogError($"SQL Exception occurred {ex}");
-                return BadRequest(ApiResponse.Failure(-4, ex.ExtractError()));
+                return BadRequest(ApiResponse.Failure(ResponseCodes.SqlError, ex.ExtractError()));
             }
             catch (Exception ex)
             {
                 _logger.LogError($"Getting Role Details failed {ex}");
-                var response = ApiResponse.Failure(-6, ex.ExtractError());
-                return StatusCode(500, response);
+                var response = ApiResponse.Failure(ResponseCodes.ExceptionCode, ex.ExtractError());
+                return StatusCode(StatusCodes.Status500InternalServerError, response);
             }
         }
 
@@ -127,7 +128,7 @@ namespace Ixtenex.Quantum.Api.Controllers
             {
                 if (screenId <= 0)
                 {
-                    return BadRequest(ApiResponse.Failure(-5, "Please provide a valid ScreenId."));
+                    return BadRequest(ApiResponse.Failure(ResponseCodes.BadRequestCode, "Please provide a valid ScreenId."));
                 }
                 var res = await _roleService.GetAction(screenId);
 
@@ -141,13 +142,13 @@ namespace Ixtenex.Quantum.Api.Controllers
             catch (SqlException ex)
             {
                 _logger.LogError($"SQL Exception occurred {ex}");
-                return BadRequest(ApiResponse.Failure(-4, ex.ExtractError()));
+                return BadRequest(ApiResponse.Failure(ResponseCodes.SqlError, ex.ExtractError()));
             }
             catch (Exception ex)
             {
                 _logger.LogError($"Getting Action List Failed {ex}");
-                var response = ApiResponse.Failure(-6, ex.ExtractError());
-                return StatusCode(500, response);
+                var response = ApiResponse.Failure(ResponseCodes.ExceptionCode, ex.ExtractError());
+                return StatusCode(StatusCodes.Status500InternalServerError, response);
             }
         }
 
@@ -201,13 +202,13 @@ namespace Ixtenex.Quantum.Api.Controllers
             catch (SqlException ex)
             {
                 _logger.LogError($"SQL Exception occurred {ex}");
-                return BadRequest(ApiResponse.Failure(-4, ex.ExtractError()));
+                return BadRequest(ApiResponse.Failure(ResponseCodes.SqlError, ex.ExtractError()));
             }
             catch (Exception ex)
             {
                 _logger.LogError($"Role Upsertion failed.{ex}");
-                var response = ApiResponse.Failure(-6, ex.ExtractError());
-                return StatusCode(500, response);
+                var response = ApiResponse.Failure(ResponseCodes.ExceptionCode, ex.ExtractError());
+                return StatusCode(StatusCodes.Status500InternalServerError, response);
             }
         }
 
@@ -229,7 +230,7 @@ namespace Ixtenex.Quantum.Api.Controllers
                 // to the service.
                 if (id == null || id.Count == 0)
                 {
-                    return BadRequest(ApiResponse.Failure(-5, "Valid RoleId(s) must be provided for deletion."));
+                    return BadRequest(ApiResponse.Failure(ResponseCodes.BadRequestCode, "Valid RoleId(s) must be provided for deletion."));
                 }
 
                 var res = await _roleService.DeleteRole(id);
@@ -255,13 +256,13 @@ namespace Ixtenex.Quantum.Api.Controllers
             catch (SqlException ex)
             {
                 _logger.LogError($"SQL Exception occurred {ex}");
-                return BadRequest(ApiResponse.Failure(-4, ex.ExtractError()));
+                return BadRequest(ApiResponse.Failure(ResponseCodes.SqlError, ex.ExtractError()));
             }
             catch (Exception ex)
             {
                 _logger.LogError($"Deleting Roles failed. {ex}");
-                var response = ApiResponse.Failure(-6, ex.ExtractError());
-                return StatusCode(500, response);
+                var response = ApiResponse.Failure(ResponseCodes.ExceptionCode, ex.ExtractError());
+                return StatusCode(StatusCodes.Status500InternalServerError, response);
             }
         }
     }

@@ -4,6 +4,7 @@ using Microsoft.Extensions.Logging;
 using Ixtenex.Quantum.Api.Models.APIRequest;
 using Ixtenex.Quantum.Api.Services;
 using Ixtenex.Service.Common.ApiResponse;
+using Ixtenex.Service.Common.Constants;
 using Ixtenex.Service.Common.Controller;
 using Ixtenex.Service.Common.Extension;
 using Ixtenex.Service.Common.UtilityManager;
@@ -54,7 +55,7 @@ namespace Ixtenex.Quantum.Api.Controllers
                 // The log line reads TagId from the bound request, so the request must not be null
                 // when any of these catch blocks runs.
                 _logger.LogError($"SQL Exception occurred For Tag Id:{tagListRequest.TagId}: {ex}");
-                return BadRequest(ApiResponse.Failure(-4, ex.ExtractError()));
+                return BadRequest(ApiResponse.Failure(ResponseCodes.SqlError, ex.ExtractError()));
             }
             catch (ArgumentException ex)
             {
@@ -66,8 +67,8 @@ namespace Ixtenex.Quantum.Api.Controllers
             catch (Exception ex)
             {
                 _logger.LogError($"Getting List Failed For Tag Id:{tagListRequest.TagId}: {ex}");
-                ApiResponse answer = ApiResponse.Failure(-6, ex.ExtractError());
-                return StatusCode(500, answer);
+                ApiResponse answer = ApiResponse.Failure(ResponseCodes.ExceptionCode, ex.ExtractError());
+                return StatusCode(StatusCodes.Status500InternalServerError, answer);
             }
         }
 
@@ -81,7 +82,7 @@ namespace Ixtenex.Quantum.Api.Controllers
                 // left out of the query string binds as 0.
                 if (request.Product <= 0)
                 {
-                    return BadRequest(ApiResponse.Failure(-5, "Please provide Product."));
+                    return BadRequest(ApiResponse.Failure(ResponseCodes.BadRequestCode, "Please provide Product."));
                 }
                 var query = await _tagService.GetProductUnit(request);
 
@@ -93,13 +94,13 @@ namespace Ixtenex.Quantum.Api.Controllers
             catch (SqlException ex)
             {
                 _logger.LogError($"SQL Exception occurred: {ex}");
-                return BadRequest(ApiResponse.Failure(-4, ex.ExtractError()));
+                return BadRequest(ApiResponse.Failure(ResponseCodes.SqlError, ex.ExtractError()));
             }
             catch (Exception ex)
             {
                 _logger.LogError($"Getting Product Unit Failed: {ex}");
-                ApiResponse answer = ApiResponse.Failure(-6, ex.ExtractError());
-                return StatusCode(500, answer);
+                ApiResponse answer = ApiResponse.Failure(ResponseCodes.ExceptionCode, ex.ExtractError());
+                return StatusCode(StatusCodes.Status500InternalServerError, answer);
             }
         }
 
@@ -121,13 +122,13 @@ namespace Ixtenex.Quantum.Api.Controllers
             catch (SqlException ex)
             {
                 _logger.LogError($"SQL Exception occurred : {ex}");
-                return BadRequest(ApiResponse.Failure(-4, ex.ExtractError()));
+                return BadRequest(ApiResponse.Failure(ResponseCodes.SqlError, ex.ExtractError()));
             }
             catch (Exception ex)
             {
                 _logger.LogError($"Getting Stock Failed : {ex}");
-                ApiResponse answer = ApiResponse.Failure(-6, ex.ExtractError());
-                return StatusCode(500, answer);
+                ApiResponse answer = ApiResponse.Failure(ResponseCodes.ExceptionCode, ex.ExtractError());
+                return StatusCode(StatusCodes.Status500InternalServerError, answer);
             }
         }
 
@@ -141,7 +142,7 @@ namespace Ixtenex.Quantum.Api.Controllers
                 // are left to the service.
                 if (request.TagId <= 0)
                 {
-                    return BadRequest(ApiResponse.Failure(-5, "Please provide TagId."));
+                    return BadRequest(ApiResponse.Failure(ResponseCodes.BadRequestCode, "Please provide TagId."));
                 }
                 
                 var query = await _tagService.GetMasterDetails(request);
@@ -154,13 +155,13 @@ namespace Ixtenex.Quantum.Api.Controllers
             catch (SqlException ex)
             {
                 _logger.LogError($"SQL Exception occurred : {ex}");
-                return BadRequest(ApiResponse.Failure(-4, ex.ExtractError()));
+                return BadRequest(ApiResponse.Failure(ResponseCodes.SqlError, ex.ExtractError()));
             }
             catch (Exception ex)
             {
                 _logger.LogError($"Getting Master Details Failed : {ex}");
-                ApiResponse answer = ApiResponse.Failure(-6, ex.ExtractError());
-                return StatusCode(500, answer);
+                ApiResponse answer = ApiResponse.Failure(ResponseCodes.ExceptionCode, ex.ExtractError());
+                return StatusCode(StatusCodes.Status500InternalServerError, answer);
             }
         }
 
@@ -180,13 +181,13 @@ namespace Ixtenex.Quantum.Api.Controllers
             catch (SqlException ex)
             {
                 _logger.LogError($"SQL Exception occurred : {ex}");
-                return BadRequest(ApiResponse.Failure(-4, ex.ExtractError()));
+                return BadRequest(ApiResponse.Failure(ResponseCodes.SqlError, ex.ExtractError()));
             }
             catch (Exception ex)
             {
                 _logger.LogError($"Getting Product Rate Failed : {ex}");
-                ApiResponse answer = ApiResponse.Failure(-6, ex.ExtractError());
-                return StatusCode(500, answer);
+                ApiResponse answer = ApiResponse.Failure(ResponseCodes.ExceptionCode, ex.ExtractError());
+                return StatusCode(StatusCodes.Status500InternalServerError, answer);
             }
         }
 
@@ -207,13 +208,13 @@ namespace Ixtenex.Quantum.Api.Controllers
             catch (SqlException ex)
             {
                 _logger.LogError($"SQL Exception occurred {ex}");
-                return BadRequest(ApiResponse.Failure(-4, ex.ExtractError()));
+                return BadRequest(ApiResponse.Failure(ResponseCodes.SqlError, ex.ExtractError()));
             }
             catch (Exception ex)
             {
                 _logger.LogError($"Getting Products Failed {ex}");
-                ApiResponse answer = ApiResponse.Failure(-6, ex.ExtractError());
-                return StatusCode(500, answer);
+                ApiResponse answer = ApiResponse.Failure(ResponseCodes.ExceptionCode, ex.ExtractError());
+                return StatusCode(StatusCodes.Status500InternalServerError, answer);
             }
         }
 
@@ -233,13 +234,13 @@ namespace Ixtenex.Quantum.Api.Controllers
             catch (SqlException ex)
             {
                 _logger.LogError($"SQL Exception occurred : {ex}");
-                return BadRequest(ApiResponse.Failure(-4, ex.ExtractError()));
+                return BadRequest(ApiResponse.Failure(ResponseCodes.SqlError, ex.ExtractError()));
             }
             catch (Exception ex)
             {
                 _logger.LogError($"Getting Subcategory by Category Failed : {ex}");
-                ApiResponse answer = ApiResponse.Failure(-6, ex.ExtractError());
-                return StatusCode(500, answer);
+                ApiResponse answer = ApiResponse.Failure(ResponseCodes.ExceptionCode, ex.ExtractError());
+                return StatusCode(StatusCodes.Status500InternalServerError, answer);
             }
         }
 
@@ -284,13 +285,13 @@ namespace Ixtenex.Quantum.Api.Controllers
             catch (SqlException ex)
             {
                 _logger.LogError($"SQL Exception occurred {ex}");
-                return BadRequest(ApiResponse.Failure(-4, ex.ExtractError()));
+                return BadRequest(ApiResponse.Failure(ResponseCodes.SqlError, ex.ExtractError()));
             }
             catch (Exception ex)
             {
                 _logger.LogError($"Address Upsertion failed.{ex}");
-                ApiResponse answer = ApiResponse.Failure(-6, ex.ExtractError());
-                return StatusCode(500, answer);
+                ApiResponse answer = ApiResponse.Failure(ResponseCodes.ExceptionCode, ex.ExtractError());
+                return StatusCode(StatusCodes.Status500InternalServerError, answer);
             }
         }
 
@@ -304,11 +305,11 @@ namespace Ixtenex.Quantum.Api.Controllers
                 // the Customer error.
                 if (request.Customer <= 0)
                 {
-                    return BadRequest(ApiResponse.Failure(-5, "Please provide valid Customer."));
+                    return BadRequest(ApiResponse.Failure(ResponseCodes.BadRequestCode, "Please provide valid Customer."));
                 }
                 if (request.Id <= 0)
                 {
-                    return BadRequest(ApiResponse.Failure(-5, "Please provide valid Id."));
+                    return BadRequest(ApiResponse.Failure(ResponseCodes.BadRequestCode, "Please provide valid Id."));
                 }
 
                 var query = await _tagService.GetAddressDetails(request);
@@ -321,13 +322,13 @@ namespace Ixtenex.Quantum.Api.Controllers
             catch (SqlException ex)
             {
                 _logger.LogError($"SQL Exception occurred : {ex}");
-                return BadRequest(ApiResponse.Failure(-4, ex.ExtractError()));
+                return BadRequest(ApiResponse.Failure(ResponseCodes.SqlError, ex.ExtractError()));
             }
             catch (Exception ex)
             {
                 _logger.LogError($"Getting Address Details Failed : {ex}");
-                ApiResponse answer = ApiResponse.Failure(-6, ex.ExtractError());
-                return StatusCode(500, answer);
+                ApiResponse answer = ApiResponse.Failure(ResponseCodes.ExceptionCode, ex.ExtractError());
+                return StatusCode(StatusCodes.Status500InternalServerError, answer);
             }
         }
 

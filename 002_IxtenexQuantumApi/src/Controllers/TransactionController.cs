@@ -10,6 +10,7 @@ namespace Ixtenex.Quantum.Api.Controllers
     using Models.APIRequest.Validators;
     using Newtonsoft.Json;
     using Ixtenex.Service.Common.ApiResponse;
+    using Ixtenex.Service.Common.Constants;
     using Ixtenex.Service.Common.Controller;
     using Ixtenex.Service.Common.Extension;
     using Ixtenex.Service.Common.UtilityManager;
@@ -65,7 +66,7 @@ namespace Ixtenex.Quantum.Api.Controllers
                                              bE <= 0 ? "Please provide valid Business Entity." :
                                              (type < 0 || type > 3) ? "Type must be 1 (New), 2 (Previous), or 3 (Next)." :
                                              "Transid is mandatory when type is 3.";
-                    return BadRequest(ApiResponse.Failure(-5, validationError));
+                    return BadRequest(ApiResponse.Failure(ResponseCodes.BadRequestCode, validationError));
                 }
 
                 var result = await _transactionService.GetDocNo(docType, transid, bE, type);
@@ -82,15 +83,15 @@ namespace Ixtenex.Quantum.Api.Controllers
                 // SqlException is caught before the general Exception handler. Without this order,
                 // database errors would become 500 instead of 400 with code -4.
                 _logger.LogError($"SQL Exception occurred {ex}");
-                return BadRequest(ApiResponse.Failure(-4, ex.ExtractError()));
+                return BadRequest(ApiResponse.Failure(ResponseCodes.SqlError, ex.ExtractError()));
             }
             catch (Exception ex)
             {
                 _logger.LogError($"Getting DocNo Failed {ex}");
                 // Any unexpected failure becomes a 500 with code -6, and the message is taken from
                 // the exception through ExtractError.
-                var errorResponse = ApiResponse.Failure(-6, ex.ExtractError());
-                return StatusCode(500, errorResponse);
+                var errorResponse = ApiResponse.Failure(ResponseCodes.ExceptionCode, ex.ExtractError());
+                return StatusCode(StatusCodes.Status500InternalServerError, errorResponse);
             }
         }
 
@@ -111,7 +112,7 @@ namespace Ixtenex.Quantum.Api.Controllers
                 // DocType and leaves it at its default (Vendor), so that error is checked with the value.
                 if (ModelState[nameof(summaryRequest.DocType)]?.Errors.Count > 0 || !Enum.IsDefined(typeof(DocType), summaryRequest.DocType))
                 {
-                    return BadRequest(ApiResponse.Failure(-5, "Please provide valid DocType."));
+                    return BadRequest(ApiResponse.Failure(ResponseCodes.BadRequestCode, "Please provide valid DocType."));
                 }
 
                 var result = await _transactionService.GetTransactionSummary(summaryRequest);
@@ -126,15 +127,15 @@ namespace Ixtenex.Quantum.Api.Controllers
             catch (SqlException ex)
             {
                 _logger.LogError($"SQL Exception occurred {ex}");
-                return BadRequest(ApiResponse.Failure(-4, ex.ExtractError()));
+                return BadRequest(ApiResponse.Failure(ResponseCodes.SqlError, ex.ExtractError()));
             }
             catch (Exception ex)
             {
                 // The log names the requested DocType, so failures can be told apart by document
                 // type.
                 _logger.LogError($"Getting {summaryRequest.DocType} Summary Failed {ex}");
-                var errorResponse = ApiResponse.Failure(-6, ex.ExtractError());
-                return StatusCode(500, errorResponse);
+                var errorResponse = ApiResponse.Failure(ResponseCodes.ExceptionCode, ex.ExtractError());
+                return StatusCode(StatusCodes.Status500InternalServerError, errorResponse);
             }
         }
 
@@ -172,7 +173,7 @@ namespace Ixtenex.Quantum.Api.Controllers
                 if (id <= 0 || ModelState[nameof(docType)]?.Errors.Count > 0 || !Enum.IsDefined(typeof(DocType), docType))
                 {
                     string validationError = id <= 0 ? "Please provide Id." : "Please provide valid DocType.";
-                    return BadRequest(ApiResponse.Failure(-5, validationError));
+                    return BadRequest(ApiResponse.Failure(ResponseCodes.BadRequestCode, validationError));
                 }
 
                 var result = await _transactionService.GetTransactionDetails(id, docType, be, revision);
@@ -188,13 +189,13 @@ namespace Ixtenex.Quantum.Api.Controllers
             catch (SqlException ex)
             {
                 _logger.LogError($"SQL Exception occurred {ex}");
-                return BadRequest(ApiResponse.Failure(-4, ex.ExtractError()));
+                return BadRequest(ApiResponse.Failure(ResponseCodes.SqlError, ex.ExtractError()));
             }
             catch (Exception ex)
             {
                 _logger.LogError($"Getting {docType} Details failed {ex}");
-                var errorResponse = ApiResponse.Failure(-6, ex.ExtractError());
-                return StatusCode(500, errorResponse);
+                var errorResponse = ApiResponse.Failure(ResponseCodes.ExceptionCode, ex.ExtractError());
+                return StatusCode(StatusCodes.Status500InternalServerError, errorResponse);
             }
         }
 
@@ -213,7 +214,7 @@ namespace Ixtenex.Quantum.Api.Controllers
             {
                 if (ModelState[nameof(request.docType)]?.Errors.Count > 0 || !Enum.IsDefined(typeof(DocType), request.docType))
                 {
-                    return BadRequest(ApiResponse.Failure(-5, "Please provide valid DocType."));
+                    return BadRequest(ApiResponse.Failure(ResponseCodes.BadRequestCode, "Please provide valid DocType."));
                 }
 
                 // QuotationHS lists are the only kind that are tied to one parent transaction, so
@@ -221,7 +222,7 @@ namespace Ixtenex.Quantum.Api.Controllers
                 // passed on unchecked.
                 if (request.docType == DocType.QuotationHS && request.TransId <= 0)
                 {
-                    return BadRequest(ApiResponse.Failure(-5, "Please provide valid TransId."));
+                    return BadRequest(ApiResponse.Failure(ResponseCodes.BadRequestCode, "Please provide valid TransId."));
                 }
 
                 var result = await _transactionService.GetTransactionList(request);
@@ -236,7 +237,7 @@ namespace Ixtenex.Quantum.Api.Controllers
                 // Each log line includes the doc type, because this one endpoint serves many
                 // document kinds.
                 _logger.LogError($"SQL Exception occurred For :{request.docType}: {ex}");
-                return BadRequest(ApiResponse.Failure(-4, ex.ExtractError()));
+                return BadRequest(ApiResponse.Failure(ResponseCodes.SqlError, ex.ExtractError()));
             }
             catch (ArgumentException argEx)
             {
@@ -246,8 +247,8 @@ namespace Ixtenex.Quantum.Api.Controllers
             catch (Exception ex)
             {
                 _logger.LogError($"Getting Transaction List Failed For:{request.docType}: {ex}");
-                var errorResponse = ApiResponse.Failure(-6, ex.ExtractError());
-                return StatusCode(500, errorResponse);
+                var errorResponse = ApiResponse.Failure(ResponseCodes.ExceptionCode, ex.ExtractError());
+                return StatusCode(StatusCodes.Status500InternalServerError, errorResponse);
             }
         }
 
@@ -271,7 +272,7 @@ namespace Ixtenex.Quantum.Api.Controllers
                 if (request.IdCollection is null || request.IdCollection.Count == 0 || !Enum.IsDefined(typeof(DocType), request.DocType))
                 {
                     string validationError = !Enum.IsDefined(typeof(DocType), request.DocType) ? "Please provide a valid DocType." : "Please provide valid Id(s) for deletion.";
-                    return BadRequest(ApiResponse.Failure(-5, validationError));
+                    return BadRequest(ApiResponse.Failure(ResponseCodes.BadRequestCode, validationError));
                 }
 
                 var response = await _transactionService.DeleteTransaction(request);
@@ -300,7 +301,7 @@ namespace Ixtenex.Quantum.Api.Controllers
             catch (SqlException ex)
             {
                 _logger.LogError($"SQL Exception occurred For DocType:{request.DocType}: {ex}");
-                return BadRequest(ApiResponse.Failure(-4, ex.ExtractError()));
+                return BadRequest(ApiResponse.Failure(ResponseCodes.SqlError, ex.ExtractError()));
             }
             catch (ArgumentException argEx)
             {
@@ -310,8 +311,8 @@ namespace Ixtenex.Quantum.Api.Controllers
             catch (Exception ex)
             {
                 _logger.LogError($"Deleting Failed For DocType:{request.DocType}:{ex}");
-                var errorResponse = ApiResponse.Failure(-6, ex.ExtractError());
-                return StatusCode(500, errorResponse);
+                var errorResponse = ApiResponse.Failure(ResponseCodes.ExceptionCode, ex.ExtractError());
+                return StatusCode(StatusCodes.Status500InternalServerError, errorResponse);
             }
         }
 
@@ -328,7 +329,7 @@ namespace Ixtenex.Quantum.Api.Controllers
                 // Type must be positive. The other fields of the request are not checked here.
                 if (request.Type <= 0)
                 {
-                    return BadRequest(ApiResponse.Failure(-5, "Please provide valid Type."));
+                    return BadRequest(ApiResponse.Failure(ResponseCodes.BadRequestCode, "Please provide valid Type."));
                 }
 
                 var result = await _transactionService.GetDocList(request);
@@ -341,7 +342,7 @@ namespace Ixtenex.Quantum.Api.Controllers
             catch (SqlException ex)
             {
                 _logger.LogError($"SQL Exception occurred: {ex}");
-                return BadRequest(ApiResponse.Failure(-4, ex.ExtractError()));
+                return BadRequest(ApiResponse.Failure(ResponseCodes.SqlError, ex.ExtractError()));
             }
             catch (ArgumentException argEx)
             {
@@ -351,8 +352,8 @@ namespace Ixtenex.Quantum.Api.Controllers
             catch (Exception ex)
             {
                 _logger.LogError($"Getting Doc List Failed: {ex}");
-                var errorResponse = ApiResponse.Failure(-6, ex.ExtractError());
-                return StatusCode(500, errorResponse);
+                var errorResponse = ApiResponse.Failure(ResponseCodes.ExceptionCode, ex.ExtractError());
+                return StatusCode(StatusCodes.Status500InternalServerError, errorResponse);
             }
         }
 
@@ -401,7 +402,7 @@ namespace Ixtenex.Quantum.Api.Controllers
                             return BadRequest(ApiResponse.Failure(-1, Utils.ExtractMessage(response.Message), response.Result));
                         }
                     case Ixtenex.Service.Common.Enums.ErrorType.TransactionFailed:
-                        return BadRequest(ApiResponse.Failure(-6, response.Message, response.Result));
+                        return BadRequest(ApiResponse.Failure(ResponseCodes.ExceptionCode, response.Message, response.Result));
                     case Ixtenex.Service.Common.Enums.ErrorType.Validation:
                         return BadRequest(ApiResponse.Failure(0, response.Message, response.Result));
                     default:
@@ -414,13 +415,13 @@ namespace Ixtenex.Quantum.Api.Controllers
             catch (SqlException ex)
             {
                 _logger.LogError($"SQL Exception occurred {ex}");
-                return BadRequest(ApiResponse.Failure(-4, ex.ExtractError()));
+                return BadRequest(ApiResponse.Failure(ResponseCodes.SqlError, ex.ExtractError()));
             }
             catch (Exception ex)
             {
                 _logger.LogError($"An error occurred while processing the Transaction Attachment Upload request {ex}");
-                var errorResponse = ApiResponse.Failure(-6, ex.ExtractError());
-                return StatusCode(500, errorResponse);
+                var errorResponse = ApiResponse.Failure(ResponseCodes.ExceptionCode, ex.ExtractError());
+                return StatusCode(StatusCodes.Status500InternalServerError, errorResponse);
             }
         }
 
@@ -443,7 +444,7 @@ namespace Ixtenex.Quantum.Api.Controllers
                     string validationError = deleteRequest.TransId <= 0 ? "Please provide a valid TransId." :
                                              (int)deleteRequest.DocType < 0 ? "Please provide a valid DocType." :
                                              "Please provide a valid SlNo.";
-                    return BadRequest(ApiResponse.Failure(-5, validationError));
+                    return BadRequest(ApiResponse.Failure(ResponseCodes.BadRequestCode, validationError));
                 }
 
                 var response = await _transactionService.DeleteTransactionAttachments(deleteRequest);
@@ -466,13 +467,13 @@ namespace Ixtenex.Quantum.Api.Controllers
             catch (SqlException ex)
             {
                 _logger.LogError($"SQL Exception occurred {ex}");
-                return BadRequest(ApiResponse.Failure(-4, ex.ExtractError()));
+                return BadRequest(ApiResponse.Failure(ResponseCodes.SqlError, ex.ExtractError()));
             }
             catch (Exception ex)
             {
                 _logger.LogError($"Deleting Transaction Attachments Failed {ex}");
-                var errorResponse = ApiResponse.Failure(-6, ex.ExtractError());
-                return StatusCode(500, errorResponse);
+                var errorResponse = ApiResponse.Failure(ResponseCodes.ExceptionCode, ex.ExtractError());
+                return StatusCode(StatusCodes.Status500InternalServerError, errorResponse);
             }
         }
 
@@ -512,7 +513,7 @@ namespace Ixtenex.Quantum.Api.Controllers
                             // status 201, carrying code -6 and the output id, so clients have to
                             // read the code in the body and not only the HTTP status to tell
                             // success from failure.
-                            var errorResponse = ApiResponse.Failure(-6, response.OutputMessage, response.OutputId);
+                            var errorResponse = ApiResponse.Failure(ResponseCodes.ExceptionCode, response.OutputMessage, response.OutputId);
                             // CreatedAtAction points back at this same POST action, so the
                             // location it produces names the upsert endpoint and not a resource
                             // that can be fetched.
@@ -526,13 +527,13 @@ namespace Ixtenex.Quantum.Api.Controllers
             catch (SqlException sqlEx)
             {
                 _logger.LogError($"SQL Exception occurred {sqlEx}");
-                return BadRequest(ApiResponse.Failure(-4, sqlEx.ExtractError()));
+                return BadRequest(ApiResponse.Failure(ResponseCodes.SqlError, sqlEx.ExtractError()));
             }
             catch (Exception ex)
             {
                 _logger.LogError($"Purchase Request Upsertion failed.{ex}");
-                var errorResponse = ApiResponse.Failure(-6, ex.ExtractError());
-                return StatusCode(500, errorResponse);
+                var errorResponse = ApiResponse.Failure(ResponseCodes.ExceptionCode, ex.ExtractError());
+                return StatusCode(StatusCodes.Status500InternalServerError, errorResponse);
             }
         }
 
@@ -568,7 +569,7 @@ namespace Ixtenex.Quantum.Api.Controllers
                         return BadRequest(ApiResponse.Failure(response.OutputId, response.OutputMessage));
                     case Ixtenex.Service.Common.Enums.ErrorType.TransactionFailed:
                         {
-                            var errorResponse = ApiResponse.Failure(-6, response.OutputMessage, response.OutputId);
+                            var errorResponse = ApiResponse.Failure(ResponseCodes.ExceptionCode, response.OutputMessage, response.OutputId);
                             return CreatedAtAction(nameof(UpsertQuotation), errorResponse);
                         }
                     default:
@@ -579,13 +580,13 @@ namespace Ixtenex.Quantum.Api.Controllers
             catch (SqlException sqlEx)
             {
                 _logger.LogError($"SQL Exception occurred {sqlEx}");
-                return BadRequest(ApiResponse.Failure(-4, sqlEx.ExtractError()));
+                return BadRequest(ApiResponse.Failure(ResponseCodes.SqlError, sqlEx.ExtractError()));
             }
             catch (Exception ex)
             {
                 _logger.LogError($"Quotation Upsertion failed.{ex}");
-                var errorResponse = ApiResponse.Failure(-6, ex.ExtractError());
-                return StatusCode(500, errorResponse);
+                var errorResponse = ApiResponse.Failure(ResponseCodes.ExceptionCode, ex.ExtractError());
+                return StatusCode(StatusCodes.Status500InternalServerError, errorResponse);
             }
         }
 
@@ -615,7 +616,7 @@ namespace Ixtenex.Quantum.Api.Controllers
                     // An invalid Id is reported ahead of missing remarks when both apply.
                     string validationError = request.Id <= 0 ? "Please provide a valid Id." :
                                               "Please provide Remarks for Rejection.";
-                    return BadRequest(ApiResponse.Failure(-5, validationError));
+                    return BadRequest(ApiResponse.Failure(ResponseCodes.BadRequestCode, validationError));
                 }
 
                 var response = await _transactionService.AuthorizeQuotation(request);
@@ -632,7 +633,7 @@ namespace Ixtenex.Quantum.Api.Controllers
                         return BadRequest(ApiResponse.Failure(response.OutputId, response.OutputMessage));
                     case Ixtenex.Service.Common.Enums.ErrorType.TransactionFailed:
                         {
-                            var errorResponse = ApiResponse.Failure(-6, response.OutputMessage, response.OutputId);
+                            var errorResponse = ApiResponse.Failure(ResponseCodes.ExceptionCode, response.OutputMessage, response.OutputId);
                             return CreatedAtAction(nameof(AuthorizeQuotation), errorResponse);
                         }
                     default:
@@ -643,13 +644,13 @@ namespace Ixtenex.Quantum.Api.Controllers
             catch (SqlException sqlEx)
             {
                 _logger.LogError($"SQL Exception occurred {sqlEx}");
-                return BadRequest(ApiResponse.Failure(-4, sqlEx.ExtractError()));
+                return BadRequest(ApiResponse.Failure(ResponseCodes.SqlError, sqlEx.ExtractError()));
             }
             catch (Exception ex)
             {
                 _logger.LogError($"Reject Quotation failed.{ex}");
-                var errorResponse = ApiResponse.Failure(-6, ex.ExtractError());
-                return StatusCode(500, errorResponse);
+                var errorResponse = ApiResponse.Failure(ResponseCodes.ExceptionCode, ex.ExtractError());
+                return StatusCode(StatusCodes.Status500InternalServerError, errorResponse);
             }
         }
 
@@ -674,7 +675,7 @@ namespace Ixtenex.Quantum.Api.Controllers
                 {
                     string validationError = request.Id <= 0 ? "Please provide a valid Id." :
                                              "Please provide Remarks.";
-                    return BadRequest(ApiResponse.Failure(-5, validationError));
+                    return BadRequest(ApiResponse.Failure(ResponseCodes.BadRequestCode, validationError));
                 }
 
                 var response = await _transactionService.NegotiateQuotation(request);
@@ -691,7 +692,7 @@ namespace Ixtenex.Quantum.Api.Controllers
                         return BadRequest(ApiResponse.Failure(response.OutputId, response.OutputMessage));
                     case Ixtenex.Service.Common.Enums.ErrorType.TransactionFailed:
                         {
-                            var errorResponse = ApiResponse.Failure(-6, response.OutputMessage, response.OutputId);
+                            var errorResponse = ApiResponse.Failure(ResponseCodes.ExceptionCode, response.OutputMessage, response.OutputId);
                             return CreatedAtAction(nameof(NegotiateQuotation), errorResponse);
                         }
                     default:
@@ -702,13 +703,13 @@ namespace Ixtenex.Quantum.Api.Controllers
             catch (SqlException sqlEx)
             {
                 _logger.LogError($"SQL Exception occurred {sqlEx}");
-                return BadRequest(ApiResponse.Failure(-4, sqlEx.ExtractError()));
+                return BadRequest(ApiResponse.Failure(ResponseCodes.SqlError, sqlEx.ExtractError()));
             }
             catch (Exception ex)
             {
                 _logger.LogError($"Quotation Negotiation failed.{ex}");
-                var errorResponse = ApiResponse.Failure(-6, ex.ExtractError());
-                return StatusCode(500, errorResponse);
+                var errorResponse = ApiResponse.Failure(ResponseCodes.ExceptionCode, ex.ExtractError());
+                return StatusCode(StatusCodes.Status500InternalServerError, errorResponse);
             }
         }
 
@@ -734,7 +735,7 @@ namespace Ixtenex.Quantum.Api.Controllers
                 // including 0.
                 if (headerId_PR <= 0)
                 {
-                    return BadRequest(ApiResponse.Failure(-5, "Please provide valid PR headerId."));
+                    return BadRequest(ApiResponse.Failure(ResponseCodes.BadRequestCode, "Please provide valid PR headerId."));
                 }
                 var result = await _transactionService.GetQuotationAnalysis(headerId_PR, be);
 
@@ -748,13 +749,13 @@ namespace Ixtenex.Quantum.Api.Controllers
             catch (SqlException ex)
             {
                 _logger.LogError($"SQL Exception occurred {ex}");
-                return BadRequest(ApiResponse.Failure(-4, ex.ExtractError()));
+                return BadRequest(ApiResponse.Failure(ResponseCodes.SqlError, ex.ExtractError()));
             }
             catch (Exception ex)
             {
                 _logger.LogError($"Getting Quotation Analysis failed {ex}");
-                var errorResponse = ApiResponse.Failure(-6, ex.ExtractError());
-                return StatusCode(500, errorResponse);
+                var errorResponse = ApiResponse.Failure(ResponseCodes.ExceptionCode, ex.ExtractError());
+                return StatusCode(StatusCodes.Status500InternalServerError, errorResponse);
             }
         }
 
@@ -773,7 +774,7 @@ namespace Ixtenex.Quantum.Api.Controllers
                 // At least one id and quantity pair is required. The be value is not checked here.
                 if (idCollection is null || idCollection.Count == 0)
                 {
-                    return BadRequest(ApiResponse.Failure(-5, "Please provide valid Id(s) for deletion."));
+                    return BadRequest(ApiResponse.Failure(ResponseCodes.BadRequestCode, "Please provide valid Id(s) for deletion."));
                 }
 
                 // The whole collection is handed to the service in a single call, so all winning
@@ -793,7 +794,7 @@ namespace Ixtenex.Quantum.Api.Controllers
                         return BadRequest(ApiResponse.Failure(response.OutputId, response.OutputMessage));
                     case Ixtenex.Service.Common.Enums.ErrorType.TransactionFailed:
                         {
-                            var errorResponse = ApiResponse.Failure(-6, response.OutputMessage, response.OutputId);
+                            var errorResponse = ApiResponse.Failure(ResponseCodes.ExceptionCode, response.OutputMessage, response.OutputId);
                             return CreatedAtAction(nameof(UpdateWinningQuotation), errorResponse);
                         }
                     default:
@@ -804,7 +805,7 @@ namespace Ixtenex.Quantum.Api.Controllers
             catch (SqlException ex)
             {
                 _logger.LogError($"SQL Exception occurred: {ex}");
-                return BadRequest(ApiResponse.Failure(-4, ex.ExtractError()));
+                return BadRequest(ApiResponse.Failure(ResponseCodes.SqlError, ex.ExtractError()));
             }
             catch (ArgumentException argEx)
             {
@@ -814,8 +815,8 @@ namespace Ixtenex.Quantum.Api.Controllers
             catch (Exception ex)
             {
                 _logger.LogError($"Update Winning Quotation Failed:{ex}");
-                var errorResponse = ApiResponse.Failure(-6, ex.ExtractError());
-                return StatusCode(500, errorResponse);
+                var errorResponse = ApiResponse.Failure(ResponseCodes.ExceptionCode, ex.ExtractError());
+                return StatusCode(StatusCodes.Status500InternalServerError, errorResponse);
             }
         }
 
@@ -851,13 +852,13 @@ namespace Ixtenex.Quantum.Api.Controllers
             catch (SqlException ex)
             {
                 _logger.LogError($"SQL Exception occurred {ex}");
-                return BadRequest(ApiResponse.Failure(-4, ex.ExtractError()));
+                return BadRequest(ApiResponse.Failure(ResponseCodes.SqlError, ex.ExtractError()));
             }
             catch (Exception ex)
             {
                 _logger.LogError($"Getting Quotation History Failed {ex}");
-                var errorResponse = ApiResponse.Failure(-6, ex.ExtractError());
-                return StatusCode(500, errorResponse);
+                var errorResponse = ApiResponse.Failure(ResponseCodes.ExceptionCode, ex.ExtractError());
+                return StatusCode(StatusCodes.Status500InternalServerError, errorResponse);
             }
         }
 
@@ -883,7 +884,7 @@ namespace Ixtenex.Quantum.Api.Controllers
             {
                 if (transid <= 0)
                 {
-                    return BadRequest(ApiResponse.Failure(-5, "Transid is mandatory"));
+                    return BadRequest(ApiResponse.Failure(ResponseCodes.BadRequestCode, "Transid is mandatory"));
                 }
 
                 var result = await _transactionService.GetNegotiationRemarks(docType, transid, bE, date);
@@ -896,13 +897,13 @@ namespace Ixtenex.Quantum.Api.Controllers
             catch (SqlException ex)
             {
                 _logger.LogError($"SQL Exception occurred {ex}");
-                return BadRequest(ApiResponse.Failure(-4, ex.ExtractError()));
+                return BadRequest(ApiResponse.Failure(ResponseCodes.SqlError, ex.ExtractError()));
             }
             catch (Exception ex)
             {
                 _logger.LogError($"Getting Negotiation Remarks Failed {ex}");
-                var errorResponse = ApiResponse.Failure(-6, ex.ExtractError());
-                return StatusCode(500, errorResponse);
+                var errorResponse = ApiResponse.Failure(ResponseCodes.ExceptionCode, ex.ExtractError());
+                return StatusCode(StatusCodes.Status500InternalServerError, errorResponse);
             }
         }
 
@@ -920,7 +921,7 @@ namespace Ixtenex.Quantum.Api.Controllers
                 // the service as given.
                 if (request.Id <= 0)
                 {
-                    return BadRequest(ApiResponse.Failure(-5, "Please provide a valid Id."));
+                    return BadRequest(ApiResponse.Failure(ResponseCodes.BadRequestCode, "Please provide a valid Id."));
                 }
 
                 var response = await _transactionService.ProccessPurchaseOrder(request);
@@ -937,7 +938,7 @@ namespace Ixtenex.Quantum.Api.Controllers
                         }
                     case Ixtenex.Service.Common.Enums.ErrorType.TransactionFailed:
                         {
-                            var errorResponse = ApiResponse.Failure(-6, response.OutputMessage, response.OutputId);
+                            var errorResponse = ApiResponse.Failure(ResponseCodes.ExceptionCode, response.OutputMessage, response.OutputId);
                             // The Created result for a failed transaction names this
                             // action for its location, as the success below does.
                             return CreatedAtAction(nameof(ProccessPurchaseOrder), errorResponse);
@@ -952,13 +953,13 @@ namespace Ixtenex.Quantum.Api.Controllers
             catch (SqlException sqlEx)
             {
                 _logger.LogError($"SQL Exception occurred {sqlEx}");
-                return BadRequest(ApiResponse.Failure(-4, sqlEx.ExtractError()));
+                return BadRequest(ApiResponse.Failure(ResponseCodes.SqlError, sqlEx.ExtractError()));
             }
             catch (Exception ex)
             {
                 _logger.LogError($"Proccess Purchase Order failed.{ex}");
-                var errorResponse = ApiResponse.Failure(-6, ex.ExtractError());
-                return StatusCode(500, errorResponse);
+                var errorResponse = ApiResponse.Failure(ResponseCodes.ExceptionCode, ex.ExtractError());
+                return StatusCode(StatusCodes.Status500InternalServerError, errorResponse);
             }
         }
 
@@ -992,7 +993,7 @@ namespace Ixtenex.Quantum.Api.Controllers
                         return BadRequest(ApiResponse.Failure(response.OutputId, response.OutputMessage));
                     case Ixtenex.Service.Common.Enums.ErrorType.TransactionFailed:
                         {
-                            var errorResponse = ApiResponse.Failure(-6, response.OutputMessage, response.OutputId);
+                            var errorResponse = ApiResponse.Failure(ResponseCodes.ExceptionCode, response.OutputMessage, response.OutputId);
                             return CreatedAtAction(nameof(UpdatePurchaseOrder), errorResponse);
                         }
                     default:
@@ -1003,13 +1004,13 @@ namespace Ixtenex.Quantum.Api.Controllers
             catch (SqlException sqlEx)
             {
                 _logger.LogError($"SQL Exception occurred {sqlEx}");
-                return BadRequest(ApiResponse.Failure(-4, sqlEx.ExtractError()));
+                return BadRequest(ApiResponse.Failure(ResponseCodes.SqlError, sqlEx.ExtractError()));
             }
             catch (Exception ex)
             {
                 _logger.LogError($"Purchase Request Upsertion failed.{ex}");
-                var errorResponse = ApiResponse.Failure(-6, ex.ExtractError());
-                return StatusCode(500, errorResponse);
+                var errorResponse = ApiResponse.Failure(ResponseCodes.ExceptionCode, ex.ExtractError());
+                return StatusCode(StatusCodes.Status500InternalServerError, errorResponse);
             }
         }
 
@@ -1035,7 +1036,7 @@ namespace Ixtenex.Quantum.Api.Controllers
             {
                 if (request.TransId <= 0)
                 {
-                    return BadRequest(ApiResponse.Failure(-5, "Please provide a valid TransId."));
+                    return BadRequest(ApiResponse.Failure(ResponseCodes.BadRequestCode, "Please provide a valid TransId."));
                 }
 
                 var response = await _transactionService.AmendmentPurchaseOrder(request);
@@ -1060,13 +1061,13 @@ namespace Ixtenex.Quantum.Api.Controllers
             catch (SqlException sqlEx)
             {
                 _logger.LogError($"SQL Exception occurred {sqlEx}");
-                return BadRequest(ApiResponse.Failure(-4, sqlEx.ExtractError()));
+                return BadRequest(ApiResponse.Failure(ResponseCodes.SqlError, sqlEx.ExtractError()));
             }
             catch (Exception ex)
             {
                 _logger.LogError($"Amendment Purchase order failed.{ex}");
-                var errorResponse = ApiResponse.Failure(-6, ex.ExtractError());
-                return StatusCode(500, errorResponse);
+                var errorResponse = ApiResponse.Failure(ResponseCodes.ExceptionCode, ex.ExtractError());
+                return StatusCode(StatusCodes.Status500InternalServerError, errorResponse);
             }
         }
 
@@ -1099,7 +1100,7 @@ namespace Ixtenex.Quantum.Api.Controllers
                         return BadRequest(ApiResponse.Failure(response.OutputId, response.OutputMessage));
                     case Ixtenex.Service.Common.Enums.ErrorType.TransactionFailed:
                         {
-                            var errorResponse = ApiResponse.Failure(-6, response.OutputMessage, response.OutputId);
+                            var errorResponse = ApiResponse.Failure(ResponseCodes.ExceptionCode, response.OutputMessage, response.OutputId);
                             return CreatedAtAction(nameof(UpdatePurchaseInvoice), errorResponse);
                         }
                     default:
@@ -1110,13 +1111,13 @@ namespace Ixtenex.Quantum.Api.Controllers
             catch (SqlException sqlEx)
             {
                 _logger.LogError($"SQL Exception occurred {sqlEx}");
-                return BadRequest(ApiResponse.Failure(-4, sqlEx.ExtractError()));
+                return BadRequest(ApiResponse.Failure(ResponseCodes.SqlError, sqlEx.ExtractError()));
             }
             catch (Exception ex)
             {
                 _logger.LogError($"Updating Purchase Invoice failed.{ex}");
-                var errorResponse = ApiResponse.Failure(-6, ex.ExtractError());
-                return StatusCode(500, errorResponse);
+                var errorResponse = ApiResponse.Failure(ResponseCodes.ExceptionCode, ex.ExtractError());
+                return StatusCode(StatusCodes.Status500InternalServerError, errorResponse);
             }
         }
 
@@ -1147,7 +1148,7 @@ namespace Ixtenex.Quantum.Api.Controllers
                 if (request.IdCollection is null || request.IdCollection.Count == 0 || string.IsNullOrEmpty(request.Link))
                 {
                     string validationError = string.IsNullOrEmpty(request.Link) ? "Please provide a valid Link." : "Please provide valid Id(s) for Invoice Request.";
-                    return BadRequest(ApiResponse.Failure(-5, validationError));
+                    return BadRequest(ApiResponse.Failure(ResponseCodes.BadRequestCode, validationError));
                 }
 
                 // All ids in the collection are sent to the service together in one request.
@@ -1167,7 +1168,7 @@ namespace Ixtenex.Quantum.Api.Controllers
                     // scenarios above list. Callers must check the code in the body.
                     case Ixtenex.Service.Common.Enums.ErrorType.TransactionFailed:
                         {
-                            var errorResponse = ApiResponse.Failure(-6, response.OutputMessage, response.OutputId);
+                            var errorResponse = ApiResponse.Failure(ResponseCodes.ExceptionCode, response.OutputMessage, response.OutputId);
                             return CreatedAtAction(nameof(InvoiceRequest), errorResponse);
                         }
                     default:
@@ -1178,13 +1179,13 @@ namespace Ixtenex.Quantum.Api.Controllers
             catch (SqlException sqlEx)
             {
                 _logger.LogError($"SQL Exception occurred {sqlEx}");
-                return BadRequest(ApiResponse.Failure(-4, sqlEx.ExtractError()));
+                return BadRequest(ApiResponse.Failure(ResponseCodes.SqlError, sqlEx.ExtractError()));
             }
             catch (Exception ex)
             {
                 _logger.LogError($"Request Invoice failed.{ex}");
-                var errorResponse = ApiResponse.Failure(-6, ex.ExtractError());
-                return StatusCode(500, errorResponse);
+                var errorResponse = ApiResponse.Failure(ResponseCodes.ExceptionCode, ex.ExtractError());
+                return StatusCode(StatusCodes.Status500InternalServerError, errorResponse);
             }
         }
     }

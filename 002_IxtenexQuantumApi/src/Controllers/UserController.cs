@@ -6,6 +6,7 @@ using AutoMapper;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
 using Ixtenex.Service.Common.ApiResponse;
+using Ixtenex.Service.Common.Constants;
 using Ixtenex.Service.Common.Controller;
 using Ixtenex.Service.Common.Extension;
 using Microsoft.Extensions.Logging;
@@ -38,13 +39,13 @@ namespace Ixtenex.Quantum.Api.Controllers
             catch (SqlException sqlEx)
             {
                 _logger.LogError($"SQL Exception occurred {sqlEx}");
-                return BadRequest(ApiResponse.Failure(-4, sqlEx.ExtractError()));
+                return BadRequest(ApiResponse.Failure(ResponseCodes.SqlError, sqlEx.ExtractError()));
             }
             catch (Exception ex)
             {
                 _logger.LogError($"Getting Screens Failed {ex}");
-                var response = ApiResponse.Failure(-6, ex.ExtractError());
-                return StatusCode(500, response);
+                var response = ApiResponse.Failure(ResponseCodes.ExceptionCode, ex.ExtractError());
+                return StatusCode(StatusCodes.Status500InternalServerError, response);
             }
         }
 
@@ -60,13 +61,13 @@ namespace Ixtenex.Quantum.Api.Controllers
             catch (SqlException sqlEx)
             {
                 _logger.LogError($"SQL Exception occurred {sqlEx}");
-                return BadRequest(ApiResponse.Failure(-4, sqlEx.ExtractError()));
+                return BadRequest(ApiResponse.Failure(ResponseCodes.SqlError, sqlEx.ExtractError()));
             }
             catch (Exception ex)
             {
                 _logger.LogError($"Getting User Screens Failed {ex}");
-                var response = ApiResponse.Failure(-6, ex.ExtractError());
-                return StatusCode(500, response);
+                var response = ApiResponse.Failure(ResponseCodes.ExceptionCode, ex.ExtractError());
+                return StatusCode(StatusCodes.Status500InternalServerError, response);
             }
         }
 
@@ -78,7 +79,7 @@ namespace Ixtenex.Quantum.Api.Controllers
             {
                 if (screenId <= 0)
                 {
-                    return BadRequest(ApiResponse.Failure(-5, "Please provide a valid ScreenId."));
+                    return BadRequest(ApiResponse.Failure(ResponseCodes.BadRequestCode, "Please provide a valid ScreenId."));
                 }
 
                 var result = await _userService.GetUserAction(screenId);
@@ -87,13 +88,13 @@ namespace Ixtenex.Quantum.Api.Controllers
             catch (SqlException sqlEx)
             {
                 _logger.LogError($"SQL Exception occurred {sqlEx}");
-                return BadRequest(ApiResponse.Failure(-4, sqlEx.ExtractError()));
+                return BadRequest(ApiResponse.Failure(ResponseCodes.SqlError, sqlEx.ExtractError()));
             }
             catch (Exception ex)
             {
                 _logger.LogError($"Getting User Actions Failed {ex}");
-                var response = ApiResponse.Failure(-6, ex.ExtractError());
-                return StatusCode(500, response);
+                var response = ApiResponse.Failure(ResponseCodes.ExceptionCode, ex.ExtractError());
+                return StatusCode(StatusCodes.Status500InternalServerError, response);
             }
         }
 
@@ -106,7 +107,7 @@ namespace Ixtenex.Quantum.Api.Controllers
                 if (pageNo < 0 || pageSize < 0)
                 {
                     string pageNoOrSize = pageNo < 0 ? "Please provide a valid PageNo." : "Please provide a valid PageSize.";
-                    return BadRequest(ApiResponse.Failure(-5, pageNoOrSize));
+                    return BadRequest(ApiResponse.Failure(ResponseCodes.BadRequestCode, pageNoOrSize));
                 }
 
                 var result = await _userService.GetUserSummary(pageNo, pageSize, search);
@@ -115,13 +116,13 @@ namespace Ixtenex.Quantum.Api.Controllers
             catch (SqlException sqlEx)
             {
                 _logger.LogError($"SQL Exception occurred {sqlEx}");
-                return BadRequest(ApiResponse.Failure(-4, sqlEx.ExtractError()));
+                return BadRequest(ApiResponse.Failure(ResponseCodes.SqlError, sqlEx.ExtractError()));
             }
             catch (Exception ex)
             {
                 _logger.LogError($"Getting User Summary Failed {ex}");
-                var response = ApiResponse.Failure(-6, ex.ExtractError());
-                return StatusCode(500, response);
+                var response = ApiResponse.Failure(ResponseCodes.ExceptionCode, ex.ExtractError());
+                return StatusCode(StatusCodes.Status500InternalServerError, response);
             }
         }
 
@@ -133,7 +134,7 @@ namespace Ixtenex.Quantum.Api.Controllers
             {
                 if (id <= 0)
                 {
-                    return BadRequest(ApiResponse.Failure(-5, "Please provide a valid Id."));
+                    return BadRequest(ApiResponse.Failure(ResponseCodes.BadRequestCode, "Please provide a valid Id."));
                 }
 
                 var result = await _userService.GetUserDetails(id);
@@ -142,13 +143,13 @@ namespace Ixtenex.Quantum.Api.Controllers
             catch (SqlException sqlEx)
             {
                 _logger.LogError($"SQL Exception occurred {sqlEx}");
-                return BadRequest(ApiResponse.Failure(-4, sqlEx.ExtractError()));
+                return BadRequest(ApiResponse.Failure(ResponseCodes.SqlError, sqlEx.ExtractError()));
             }
             catch (Exception ex)
             {
                 _logger.LogError($"Getting User Details Failed {ex}");
-                var response = ApiResponse.Failure(-6, ex.ExtractError());
-                return StatusCode(500, response);
+                var response = ApiResponse.Failure(ResponseCodes.ExceptionCode, ex.ExtractError());
+                return StatusCode(StatusCodes.Status500InternalServerError, response);
             }
         }
 
@@ -186,7 +187,7 @@ namespace Ixtenex.Quantum.Api.Controllers
             catch (SqlException sqlEx)
             {
                 _logger.LogError($"SQL Exception occurred {sqlEx}");
-                return BadRequest(ApiResponse.Failure(-4, sqlEx.ExtractError()));
+                return BadRequest(ApiResponse.Failure(ResponseCodes.SqlError, sqlEx.ExtractError()));
             }
             catch (ArgumentException ex)
             {
@@ -196,8 +197,8 @@ namespace Ixtenex.Quantum.Api.Controllers
             catch (Exception ex)
             {
                 _logger.LogError($"Upserting User Failed {ex}");
-                var response = ApiResponse.Failure(-6, ex.ExtractError());
-                return StatusCode(500, response);
+                var response = ApiResponse.Failure(ResponseCodes.ExceptionCode, ex.ExtractError());
+                return StatusCode(StatusCodes.Status500InternalServerError, response);
             }
         }
 
@@ -209,7 +210,7 @@ namespace Ixtenex.Quantum.Api.Controllers
             {
                 if (id == null || id.Count == 0)
                 {
-                    return BadRequest(ApiResponse.Failure(-5, "Valid UserId(s) must be provided for deletion."));
+                    return BadRequest(ApiResponse.Failure(ResponseCodes.BadRequestCode, "Valid UserId(s) must be provided for deletion."));
                 }
 
                 var result = await _userService.DeleteUser(id);
@@ -233,13 +234,13 @@ namespace Ixtenex.Quantum.Api.Controllers
             catch (SqlException sqlEx)
             {
                 _logger.LogError($"SQL Exception occurred {sqlEx}");
-                return BadRequest(ApiResponse.Failure(-4, sqlEx.ExtractError()));
+                return BadRequest(ApiResponse.Failure(ResponseCodes.SqlError, sqlEx.ExtractError()));
             }
             catch (Exception ex)
             {
                 _logger.LogError($"Deleting User Failed {ex}");
-                var response = ApiResponse.Failure(-6, ex.ExtractError());
-                return StatusCode(500, response);
+                var response = ApiResponse.Failure(ResponseCodes.ExceptionCode, ex.ExtractError());
+                return StatusCode(StatusCodes.Status500InternalServerError, response);
             }
         }
 
@@ -251,7 +252,7 @@ namespace Ixtenex.Quantum.Api.Controllers
             {
                 if (type <= 0)
                 {
-                    return BadRequest(ApiResponse.Failure(-5, "Please provide a valid Type."));
+                    return BadRequest(ApiResponse.Failure(ResponseCodes.BadRequestCode, "Please provide a valid Type."));
                 }
 
                 var result = await _userService.GetTimeZone(type, search);                
@@ -260,13 +261,13 @@ namespace Ixtenex.Quantum.Api.Controllers
             catch (SqlException sqlEx)
             {
                 _logger.LogError($"SQL Exception occurred {sqlEx}");
-                return BadRequest(ApiResponse.Failure(-4, sqlEx.ExtractError()));
+                return BadRequest(ApiResponse.Failure(ResponseCodes.SqlError, sqlEx.ExtractError()));
             }
             catch (Exception ex)
             {
                 _logger.LogError($"Getting TimeZone Failed {ex}");
-                var response = ApiResponse.Failure(-6, ex.ExtractError());
-                return StatusCode(500, response);
+                var response = ApiResponse.Failure(ResponseCodes.ExceptionCode, ex.ExtractError());
+                return StatusCode(StatusCodes.Status500InternalServerError, response);
             }
         }
 
@@ -282,13 +283,13 @@ namespace Ixtenex.Quantum.Api.Controllers
             catch (SqlException sqlEx)
             {
                 _logger.LogError($"SQL Exception occurred {sqlEx}");
-                return BadRequest(ApiResponse.Failure(-4, sqlEx.ExtractError()));
+                return BadRequest(ApiResponse.Failure(ResponseCodes.SqlError, sqlEx.ExtractError()));
             }
             catch (Exception ex)
             {
                 _logger.LogError($"Getting Role Failed {ex}");
-                var response = ApiResponse.Failure(-6, ex.ExtractError());
-                return StatusCode(500, response);
+                var response = ApiResponse.Failure(ResponseCodes.ExceptionCode, ex.ExtractError());
+                return StatusCode(StatusCodes.Status500InternalServerError, response);
             }
         }
 
@@ -301,7 +302,7 @@ namespace Ixtenex.Quantum.Api.Controllers
                 if (userFiles.Count == 0 || id <= 0)
                 {
                     var invalidField = userFiles.Count == 0 ? "Please provide files." : "Please provide a valid UserId.";
-                    return BadRequest(ApiResponse.Failure(-5, invalidField));
+                    return BadRequest(ApiResponse.Failure(ResponseCodes.BadRequestCode, invalidField));
                 }
 
                 if (!ModelState.IsValid)
@@ -317,7 +318,7 @@ namespace Ixtenex.Quantum.Api.Controllers
                         return BadRequest(ApiResponse.Failure(0, result.Message, result.Result));
                     case ErrorType.Failed:
                     case ErrorType.Exception:
-                        return BadRequest(ApiResponse.Failure(-6, result.Message, result.Result));
+                        return BadRequest(ApiResponse.Failure(ResponseCodes.ExceptionCode, result.Message, result.Result));
                     default:
                         var successResponse = ApiResponse.Created(result.Message, result.Result);
                         return CreatedAtAction("UploadUserFiles", successResponse);
@@ -326,13 +327,13 @@ namespace Ixtenex.Quantum.Api.Controllers
             catch (SqlException sqlEx)
             {
                 _logger.LogError($"SQL Exception occurred {sqlEx}");
-                return BadRequest(ApiResponse.Failure(-4, sqlEx.ExtractError()));
+                return BadRequest(ApiResponse.Failure(ResponseCodes.SqlError, sqlEx.ExtractError()));
             }
             catch (Exception ex)
             {
                 _logger.LogError($"An error occurred while processing the file upload request {ex}");
-                var response = ApiResponse.Failure(-6, ex.ExtractError());
-                return StatusCode(500, response);
+                var response = ApiResponse.Failure(ResponseCodes.ExceptionCode, ex.ExtractError());
+                return StatusCode(StatusCodes.Status500InternalServerError, response);
             }
         }
 
@@ -364,13 +365,13 @@ namespace Ixtenex.Quantum.Api.Controllers
             catch (SqlException sqlEx)
             {
                 _logger.LogError($"SQL Exception occurred {sqlEx}");
-                return BadRequest(ApiResponse.Failure(-4, sqlEx.ExtractError()));
+                return BadRequest(ApiResponse.Failure(ResponseCodes.SqlError, sqlEx.ExtractError()));
             }
             catch (Exception ex)
             {
                 _logger.LogError($"Deleting User {deleteRequest.FieldType} Failed {ex}");
-                var response = ApiResponse.Failure(-6, ex.ExtractError());
-                return StatusCode(500, response);
+                var response = ApiResponse.Failure(ResponseCodes.ExceptionCode, ex.ExtractError());
+                return StatusCode(StatusCodes.Status500InternalServerError, response);
             }
         }
 
@@ -383,12 +384,12 @@ namespace Ixtenex.Quantum.Api.Controllers
                 if (string.IsNullOrEmpty(oldPassword) || string.IsNullOrEmpty(newPassword))
                 {
                     var invalidField = string.IsNullOrEmpty(oldPassword) ? "Please provide the old password." : "Please provide the new password.";
-                    return BadRequest(ApiResponse.Failure(-5, invalidField));
+                    return BadRequest(ApiResponse.Failure(ResponseCodes.BadRequestCode, invalidField));
                 }
 
                 if (oldPassword.Equals(newPassword))
                 {
-                    return BadRequest(ApiResponse.Failure(-5, $"New Password cannot be same as Old Password."));
+                    return BadRequest(ApiResponse.Failure(ResponseCodes.BadRequestCode, $"New Password cannot be same as Old Password."));
                 }
 
                 var result = await _userService.UpdatePassword(oldPassword, newPassword);
@@ -413,13 +414,13 @@ namespace Ixtenex.Quantum.Api.Controllers
             catch (SqlException sqlEx)
             {
                 _logger.LogError($"SQL Exception occurred {sqlEx}");
-                return BadRequest(ApiResponse.Failure(-4, sqlEx.ExtractError()));
+                return BadRequest(ApiResponse.Failure(ResponseCodes.SqlError, sqlEx.ExtractError()));
             }
             catch (Exception ex)
             {
                 _logger.LogError($"Updating Password Failed {ex}");
-                var response = ApiResponse.Failure(-6, ex.ExtractError());
-                return StatusCode(500, response);
+                var response = ApiResponse.Failure(ResponseCodes.ExceptionCode, ex.ExtractError());
+                return StatusCode(StatusCodes.Status500InternalServerError, response);
             }
         }
 
@@ -432,7 +433,7 @@ namespace Ixtenex.Quantum.Api.Controllers
                 if (string.IsNullOrEmpty(password) || userId <= 0)
                 {
                     var invalidField = string.IsNullOrEmpty(password) ? "Please provide the password." : "Please provide the userId.";
-                    return BadRequest(ApiResponse.Failure(-5, invalidField));
+                    return BadRequest(ApiResponse.Failure(ResponseCodes.BadRequestCode, invalidField));
                 }
 
                 var result = await _userService.UpdateOtherUserPassword(password, userId);
@@ -457,13 +458,13 @@ namespace Ixtenex.Quantum.Api.Controllers
             catch (SqlException sqlEx)
             {
                 _logger.LogError($"SQL Exception occurred {sqlEx}");
-                return BadRequest(ApiResponse.Failure(-4, sqlEx.ExtractError()));
+                return BadRequest(ApiResponse.Failure(ResponseCodes.SqlError, sqlEx.ExtractError()));
             }
             catch (Exception ex)
             {
                 _logger.LogError($"Updating User Password Failed {ex}");
-                var response = ApiResponse.Failure(-6, ex.ExtractError());
-                return StatusCode(500, response);
+                var response = ApiResponse.Failure(ResponseCodes.ExceptionCode, ex.ExtractError());
+                return StatusCode(StatusCodes.Status500InternalServerError, response);
             }
         }
 
@@ -501,7 +502,7 @@ namespace Ixtenex.Quantum.Api.Controllers
             catch (SqlException sqlEx)
             {
                 _logger.LogError($"SQL Exception occurred {sqlEx}");
-                return BadRequest(ApiResponse.Failure(-4, sqlEx.ExtractError()));
+                return BadRequest(ApiResponse.Failure(ResponseCodes.SqlError, sqlEx.ExtractError()));
             }
             catch (ArgumentException ex)
             {
@@ -511,8 +512,8 @@ namespace Ixtenex.Quantum.Api.Controllers
             catch (Exception ex)
             {
                 _logger.LogError($"Upserting User Failed {ex}");
-                var response = ApiResponse.Failure(-6, ex.ExtractError());
-                return StatusCode(500, response);
+                var response = ApiResponse.Failure(ResponseCodes.ExceptionCode, ex.ExtractError());
+                return StatusCode(StatusCodes.Status500InternalServerError, response);
             }
         }
     }

@@ -7,6 +7,7 @@ using Ixtenex.Service.Common.Extension;
 using Ixtenex.Service.Common.Services;
 using Ixtenex.Service.Common.UtilityManager;
 using Ixtenex.Service.Common.ApiResponse;
+using Ixtenex.Service.Common.Constants;
 using Ixtenex.Service.Common.Enums;
 using Microsoft.AspNetCore.Authorization;
 
@@ -49,7 +50,7 @@ namespace Ixtenex.Quantum.Api.Controllers
                     case ErrorType.ValidationError:
                         return BadRequest(ApiResponse.Failure(response.OutputId, response.OutputMessage));
                     case ErrorType.UnknownError:
-                        var unknownResponse = ApiResponse.Failure(-6, response.OutputMessage, response.OutputId);
+                        var unknownResponse = ApiResponse.Failure(ResponseCodes.ExceptionCode, response.OutputMessage, response.OutputId);
                         return CreatedAtAction("UpsertVendor", unknownResponse);
                     default:
                         var apiResponse = ApiResponse.Created(response.OutputMessage, response.OutputId);
@@ -60,13 +61,13 @@ namespace Ixtenex.Quantum.Api.Controllers
             catch (SqlException ex)
             {
                 _logger.LogError($"SQL Exception occurred {ex}");
-                return BadRequest(ApiResponse.Failure(-4, ex.ExtractError()));
+                return BadRequest(ApiResponse.Failure(ResponseCodes.SqlError, ex.ExtractError()));
             }
             catch (Exception ex)
             {
                 _logger.LogError($"Vendor Upsertion failed.{ex}");
-                var apiResponse = ApiResponse.Failure(-6, ex.ExtractError());
-                return StatusCode(500, apiResponse);
+                var apiResponse = ApiResponse.Failure(ResponseCodes.ExceptionCode, ex.ExtractError());
+                return StatusCode(StatusCodes.Status500InternalServerError, apiResponse);
 
             }
 
@@ -94,13 +95,13 @@ namespace Ixtenex.Quantum.Api.Controllers
             catch (SqlException ex)
             {
                 _logger.LogError($"SQL Exception occurred {ex}");
-                return BadRequest(ApiResponse.Failure(-4, ex.ExtractError()));
+                return BadRequest(ApiResponse.Failure(ResponseCodes.SqlError, ex.ExtractError()));
             }
             catch (Exception ex)
             {
                 _logger.LogError($"Checking if Vendor Email exists failed:{ex}");
-                var apiResponse = ApiResponse.Failure(-6, ex.ExtractError());
-                return StatusCode(500, apiResponse);
+                var apiResponse = ApiResponse.Failure(ResponseCodes.ExceptionCode, ex.ExtractError());
+                return StatusCode(StatusCodes.Status500InternalServerError, apiResponse);
             }
         }
 
@@ -125,7 +126,7 @@ namespace Ixtenex.Quantum.Api.Controllers
             catch (SqlException ex)
             {
                 _logger.LogError($"SQL Exception occurred For Tag Id:{tagListRequest.TagId}: {ex}");
-                return BadRequest(ApiResponse.Failure(-4, ex.ExtractError()));
+                return BadRequest(ApiResponse.Failure(ResponseCodes.SqlError, ex.ExtractError()));
             }
             catch (ArgumentException ex)
             {
@@ -135,8 +136,8 @@ namespace Ixtenex.Quantum.Api.Controllers
             catch (Exception ex)
             {
                 _logger.LogError($"Getting List Failed For Tag Id:{tagListRequest.TagId}: {ex}");
-                var apiResponse = ApiResponse.Failure(-6, ex.ExtractError());
-                return StatusCode(500, apiResponse);
+                var apiResponse = ApiResponse.Failure(ResponseCodes.ExceptionCode, ex.ExtractError());
+                return StatusCode(StatusCodes.Status500InternalServerError, apiResponse);
             }
         }
 
@@ -157,7 +158,7 @@ namespace Ixtenex.Quantum.Api.Controllers
                         _logger.LogError("Database error occurred: " + response.Message);
                         return BadRequest(ApiResponse.Failure(-1, Utils.ExtractMessage(response.Message), response.Result));
                     case ErrorType.UnknownError:
-                        return BadRequest(ApiResponse.Failure(-6, response.Message, response.Result));
+                        return BadRequest(ApiResponse.Failure(ResponseCodes.ExceptionCode, response.Message, response.Result));
                     case ErrorType.ValidationError:
                         return BadRequest(ApiResponse.Failure(0, response.Message, response.Result));
                     default:
@@ -169,13 +170,13 @@ namespace Ixtenex.Quantum.Api.Controllers
             catch (SqlException ex)
             {
                 _logger.LogError($"SQL Exception occurred {ex}");
-                return BadRequest(ApiResponse.Failure(-4, ex.ExtractError()));
+                return BadRequest(ApiResponse.Failure(ResponseCodes.SqlError, ex.ExtractError()));
             }
             catch (Exception ex)
             {
                 _logger.LogError($"An error occurred while processing the Vendor Attachment Upload request {ex}");
-                var apiResponse = ApiResponse.Failure(-6, ex.ExtractError());
-                return StatusCode(500, apiResponse);
+                var apiResponse = ApiResponse.Failure(ResponseCodes.ExceptionCode, ex.ExtractError());
+                return StatusCode(StatusCodes.Status500InternalServerError, apiResponse);
 
             }
 
@@ -192,7 +193,7 @@ namespace Ixtenex.Quantum.Api.Controllers
                     var error = deleteRequest.TransId <= 0 ? "Please provide a valid TransId." :
                             deleteRequest.DocType < 0 ? "Please provide a valid DocType." :
                             "Please provide a valid SlNo.";
-                    return BadRequest(ApiResponse.Failure(-5, error));
+                    return BadRequest(ApiResponse.Failure(ResponseCodes.BadRequestCode, error));
                 }
 
                 var response = await _vendorService.DeleteTransactionAttachments(deleteRequest);
@@ -211,13 +212,13 @@ namespace Ixtenex.Quantum.Api.Controllers
             catch (SqlException ex)
             {
                 _logger.LogError($"SQL Exception occurred {ex}");
-                return BadRequest(ApiResponse.Failure(-4, ex.ExtractError()));
+                return BadRequest(ApiResponse.Failure(ResponseCodes.SqlError, ex.ExtractError()));
             }
             catch (Exception ex)
             {
                 _logger.LogError($"Deleting Vendor Attachments Failed {ex}");
-                var apiResponse = ApiResponse.Failure(-6, ex.ExtractError());
-                return StatusCode(500, apiResponse);
+                var apiResponse = ApiResponse.Failure(ResponseCodes.ExceptionCode, ex.ExtractError());
+                return StatusCode(StatusCodes.Status500InternalServerError, apiResponse);
 
             }
 
@@ -242,13 +243,13 @@ namespace Ixtenex.Quantum.Api.Controllers
             catch (SqlException ex)
             {
                 _logger.LogError($"SQL Exception occurred: {ex}");
-                return BadRequest(ApiResponse.Failure(-4, ex.ExtractError()));
+                return BadRequest(ApiResponse.Failure(ResponseCodes.SqlError, ex.ExtractError()));
             }
             catch (Exception ex)
             {
                 _logger.LogError($"Getting Vendor Approval Pending List Failed: {ex}");
-                var apiResponse = ApiResponse.Failure(-6, ex.ExtractError());
-                return StatusCode(500, apiResponse);
+                var apiResponse = ApiResponse.Failure(ResponseCodes.ExceptionCode, ex.ExtractError());
+                return StatusCode(StatusCodes.Status500InternalServerError, apiResponse);
             }
         }
 
@@ -260,7 +261,7 @@ namespace Ixtenex.Quantum.Api.Controllers
             {
                 if (request.HeaderId_PR <= 0)
                 {
-                    return BadRequest(ApiResponse.Failure(-5, "Please provide PR."));
+                    return BadRequest(ApiResponse.Failure(ResponseCodes.BadRequestCode, "Please provide PR."));
                 }
 
                 var list = await _vendorService.GetPRVendorList(request);
@@ -276,13 +277,13 @@ namespace Ixtenex.Quantum.Api.Controllers
             catch (SqlException ex)
             {
                 _logger.LogError($"SQL Exception occurred: {ex}");
-                return BadRequest(ApiResponse.Failure(-4, ex.ExtractError()));
+                return BadRequest(ApiResponse.Failure(ResponseCodes.SqlError, ex.ExtractError()));
             }
             catch (Exception ex)
             {
                 _logger.LogError($"Getting PRVendor List Failed: {ex}");
-                var apiResponse = ApiResponse.Failure(-6, ex.ExtractError());
-                return StatusCode(500, apiResponse);
+                var apiResponse = ApiResponse.Failure(ResponseCodes.ExceptionCode, ex.ExtractError());
+                return StatusCode(StatusCodes.Status500InternalServerError, apiResponse);
             }
         }
 
@@ -301,12 +302,12 @@ namespace Ixtenex.Quantum.Api.Controllers
                 {
                     var error = request.Id <= 0 ? "Please provide a valid Id." :
                             "Please provide Status.";
-                    return BadRequest(ApiResponse.Failure(-5, error));
+                    return BadRequest(ApiResponse.Failure(ResponseCodes.BadRequestCode, error));
                 }
 
                 if (request.Status == 1 && string.IsNullOrEmpty(request.LoginLink))
                 {
-                    return BadRequest(ApiResponse.Failure(-5, "LoginLink Mandatory for Approval"));
+                    return BadRequest(ApiResponse.Failure(ResponseCodes.BadRequestCode, "LoginLink Mandatory for Approval"));
                 }
 
                 var response = await _vendorService.VendorApprove(request);
@@ -321,7 +322,7 @@ namespace Ixtenex.Quantum.Api.Controllers
                     case ErrorType.ValidationError:
                         return BadRequest(ApiResponse.Failure(response.OutputId, response.OutputMessage));
                     case ErrorType.UnknownError:
-                        var unknownResponse = ApiResponse.Failure(-6, response.OutputMessage, response.OutputId);
+                        var unknownResponse = ApiResponse.Failure(ResponseCodes.ExceptionCode, response.OutputMessage, response.OutputId);
                         return CreatedAtAction("VendorApprove", unknownResponse);
                     default:
                         var apiResponse = ApiResponse.Created(response.OutputMessage, response.OutputId);
@@ -332,13 +333,13 @@ namespace Ixtenex.Quantum.Api.Controllers
             catch (SqlException ex)
             {
                 _logger.LogError($"SQL Exception occurred {ex}");
-                return BadRequest(ApiResponse.Failure(-4, ex.ExtractError()));
+                return BadRequest(ApiResponse.Failure(ResponseCodes.SqlError, ex.ExtractError()));
             }
             catch (Exception ex)
             {
                 _logger.LogError($"Vendor Approval failed.{ex}");
-                var apiResponse = ApiResponse.Failure(-6, ex.ExtractError());
-                return StatusCode(500, apiResponse);
+                var apiResponse = ApiResponse.Failure(ResponseCodes.ExceptionCode, ex.ExtractError());
+                return StatusCode(StatusCodes.Status500InternalServerError, apiResponse);
 
             }
         }
