@@ -85,7 +85,7 @@ namespace Ixtenex.Quantum.Api.Services
             if (response.OutputId > 0 && _configuration.GetValue<bool>("FocusPosting:PostToFocus"))
             {
                 var token = _authenticationContext.GetToken();
-                var result = await _backgroundApiCaller.TriggerFocusPostingForGsg(response.OutputId, 1, request.BE.GetValueOrDefault(), request.Country, token);
+                var result = await _backgroundApiCaller.TriggerFocusPostingForGsg(response.OutputId, (int)GsgDocType.Order, request.BE.GetValueOrDefault(), request.Country, token);
                 // Only the exact status "Success" counts. Any other status returns
                 // ReferentialConstraintsFailed with the poster's message. The saved order's
                 // OutputId is kept, because the order stays saved either way.

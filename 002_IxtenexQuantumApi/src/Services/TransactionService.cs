@@ -334,7 +334,7 @@ namespace Ixtenex.Quantum.Api.Services
             if (request.Type == 4 && response.OutputId > 0 && _configuration.GetValue<bool>("FocusPosting:PostToFocus"))
             {
                 var token = _authenticationContext.GetToken();
-                var (result, message) = await _backgroundApiCaller.TriggerFocusPostingForResponse(response.OutputId, 4, request.BE, token);
+                var (result, message) = await _backgroundApiCaller.TriggerFocusPostingForResponse(response.OutputId, (int)DocType.PO, request.BE, token);
                 if (result != "Success")
                 {
                     return new RepositoryResponse { OutputMessage = message, Data = null, ErrorType = ErrorType.PartiallySuccessful, OutputId = response.OutputId };
