@@ -110,7 +110,7 @@ public class FileController : ControllerBase
             else
             {
                 _logger.LogError("Failed to upload one or more files");
-                return StatusCode(500, "Failed to upload one or more files");
+                return StatusCode(StatusCodes.Status500InternalServerError, "Failed to upload one or more files");
             }
         }
         catch (Exception ex)

@@ -18,7 +18,7 @@ public sealed class ApiResponse<T>
         return new ApiResponse<TResult>
         {
             Status = ResponseStatus.Success,
-            StatusCode = 200,
+            StatusCode = StatusCodes.Status200OK,
             Result = resultData
         };
     }
@@ -28,7 +28,7 @@ public sealed class ApiResponse<T>
         return new ApiResponse<TResult>
         {
             Status = ResponseStatus.Success,
-            StatusCode = 201,
+            StatusCode = StatusCodes.Status201Created,
             Result = resultData,
         };
     }
@@ -44,16 +44,16 @@ public sealed class ApiResponse
     public string? Message { get; set; }
     public object? Result { get; set; }
 
-    public static ApiResponse Success(object? data) => new() { StatusCode = 200, Result = data };
+    public static ApiResponse Success(object? data) => new() { StatusCode = StatusCodes.Status200OK, Result = data };
 
-    public static ApiResponse Created(string message, object? data = null) => new() { StatusCode = 201, Message = message, Result = data };
+    public static ApiResponse Created(string message, object? data = null) => new() { StatusCode = StatusCodes.Status201Created, Message = message, Result = data };
 
-    public static ApiResponse Delete(string? message) => new() { StatusCode = 200, Message = message };
+    public static ApiResponse Delete(string? message) => new() { StatusCode = StatusCodes.Status200OK, Message = message };
 
-    public static ApiResponse NotFound(string? message = null) => new() { Status = ResponseStatus.Failure, StatusCode = 404, Message = message };
+    public static ApiResponse NotFound(string? message = null) => new() { Status = ResponseStatus.Failure, StatusCode = StatusCodes.Status404NotFound, Message = message };
 
-    public static ApiResponse BadRequest(string message) => new() { Status = ResponseStatus.Failure, StatusCode = 400, Message = message };
+    public static ApiResponse BadRequest(string message) => new() { Status = ResponseStatus.Failure, StatusCode = StatusCodes.Status400BadRequest, Message = message };
 
     public static ApiResponse Failure(ErrorType errorType, string? message) =>
-        new() { Status = ResponseStatus.Failure, StatusCode = errorType == ErrorType.CONFLICT ? 409 : 400, Message = message };
+        new() { Status = ResponseStatus.Failure, StatusCode = errorType == ErrorType.CONFLICT ? StatusCodes.Status409Conflict : StatusCodes.Status400BadRequest, Message = message };
 }
