@@ -119,17 +119,16 @@ namespace Ixtenex.Quantum.Api.Controllers
                 switch (result.ErrorType)
                 {
                     // A stored-procedure rejection maps to 409 Conflict, and the procedure's own
-                    // output id becomes the error code. OutputId is cast without a null check, so
-                    // this branch relies on the service always setting it for procedure errors.
+                    // output id becomes the error code.
                     case ErrorType.ProcedureError:
-                        return Conflict(ApiResponse.Failure((int)result.OutputId!, result.OutputMessage));
+                        return Conflict(ApiResponse.Failure(result.OutputId, result.OutputMessage));
 
                     case ErrorType.DatabaseError:
                         _logger.LogError("Database error occurred: {Message}", result.OutputMessage);
                         // Database errors from the service come back as a result rather than an
                         // exception, so they are logged here; the message is shortened by
                         // Utils.ExtractMessage before it reaches the client.
-                        return BadRequest(ApiResponse.Failure((int)result.OutputId!, Utils.ExtractMessage(result.OutputMessage)));
+                        return BadRequest(ApiResponse.Failure(result.OutputId, Utils.ExtractMessage(result.OutputMessage)));
 
                     case ErrorType.InputDataValidationError:
 

@@ -32,7 +32,7 @@ namespace Ixtenex.Quantum.Api.Services
 
             if (mailDetails.Rows.Count <= 0) // No Email Found
             {
-                return (RepositoryResponse.PartialSuccess("Request Processed successfully: " + "Email Details Not found", ((ProcedureResponse)response).OutputId), false);
+                return (RepositoryResponse.PartialSuccess("Request Processed successfully: " + "Email Details Not found", response.OutputId), false);
             }
 
             var emailTemplate = _documentSettings.EmailTemplate;
@@ -77,7 +77,7 @@ namespace Ixtenex.Quantum.Api.Services
 
             if (sendEmails.Count == 0)
             {
-                return ((RepositoryResponse.PartialSuccess("Request Processed successfully: " + "Preparing Mail details Failed", ((ProcedureResponse)response).OutputId)), false);
+                return ((RepositoryResponse.PartialSuccess("Request Processed successfully: " + "Preparing Mail details Failed", response.OutputId)), false);
             }
 
             // All messages go out in one call, so one success flag covers the whole batch.
@@ -88,7 +88,7 @@ namespace Ixtenex.Quantum.Api.Services
 
             if (!sendEmailClient.Success)
             {
-                return ((RepositoryResponse.PartialSuccess("Request Processed successfully: " + "Sending Email Failed", ((ProcedureResponse)response).OutputId)), false);
+                return ((RepositoryResponse.PartialSuccess("Request Processed successfully: " + "Sending Email Failed", response.OutputId)), false);
             }
             return (null, true);
 

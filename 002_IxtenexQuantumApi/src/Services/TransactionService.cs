@@ -100,7 +100,7 @@ namespace Ixtenex.Quantum.Api.Services
                         // The caller's token is passed along so the background call can act for
                         // the same user.
                         var token = _authenticationContext.GetToken();
-                        _backgroundApiCaller.TriggerDeleteInFocus(Convert.ToInt32(id.Id), (int)request.DocType, request.BE, token);
+                        _backgroundApiCaller.TriggerDeleteInFocus(id.Id, (int)request.DocType, request.BE, token);
                     }
                 }
                 return response;

@@ -215,9 +215,9 @@ namespace Ixtenex.Quantum.Api.Services
 
             List<FileUploadResponse>? userFileResults = userFiles.Count != 0 ? await _fileService.UploadFiles(userFiles, fullPath) : [];
 
-            var fileNameInfo = (string?)((ProcedureResponse?)userFileResults?.FirstOrDefault(x => x.ErrorType == ErrorType.Success && x.FieldType == FieldType.File_Image))?.Data;
+            var fileNameInfo = (string?)userFileResults?.FirstOrDefault(x => x.ErrorType == ErrorType.Success && x.FieldType == FieldType.File_Image)?.Data;
 
-            var fileNameSignature = (string?)((ProcedureResponse?)userFileResults?.FirstOrDefault(x => x.ErrorType == ErrorType.Success && x.FieldType == FieldType.File_Signature))?.Data;
+            var fileNameSignature = (string?)userFileResults?.FirstOrDefault(x => x.ErrorType == ErrorType.Success && x.FieldType == FieldType.File_Signature)?.Data;
 
             if (IsFullyFailed(userFileResults!))
             {
