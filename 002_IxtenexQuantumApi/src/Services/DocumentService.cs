@@ -266,7 +266,7 @@ public class DocumentService : IDocumentService
         // A missing or non-numeric taxRate placeholder writes 0 rather than failing the export.
         // Placeholder keys are case-sensitive, so this must match the column name from the data
         // set exactly.
-        var taxRate = decimal.TryParse(replacements.GetValueOrDefault("<<taxRate>>"), out var result) ? result : 0;
+        var taxRate = decimal.TryParse(replacements.GetValueOrDefault("<<taxRate>>"), out var taxRateValue) ? taxRateValue : 0;
         worksheet.Cells[totalRow + 1, 15].Value = taxRate;
         worksheet.Cells[totalRow + 1, 15].Style.Numberformat.Format = "0.00%";
 
@@ -278,12 +278,12 @@ public class DocumentService : IDocumentService
         worksheet.Cells[totalRow + 2, 15].Style.Numberformat.Format = "#,##0.00";
 
         worksheet.Cells[totalRow + 3, 14].Value = "Shipping & Handling";
-        var shipping= decimal.TryParse(replacements.GetValueOrDefault("<<shipping>>"), out var sRes) ? sRes : 0;
+        var shipping= decimal.TryParse(replacements.GetValueOrDefault("<<shipping>>"), out var shippingValue) ? shippingValue : 0;
         worksheet.Cells[totalRow + 3, 15].Value = shipping;
         worksheet.Cells[totalRow + 3, 15].Style.Numberformat.Format = "#,##0.00";
         
         worksheet.Cells[totalRow + 4, 14].Value = "Other";
-        var other = decimal.TryParse(replacements.GetValueOrDefault("<<Other>>"), out var oRes) ? oRes : 0;
+        var other = decimal.TryParse(replacements.GetValueOrDefault("<<Other>>"), out var otherValue) ? otherValue : 0;
         worksheet.Cells[totalRow + 4, 15].Value = other;
         worksheet.Cells[totalRow + 4, 15].Style.Numberformat.Format = "#,##0.00";
         
@@ -334,33 +334,33 @@ public class DocumentService : IDocumentService
         worksheet.Protection.AllowSelectLockedCells = true;
         var totalRow = endRow + 1;
         worksheet.Cells[totalRow, 10].Value = "Gross Value";
-        var gross =  decimal.TryParse(replacements.GetValueOrDefault("<<Gross>>"), out var grossRes) ? grossRes : 0;
+        var gross =  decimal.TryParse(replacements.GetValueOrDefault("<<Gross>>"), out var grossValue) ? grossValue : 0;
         worksheet.Cells[totalRow, 11].Value = gross;
         worksheet.Cells[totalRow, 11].Style.Numberformat.Format = "#,##0.00";
         worksheet.Cells[totalRow, 11].Style.Font.Bold = true;
 
         worksheet.Cells[totalRow+1, 10].Value = "Tax Rate";
-        var taxRate =  decimal.TryParse(replacements.GetValueOrDefault("<<taxRate>>"), out var taxRes) ? taxRes : 0;
+        var taxRate =  decimal.TryParse(replacements.GetValueOrDefault("<<taxRate>>"), out var taxRateValue) ? taxRateValue : 0;
         worksheet.Cells[totalRow+1, 11].Value = taxRate;
         worksheet.Cells[totalRow+1, 11].Style.Numberformat.Format = "0.00%";
 
         worksheet.Cells[totalRow+2, 10].Value = "Tax";
-        var tax =  decimal.TryParse(replacements.GetValueOrDefault("<<tax>>"), out var txRes) ? txRes : 0;
+        var tax =  decimal.TryParse(replacements.GetValueOrDefault("<<tax>>"), out var taxValue) ? taxValue : 0;
         worksheet.Cells[totalRow+2, 11].Value = tax;
         worksheet.Cells[totalRow+2, 11].Style.Numberformat.Format = "#,##0.00";
 
         worksheet.Cells[totalRow+3, 10].Value = "Shipping & Handling";
-        var shipping = decimal.TryParse(replacements.GetValueOrDefault("<<Shipping>>"), out var shipRes) ? shipRes : 0;
+        var shipping = decimal.TryParse(replacements.GetValueOrDefault("<<Shipping>>"), out var shippingValue) ? shippingValue : 0;
         worksheet.Cells[totalRow+3, 11].Value = shipping;
         worksheet.Cells[totalRow+3, 11].Style.Numberformat.Format = "#,##0.00";
         
         worksheet.Cells[totalRow+4, 10].Value = "Other";
-        var other = decimal.TryParse(replacements.GetValueOrDefault("<<Other>>"), out var otRes) ? otRes : 0;
+        var other = decimal.TryParse(replacements.GetValueOrDefault("<<Other>>"), out var otherValue) ? otherValue : 0;
         worksheet.Cells[totalRow+4, 11].Value = other;
         worksheet.Cells[totalRow+4, 11].Style.Numberformat.Format = "#,##0.00";
         
         worksheet.Cells[totalRow+5, 10].Value = "Net Value";
-        var net = decimal.TryParse(replacements.GetValueOrDefault("<<Net>>"), out var netRes) ? netRes : 0;
+        var net = decimal.TryParse(replacements.GetValueOrDefault("<<Net>>"), out var netValue) ? netValue : 0;
         worksheet.Cells[totalRow+5, 11].Value = net;
         worksheet.Cells[totalRow+5, 11].Style.Numberformat.Format = "#,##0.00";
         worksheet.Cells[totalRow+5, 11].Style.Font.Bold = true;
