@@ -27,14 +27,14 @@ namespace Ixtenex.Quantum.Api.Clients
             // Field names use the index form SendMail[n].Field, so the position in SendMail
             // decides which message each part belongs to. Reordering or skipping an index would
             // attach parts to the wrong message.
-            for (var fileIndex = 0; fileIndex < requestModel.SendMail.Count; fileIndex++)
+            for (var mailIndex = 0; mailIndex < requestModel.SendMail.Count; mailIndex++)
             {
-                var item = requestModel.SendMail[fileIndex];
+                var item = requestModel.SendMail[mailIndex];
 
                 // StringContent rejects a null string, so every message must have Subject and Body
                 // set.
-                form.Add(new StringContent(item.Subject), $"SendMail[{fileIndex}].Subject");
-                form.Add(new StringContent(item.Body), $"SendMail[{fileIndex}].Body");
+                form.Add(new StringContent(item.Subject), $"SendMail[{mailIndex}].Subject");
+                form.Add(new StringContent(item.Body), $"SendMail[{mailIndex}].Body");
                 // A null recipient list adds no parts. Each address gets its own indexed field,
                 // e.g. To[0] and To[1].
                 if (item.To != null)
@@ -42,7 +42,7 @@ namespace Ixtenex.Quantum.Api.Clients
                     for (var i = 0; i < item.To.Count; i++)
                     {
                         form.Add(new StringContent(item.To[i]),
-                           $"SendMail[{fileIndex}].To[{i}]");
+                           $"SendMail[{mailIndex}].To[{i}]");
                     }
                 }
                 if (item.Cc != null)
@@ -50,7 +50,7 @@ namespace Ixtenex.Quantum.Api.Clients
                     for (var i = 0; i < item.Cc.Count; i++)
                     {
                         form.Add(new StringContent(item.Cc[i]),
-                           $"SendMail[{fileIndex}].Cc[{i}]");
+                           $"SendMail[{mailIndex}].Cc[{i}]");
                     }
                 }
 
@@ -59,7 +59,7 @@ namespace Ixtenex.Quantum.Api.Clients
                     for (var i = 0; i < item.Bcc.Count; i++)
                     {
                         form.Add(new StringContent(item.Bcc[i]),
-                           $"SendMail[{fileIndex}].Bcc[{i}]");
+                           $"SendMail[{mailIndex}].Bcc[{i}]");
                     }
                 }
 
@@ -82,7 +82,7 @@ namespace Ixtenex.Quantum.Api.Clients
                         // every attachment must carry a valid one.
                         fileContent.Headers.ContentType = new MediaTypeHeaderValue(file.ContentType);
 
-                        form.Add(fileContent, $"SendMail[{fileIndex}].Attachments", file.FileName);
+                        form.Add(fileContent, $"SendMail[{mailIndex}].Attachments", file.FileName);
                     }
                 }
             }

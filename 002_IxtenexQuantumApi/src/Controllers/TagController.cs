@@ -41,14 +41,14 @@ namespace Ixtenex.Quantum.Api.Controllers
                 {
                     return HandleModelValidation();
                 }
-                var query = await _tagService.GetTagList(tagListRequest);
+                var result = await _tagService.GetTagList(tagListRequest);
 
                 // A null result is reported as a not-found body inside a 200 response, not as HTTP
                 // 404; callers must check the response code in the body.
-                if (query is null)
+                if (result is null)
                     return Ok(ApiResponse.NotFound());
 
-                return Ok(ApiResponse.Success(query));
+                return Ok(ApiResponse.Success(result));
             }
             catch (SqlException ex)
             {
@@ -84,12 +84,12 @@ namespace Ixtenex.Quantum.Api.Controllers
                 {
                     return BadRequest(ApiResponse.Failure(ResponseCodes.BadRequestCode, "Please provide Product."));
                 }
-                var query = await _tagService.GetProductUnit(request);
+                var result = await _tagService.GetProductUnit(request);
 
-                if (query is null)
+                if (result is null)
                     return Ok(ApiResponse.NotFound());
 
-                return Ok(ApiResponse.Success(query));
+                return Ok(ApiResponse.Success(result));
             }
             catch (SqlException ex)
             {
@@ -112,12 +112,12 @@ namespace Ixtenex.Quantum.Api.Controllers
             {
                 // No input check is made here or in GetProductRate and GetProducts; every request
                 // value is passed to the service as it is.
-                var query = await _tagService.GetStock(request);
+                var result = await _tagService.GetStock(request);
 
-                if (query is null)
+                if (result is null)
                     return Ok(ApiResponse.NotFound());
 
-                return Ok(ApiResponse.Success(query));
+                return Ok(ApiResponse.Success(result));
             }
             catch (SqlException ex)
             {
@@ -145,12 +145,12 @@ namespace Ixtenex.Quantum.Api.Controllers
                     return BadRequest(ApiResponse.Failure(ResponseCodes.BadRequestCode, "Please provide TagId."));
                 }
                 
-                var query = await _tagService.GetMasterDetails(request);
+                var result = await _tagService.GetMasterDetails(request);
 
-                if (query is null)
+                if (result is null)
                     return Ok(ApiResponse.NotFound());
 
-                return Ok(ApiResponse.Success(query));
+                return Ok(ApiResponse.Success(result));
             }
             catch (SqlException ex)
             {
@@ -171,12 +171,12 @@ namespace Ixtenex.Quantum.Api.Controllers
         {
             try
             {
-                var query = await _tagService.GetProductRate(request);
+                var result = await _tagService.GetProductRate(request);
 
-                if (query is null)
+                if (result is null)
                     return Ok(ApiResponse.NotFound());
 
-                return Ok(ApiResponse.Success(query));
+                return Ok(ApiResponse.Success(result));
             }
             catch (SqlException ex)
             {
@@ -197,13 +197,13 @@ namespace Ixtenex.Quantum.Api.Controllers
         {
             try
             {
-                var query = await _tagService.GetProducts(summaryRequest);
+                var result = await _tagService.GetProducts(summaryRequest);
 
-                if (query is null)
+                if (result is null)
                     return Ok(ApiResponse.NotFound());
 
                 // This is the only read endpoint that adds a message to its success response.
-                return Ok(ApiResponse.Success(query, "Products retrieved."));
+                return Ok(ApiResponse.Success(result, "Products retrieved."));
             }
             catch (SqlException ex)
             {
@@ -224,12 +224,12 @@ namespace Ixtenex.Quantum.Api.Controllers
         {
             try
             {
-                var query = await _tagService.GetSubcategoryByCategory(be, category);
+                var result = await _tagService.GetSubcategoryByCategory(be, category);
 
-                if (query is null)
+                if (result is null)
                     return Ok(ApiResponse.NotFound());
 
-                return Ok(ApiResponse.Success(query));
+                return Ok(ApiResponse.Success(result));
             }
             catch (SqlException ex)
             {
@@ -312,12 +312,12 @@ namespace Ixtenex.Quantum.Api.Controllers
                     return BadRequest(ApiResponse.Failure(ResponseCodes.BadRequestCode, "Please provide valid Id."));
                 }
 
-                var query = await _tagService.GetAddressDetails(request);
+                var result = await _tagService.GetAddressDetails(request);
 
-                if (query is null)
+                if (result is null)
                     return Ok(ApiResponse.NotFound());
 
-                return Ok(ApiResponse.Success(query));
+                return Ok(ApiResponse.Success(result));
             }
             catch (SqlException ex)
             {

@@ -153,11 +153,11 @@ namespace Ixtenex.Quantum.Api.Repositories
             {
                 // Order lines go as a table-valued parameter, or null when there are none.
                 // CreateSqlParametersAsync adds the remaining request fields to this list.
-                DataTable? idCollection = request.Body?.Count > 0 ? Utils.ToTableValuedParameter(request.Body) : null;
+                DataTable? orderBody = request.Body?.Count > 0 ? Utils.ToTableValuedParameter(request.Body) : null;
 
                 List<SqlParameter> parameters = new()
                 {
-                    new SqlParameter("@t_type_OrderBody", idCollection),
+                    new SqlParameter("@t_type_OrderBody", orderBody),
                     new SqlParameter("@ChannelId", await _authenticationContext.GetChannelId()),
                 };
 

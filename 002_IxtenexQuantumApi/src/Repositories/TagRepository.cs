@@ -82,7 +82,7 @@ namespace Ixtenex.Quantum.Api.Repositories
             {
                 // This placeholder table is discarded once the procedure call returns its own
                 // DataTable.
-                var tagListDt = new DataTable(); // Initialize a new DataTable object to store the results
+                var result = new DataTable(); // Initialize a new DataTable object to store the results
 
                 var parameters = new List<SqlParameter>
                 {
@@ -92,8 +92,8 @@ namespace Ixtenex.Quantum.Api.Repositories
                     new SqlParameter("@User", await _authenticationContext.GetUserId())
                 };
                 // Execute the stored procedure to get the product units
-                tagListDt = await _commonEntityService.ExecuteAndFetchDataTable(TagScripts.GetProductUnitProcedure(), parameters.ToArray(), false);
-                return tagListDt; // Return the resulting DataTable
+                result = await _commonEntityService.ExecuteAndFetchDataTable(TagScripts.GetProductUnitProcedure(), parameters.ToArray(), false);
+                return result; // Return the resulting DataTable
             }
             catch (Exception ex)
             {
@@ -109,7 +109,7 @@ namespace Ixtenex.Quantum.Api.Repositories
         {
             try
             {
-                var tagListDt = new DataTable(); // Initialize a new DataTable object to store the results
+                var result = new DataTable(); // Initialize a new DataTable object to store the results
                 var userId = await _authenticationContext.GetUserId(); // Get the user ID from the authentication context
                 var parameters = new List<SqlParameter>
                 {
@@ -120,9 +120,9 @@ namespace Ixtenex.Quantum.Api.Repositories
                 };
 
                 // Execute the stored procedure to get the stock details
-                tagListDt = await _commonEntityService.ExecuteAndFetchDataTable(TagScripts.GetStockProcedure(), parameters.ToArray(), false);
+                result = await _commonEntityService.ExecuteAndFetchDataTable(TagScripts.GetStockProcedure(), parameters.ToArray(), false);
 
-                return tagListDt; // Return the resulting DataTable
+                return result; // Return the resulting DataTable
             }
             catch (Exception ex)
             {
@@ -139,7 +139,7 @@ namespace Ixtenex.Quantum.Api.Repositories
         {
             try
             {
-                var tagListDt = new DataTable(); // Initialize a new DataTable object to store the results
+                var result = new DataTable(); // Initialize a new DataTable object to store the results
                 var userId = await _authenticationContext.GetUserId(); // Get the user ID from the authentication context
                 var parameters = new List<SqlParameter>
                 {
@@ -150,9 +150,9 @@ namespace Ixtenex.Quantum.Api.Repositories
                 };
 
                 // Execute the stored procedure to get the master details
-                tagListDt = await _commonEntityService.ExecuteAndFetchDataTable(TagScripts.GetMasterDetailsProcedure(), parameters.ToArray(), false);
+                result = await _commonEntityService.ExecuteAndFetchDataTable(TagScripts.GetMasterDetailsProcedure(), parameters.ToArray(), false);
 
-                return tagListDt; // Return the resulting DataTable
+                return result; // Return the resulting DataTable
             }
             catch (Exception ex)
             {
@@ -168,7 +168,7 @@ namespace Ixtenex.Quantum.Api.Repositories
         {
             try
             {
-                var tagListDt = new DataTable(); // Initialize a new DataTable object to store the results
+                var result = new DataTable(); // Initialize a new DataTable object to store the results
                 var userId = await _authenticationContext.GetUserId(); // Get the user ID from the authentication context
                 var parameters = new List<SqlParameter>
                 {
@@ -180,8 +180,8 @@ namespace Ixtenex.Quantum.Api.Repositories
                     new SqlParameter("@Currency", request.Currency), // Add the currency parameter
                 };
                 // Execute the stored procedure to get the product rate
-                tagListDt = await _commonEntityService.ExecuteAndFetchDataTable(TagScripts.GetProductRateProcedure(), parameters.ToArray(), false);
-                return tagListDt; // Return the resulting DataTable
+                result = await _commonEntityService.ExecuteAndFetchDataTable(TagScripts.GetProductRateProcedure(), parameters.ToArray(), false);
+                return result; // Return the resulting DataTable
             }
             catch (Exception ex)
             {
@@ -200,7 +200,7 @@ namespace Ixtenex.Quantum.Api.Repositories
                 // This value is overwritten by the procedure call below. Unlike the other tag
                 // queries, this method uses FetchDataTableFromProcedure, whose result is checked
                 // for null before use.
-                DataTable tagListDt = new(); // Initialize a new DataTable object to store the results
+                DataTable result = new(); // Initialize a new DataTable object to store the results
                 var userId = await _authenticationContext.GetUserId(); // Get the user ID from the authentication context
                 var parameters = new List<SqlParameter>
                 {
@@ -213,19 +213,19 @@ namespace Ixtenex.Quantum.Api.Repositories
                 };
 
                 // Execute the stored procedure to get the product summary
-                tagListDt = await _commonEntityService.FetchDataTableFromProcedure(TagScripts.GetProductsSummaryProcedure(), parameters.ToArray());
+                result = await _commonEntityService.FetchDataTableFromProcedure(TagScripts.GetProductsSummaryProcedure(), parameters.ToArray());
                 // A null result from the procedure is reported to the caller as an
                 // ArgumentException carrying the "Record(s) Not Found" message.
-                if (tagListDt == null)
+                if (result == null)
                 {
                     throw new ArgumentException("Record(s) Not Found");
                 }
-                else if (tagListDt.Rows.Count == 0)
+                else if (result.Rows.Count == 0)
                 {
                     // An empty result still carries its column schema. Every column is made
                     // nullable so that a row of all nulls can be added without violating column
                     // constraints.
-                    foreach (DataColumn column in tagListDt.Columns)
+                    foreach (DataColumn column in result.Columns)
                     {
                         column.AllowDBNull = true;
                     }
@@ -233,12 +233,12 @@ namespace Ixtenex.Quantum.Api.Repositories
                     // whose properties are all null, instead of an empty array, so the consumer
                     // still sees the column names. For example, columns Id and Name give
                     // [{"Id":null,"Name":null}].
-                    DataRow newRow = tagListDt.NewRow();
-                    tagListDt.Rows.Add(newRow);
+                    DataRow newRow = result.NewRow();
+                    result.Rows.Add(newRow);
                 }
                 // The DataTable is serialized with Newtonsoft.Json, which writes each row as an
                 // object keyed by column name.
-                string json = JsonConvert.SerializeObject(tagListDt);
+                string json = JsonConvert.SerializeObject(result);
 
                 return json; // Return the serialized DataTable
             }
@@ -258,7 +258,7 @@ namespace Ixtenex.Quantum.Api.Repositories
         {
             try
             {
-                var tagListDt = new DataTable(); // Initialize a new DataTable object to store the results
+                var result = new DataTable(); // Initialize a new DataTable object to store the results
                 var userId = await _authenticationContext.GetUserId(); // Get the user ID from the authentication context
                 var parameters = new List<SqlParameter>
                 {
@@ -268,9 +268,9 @@ namespace Ixtenex.Quantum.Api.Repositories
                 };
 
                 // Execute the stored procedure to get the subcategories
-                tagListDt = await _commonEntityService.ExecuteAndFetchDataTable(TagScripts.GetSubcategoryByCategoryProcedure(), parameters.ToArray(), false);
+                result = await _commonEntityService.ExecuteAndFetchDataTable(TagScripts.GetSubcategoryByCategoryProcedure(), parameters.ToArray(), false);
 
-                return tagListDt; // Return the resulting DataTable
+                return result; // Return the resulting DataTable
             }
             catch (Exception ex)
             {
@@ -317,7 +317,7 @@ namespace Ixtenex.Quantum.Api.Repositories
         {
             try
             {
-                var tagListDt = new DataTable(); // Initialize a new DataTable object to store the results
+                var result = new DataTable(); // Initialize a new DataTable object to store the results
                 var userId = await _authenticationContext.GetUserId(); // Get the user ID from the authentication context
                 var parameters = new List<SqlParameter>
                 {
@@ -328,9 +328,9 @@ namespace Ixtenex.Quantum.Api.Repositories
                 };
 
                 // Execute the stored procedure to get the address details
-                tagListDt = await _commonEntityService.ExecuteAndFetchDataTable(TagScripts.GetAddressProcedure(), parameters.ToArray(), false);
+                result = await _commonEntityService.ExecuteAndFetchDataTable(TagScripts.GetAddressProcedure(), parameters.ToArray(), false);
 
-                return tagListDt; // Return the resulting DataTable
+                return result; // Return the resulting DataTable
             }
             catch (Exception ex)
             {

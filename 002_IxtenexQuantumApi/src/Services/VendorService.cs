@@ -92,12 +92,12 @@ namespace Ixtenex.Quantum.Api.Services
         /// <summary>
         /// Fetches the list of vendors who are pending approval.
         /// </summary>
-        /// <param name="type">Type indicator for filtering vendor records.</param>
+        /// <param name="be">Business entity of the vendor records.</param>
         /// <param name="search"> Search filter for user name.</param>
         /// <returns>A DataTable containing vendors awaiting approval.</returns>
-        public async Task<DataTable> GetVendorApprovalPending(int type, string search)
+        public async Task<DataTable> GetVendorApprovalPending(int be, string search)
         {
-            return await _vendorRepository.GetVendorApprovalPending(type, search);
+            return await _vendorRepository.GetVendorApprovalPending(be, search);
         }
 
         /// <summary>
@@ -175,9 +175,9 @@ namespace Ixtenex.Quantum.Api.Services
                 fileUploadDetails.AddRange(_mapper.Map<List<MultiFileUploadDetails>>(uploadResult!.Where(x => x.ErrorType == ErrorType.Failed)));
             }
 
-            var query = _mapper.Map<List<AttachmentTableType>>(uploadResult!.Where(x => x.Data != null));
+            var successUploads = _mapper.Map<List<AttachmentTableType>>(uploadResult!.Where(x => x.Data != null));
 
-            var response = await _vendorRepository.UpdateTransactionAttachments(request, query);
+            var response = await _vendorRepository.UpdateTransactionAttachments(request, successUploads);
 
             fileUploadDetails.Add(_mapper.Map<MultiFileUploadDetails>(response));
 
