@@ -57,8 +57,7 @@ namespace Ixtenex.Quantum.Api.Repositories
                 // one user can ask for figures of different units.
                 sqlParameter.Add(new("@BE", dashBoard.Be));
 
-                var query = await _commonEntityService.ExecuteScalar<string>(DashBoardScripts.GetDashboardDetailsProcedure(), sqlParameter.ToArray(), true);
-                result = query;
+                result = await _commonEntityService.ExecuteScalar<string>(DashBoardScripts.GetDashboardDetailsProcedure(), sqlParameter.ToArray(), true);
 
                 return result;
 
@@ -88,8 +87,7 @@ namespace Ixtenex.Quantum.Api.Repositories
                 sqlParameter.Add(new("@ChannelId", await _authenticationContext.GetChannelId()));
                 sqlParameter.Add(new("@User", await _authenticationContext.GetUserId()));
 
-                var query = await _commonEntityService.ExecuteAndFetchDataTable(DashBoardScripts.GetNotificationProcedure(), sqlParameter.ToArray(), true);
-                result = query;
+                result = await _commonEntityService.ExecuteAndFetchDataTable(DashBoardScripts.GetNotificationProcedure(), sqlParameter.ToArray(), true);
 
                 return result;
 
@@ -156,8 +154,7 @@ namespace Ixtenex.Quantum.Api.Repositories
                 sqlParameter.Add(new("@ChannelId", await _authenticationContext.GetChannelId()));
                 sqlParameter.Add(new("@User", await _authenticationContext.GetUserId()));
 
-                var query = await _commonEntityService.ExecuteAndFetchDataTable(DashBoardScripts.GetAllNotificationProcedure(), sqlParameter.ToArray(), true);
-                result = query;
+                result = await _commonEntityService.ExecuteAndFetchDataTable(DashBoardScripts.GetAllNotificationProcedure(), sqlParameter.ToArray(), true);
 
                 return result;
             }

@@ -46,8 +46,7 @@ namespace Ixtenex.Quantum.Api.Repositories
                     new("@User", userId),
                    
                 };               
-                var query = await _commonEntityService.ExecuteAndFetchDataset(DocumentScripts.GetExcelDetailsProcedure(docType), sqlParameter.ToArray(), true);
-                result = query;
+                result = await _commonEntityService.ExecuteAndFetchDataset(DocumentScripts.GetExcelDetailsProcedure(docType), sqlParameter.ToArray(), true);
 
                 return result;
 
@@ -78,9 +77,7 @@ namespace Ixtenex.Quantum.Api.Repositories
                 // channel.
                 sqlParameter.Add(new("@EntityId", await _authenticationContext.GetEntityId()));
 
-               var entity = await _commonEntityService.GetAllEntitiesAsync<ExcelFieldMap>(DocumentScripts.GetImportFieldsProcedure(), sqlParameter.ToArray());
-
-               return entity;
+               return await _commonEntityService.GetAllEntitiesAsync<ExcelFieldMap>(DocumentScripts.GetImportFieldsProcedure(), sqlParameter.ToArray());
                
             }
             catch (Exception ex)
@@ -107,8 +104,7 @@ namespace Ixtenex.Quantum.Api.Repositories
 
                 sqlParameter.Add(new("@UserId", await _authenticationContext.GetUserId()));
                 sqlParameter.Add(new("@EntityId", await _authenticationContext.GetEntityId()));
-                var result = await _commonEntityService.ExecuteProcedure(DocumentScripts.GetClearImportTableProcedure(), sqlParameter.ToArray());
-                return result;
+                return await _commonEntityService.ExecuteProcedure(DocumentScripts.GetClearImportTableProcedure(), sqlParameter.ToArray());
             }
             catch (Exception ex)
             {
@@ -181,8 +177,7 @@ namespace Ixtenex.Quantum.Api.Repositories
                     new("@User", await _authenticationContext.GetUserId()),
                   
                 };
-                var query = await _commonEntityService.ExecuteAndFetchDataTable(DocumentScripts.GetExcelBodyDataProcedure(docType), sqlParameter.ToArray(), true);
-                result = query;
+                result = await _commonEntityService.ExecuteAndFetchDataTable(DocumentScripts.GetExcelBodyDataProcedure(docType), sqlParameter.ToArray(), true);
 
                 return result;
 
@@ -213,8 +208,7 @@ namespace Ixtenex.Quantum.Api.Repositories
                 sqlParameter.Add(new("@User", await _authenticationContext.GetUserId()));
                 sqlParameter.Add(new("@ChannelId", await _authenticationContext.GetChannelId()));
 
-                var query = await _commonEntityService.ExecuteAndFetchDataset(DocumentScripts.GetPdfDetailsProcedure(docType), sqlParameter.ToArray(), true);
-                result = query;
+                result = await _commonEntityService.ExecuteAndFetchDataset(DocumentScripts.GetPdfDetailsProcedure(docType), sqlParameter.ToArray(), true);
 
                 return result;
 

@@ -70,8 +70,7 @@ namespace Ixtenex.Quantum.Api.Repositories
                     }
                     result.Rows.Add(result.NewRow());
                 }
-                string jsonString = JsonConvert.SerializeObject(result);
-                return jsonString;
+                return JsonConvert.SerializeObject(result);
             }
             catch (Exception ex)
             {

@@ -238,9 +238,7 @@ namespace Ixtenex.Quantum.Api.Repositories
                 }
                 // The DataTable is serialized with Newtonsoft.Json, which writes each row as an
                 // object keyed by column name.
-                string json = JsonConvert.SerializeObject(result);
-
-                return json; // Return the serialized DataTable
+                return JsonConvert.SerializeObject(result); // Return the serialized DataTable
             }
             catch (Exception ex)
             {

@@ -96,8 +96,7 @@ namespace Ixtenex.Quantum.Api.Repositories
                     new SqlParameter("@OutMsg", SqlDbType.NVarChar,500) { Direction = ParameterDirection.Output }
                 ];
 
-                ProcedureResponse result = await _defaultEntityService.ExecuteProcedureWithResult(VendorScripts.CheckVendorEmailProcedure(), parameters.ToArray());
-                return result;
+                return await _defaultEntityService.ExecuteProcedureWithResult(VendorScripts.CheckVendorEmailProcedure(), parameters.ToArray());
             }
             catch (Exception ex)
             {

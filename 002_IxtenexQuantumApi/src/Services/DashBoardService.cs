@@ -24,14 +24,12 @@ namespace Ixtenex.Quantum.Api.Services
         /// </summary>
         public async Task<string> GetDashBoardDetails(DashBoardRequest dashBoard)
         {
-            var result = await _dashBoardRepository.GetDashBoardDetails(dashBoard);
-            return result;
+            return await _dashBoardRepository.GetDashBoardDetails(dashBoard);
         }
 
         public async Task<DataTable> GetNotification(int be, int type)
         {
-            var result = await _dashBoardRepository.GetNotification(be, type);
-            return result;
+            return await _dashBoardRepository.GetNotification(be, type);
         }
 
         /// <summary>
@@ -41,21 +39,18 @@ namespace Ixtenex.Quantum.Api.Services
         public async Task<RepositoryResponse> UpdateNotification(UpdateNotificationRequest request)
         {
 
-            var result = await _dashBoardRepository.UpdateNotification(request);
-            return result;
+            return await _dashBoardRepository.UpdateNotification(request);
         }
         public async Task<DataTable> GetAllNotification(int be)
         {
 
-            var result = await _dashBoardRepository.GetAllNotification(be);
-            return result;
+            return await _dashBoardRepository.GetAllNotification(be);
         }
 
         public async Task<RepositoryResponse> UpdateNotificationStatus(UpdateNotificationRequest request)
         {
 
-            var result = await _dashBoardRepository.UpdateNotificationStatus(request);
-            return result;
+            return await _dashBoardRepository.UpdateNotificationStatus(request);
         }
     }
 }

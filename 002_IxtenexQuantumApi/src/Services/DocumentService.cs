@@ -38,8 +38,7 @@ public class DocumentService : IDocumentService
     {
         var excelDetails = await _documentRepository.GetExcelDetails(headerId, be, docType);
         var  (replacements,bodyData) = await GetPlaceholders(excelDetails);
-        var path = await GenerateExcel(replacements, bodyData,docType);
-        return path;
+        return await GenerateExcel(replacements, bodyData,docType);
     }
     
     private async Task<(Dictionary<string, string> replacements, DataTable bodyData)> GetPlaceholders(DataSet excelDetails)
@@ -150,8 +149,7 @@ public class DocumentService : IDocumentService
             // The saved file lives under DocumentPath, and the returned path is built from
             // GetDocumentPath with the same database and file name, so the two roots must map to
             // the same folder.
-            var pdfFilePath = Path.Combine(_documentSettings.GetDocumentPath,database, fileName);
-            return pdfFilePath;
+            return Path.Combine(_documentSettings.GetDocumentPath,database, fileName);
         }
         catch (Exception ex)
         {
@@ -455,9 +453,7 @@ public class DocumentService : IDocumentService
         await _documentRepository.ClearImportTable(docType);
         await _documentRepository.BulkInsertData(itemTable, docType,false);
         
-        var response = await _documentRepository.ImportExcel(docType,uploadFileResult.Data.ToString());                                                        
-        
-        return response;
+        return await _documentRepository.ImportExcel(docType,uploadFileResult.Data.ToString());
     }
     
     private static DataTable ReadHeaderFields(ExcelWorksheet sheet, IEnumerable<ExcelFieldMap> mappings, int userId)
@@ -631,9 +627,7 @@ public class DocumentService : IDocumentService
 
         await _documentRepository.ClearImportTable(docType);
         await _documentRepository.BulkInsertData(itemTable, docType,false);
-        var data = await _documentRepository.GetExcelBodyData(docType);
-        
-        return data;
+        return await _documentRepository.GetExcelBodyData(docType);
     }
     
     private DataTable ExtractItemRows(ExcelWorksheet sheet, IEnumerable<ExcelFieldMap> mappings,int userId,string rfqNo)
@@ -694,8 +688,7 @@ public class DocumentService : IDocumentService
             ["ChannelId"] =  (await _authenticationContext.GetChannelId()).ToString()
         };
         
-        var path = await GeneratePdfFromRdl(docType, response, parameters);
-        return path;
+        return await GeneratePdfFromRdl(docType, response, parameters);
     }
     
     private async Task<string> GeneratePdfFromRdl(DocType docType,DataSet data,Dictionary<string, string>? parameters = null,string? pdfName = null)

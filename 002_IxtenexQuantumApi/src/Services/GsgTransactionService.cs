@@ -61,21 +61,18 @@ namespace Ixtenex.Quantum.Api.Services
 
             // The repository runs only on a cache miss. Page, size and search are passed to the
             // cache call rather than to the query.
-            var data = await _cache.GetOrExecute(
+            return await _cache.GetOrExecute(
                    cacheKey,
                    async () =>
                    {
-                       string result = await _transactionRepository.GetTransactionSummary(summaryRequest.DocType,summaryRequest.Be);
-                       return result;
+                       return await _transactionRepository.GetTransactionSummary(summaryRequest.DocType,summaryRequest.Be);
                    },
                    summaryRequest.PageNumber, summaryRequest.PageSize, timeLimit, "", summaryRequest.Search
                );
-            return data;
         }
         public async Task<DataSet> GetTransactionDetails(int id, GsgDocType docType, int be)
         {
-            var result = await _transactionRepository.GetTransactionDetails(id, docType, be);
-            return result;
+            return await _transactionRepository.GetTransactionDetails(id, docType, be);
         }
         public async Task<RepositoryResponse> UpsertOrder(OrderRequest request)
         {
@@ -116,8 +113,7 @@ namespace Ixtenex.Quantum.Api.Services
 
             try
             {
-                RepositoryResponse result = await _transactionRepository.DeleteTransaction(request);
-                return result;
+                return await _transactionRepository.DeleteTransaction(request);
             }
             catch (Exception ex)
             {
@@ -130,13 +126,11 @@ namespace Ixtenex.Quantum.Api.Services
         }
         public async Task<RepositoryResponse> UpsertWishList(WishListRequest request)
         {
-            RepositoryResponse response = await _transactionRepository.UpsertWishList(request);
-            return response;
+            return await _transactionRepository.UpsertWishList(request);
         }
         public async Task<RepositoryResponse> UpsertCart(CartRequest request)
         {
-            RepositoryResponse response = await _transactionRepository.UpsertCart(request);
-            return response;
+            return await _transactionRepository.UpsertCart(request);
         }
     }
 }

@@ -18,35 +18,29 @@ namespace Ixtenex.Quantum.Api.Services
 
         public async Task<object> GetQuotationReport(QuotationReport report)
         {
-            var result = await _reportRepository.GetQuotationReport(report);
-            return result;
+            return await _reportRepository.GetQuotationReport(report);
         }
 
         public async Task<object> GetPurchaseOrderReport(PurchaseOrderReport report)
         {
-            var result = await _reportRepository.GetPurchaseOrderReport(report);
-            return result;
+            return await _reportRepository.GetPurchaseOrderReport(report);
         }
 
         public async Task<object> GetRFQReport(RFQReport report)
         {
-            var result = await _reportRepository.GetRFQReport(report);
-            return result;
+            return await _reportRepository.GetRFQReport(report);
         }
         public async Task<object> GetPurchaseRequestReport(PurchaseRequestReport report)
         {
-            var result = await _reportRepository.GetPurchaseRequestReport(report);
-            return result;
+            return await _reportRepository.GetPurchaseRequestReport(report);
         }
         public async Task<object> GetVendorStatementReport(VendorStatementReport report)
         {
-            var result = await _reportRepository.GetVendorStatementReport(report);
-            return result;
+            return await _reportRepository.GetVendorStatementReport(report);
         }
         public async Task<object> GetLogReport(LogReport report)
         {
-            var result = await _reportRepository.GetLogReport(report);
-            return result;
+            return await _reportRepository.GetLogReport(report);
         }
         /// <summary>
         /// This takes the same request type as GetPurchaseRequestReport but calls a separate
@@ -54,13 +48,11 @@ namespace Ixtenex.Quantum.Api.Services
         /// </summary>
         public async Task<object> GetPurchaseRequestPostingReport(PurchaseRequestReport report)
         {
-            var result = await _reportRepository.GetPurchaseRequestPostingReport(report);
-            return result;
+            return await _reportRepository.GetPurchaseRequestPostingReport(report);
         }
         public async Task<object> GetUnpostedReport(UnpostedReport report)
         {
-            var result = await _reportRepository.GetUnpostedReport(report);
-            return result;
+            return await _reportRepository.GetUnpostedReport(report);
         }
     }
 }

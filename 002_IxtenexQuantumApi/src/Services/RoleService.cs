@@ -25,23 +25,19 @@ namespace Ixtenex.Quantum.Api.Services
         /// </summary>
         public async Task<object> GetRoleSummary(int pageNo, int pageSize, string search)
         {
-            var data = await _roleRepository.GetRoleSummary(pageNo, pageSize, search);
-            return data;
+            return await _roleRepository.GetRoleSummary(pageNo, pageSize, search);
         }
         public async Task<DataSet> GetRoleDetails(int id)
         {
-            var data = await _roleRepository.GetRoleDetails(id);
-            return data;
+            return await _roleRepository.GetRoleDetails(id);
         }
         public async Task<DataTable> GetAction(int screenId)
         {
-            var res = await _roleRepository.GetAction(screenId);
-            return res;
+            return await _roleRepository.GetAction(screenId);
         }
         public async Task<RepositoryResponse> UpsertRole(RoleRequest role)
         {
-            var result = await _roleRepository.UpsertRole(role);
-            return result;
+            return await _roleRepository.UpsertRole(role);
         }
 
         /// <summary>
@@ -49,8 +45,7 @@ namespace Ixtenex.Quantum.Api.Services
         /// </summary>
         public async Task<RepositoryResponse> DeleteRole(List<IdTableType>id)
         {
-            var result = await _roleRepository.DeleteRole(id);
-            return result;
+            return await _roleRepository.DeleteRole(id);
         }
     }
 }

@@ -26,28 +26,23 @@ namespace Ixtenex.Quantum.Api.Services
         }
         public async Task<DataTable> GetTagList(TagListRequest tagListRequest)
         {
-            var data = await _tagRepository.GetTagList(tagListRequest);
-            return data;
+            return await _tagRepository.GetTagList(tagListRequest);
         }
         public async Task<DataTable> GetProductUnit(ProductUnitRequest request)
         {
-            var data = await _tagRepository.GetProductUnit(request);
-            return data;
+            return await _tagRepository.GetProductUnit(request);
         }
         public async Task<DataTable> GetStock(StockRequest request)
         {
-            var data = await _tagRepository.GetStock(request);
-            return data;
+            return await _tagRepository.GetStock(request);
         }
         public async Task<DataTable> GetMasterDetails(MasterDetailsRequest request)
         {
-            var data = await _tagRepository.GetMasterDetails(request);
-            return data;
+            return await _tagRepository.GetMasterDetails(request);
         }
         public async Task<DataTable> GetProductRate(ProductRateRequest request)
         {
-            var data = await _tagRepository.GetProductRate(request);
-            return data;
+            return await _tagRepository.GetProductRate(request);
         }
         public async Task<object> GetProducts(ProductSummaryRequest summaryRequest)
         {
@@ -66,34 +61,29 @@ namespace Ixtenex.Quantum.Api.Services
 
             // The repository query runs only on a cache miss. Page number, page size and search
             // are handed to the cache call, which works over the stored result.
-            var data = await _cache.GetOrExecute(
+            return await _cache.GetOrExecute(
                    cacheKey,
                    async () =>
                    {
-                       string result = await _tagRepository.GetProducts(summaryRequest);
-                       return result;
+                       return await _tagRepository.GetProducts(summaryRequest);
                    },
                    summaryRequest.PageNumber, summaryRequest.PageSize, timeLimit, "", summaryRequest.Search
                );
-            return data;
         }
         public async Task<DataTable> GetSubcategoryByCategory(int be,int category)
         {
-            var data = await _tagRepository.GetSubcategoryByCategory(be,category);
-            return data;
+            return await _tagRepository.GetSubcategoryByCategory(be,category);
         }
         /// <summary>
         /// The repository response is returned as is, including failures.
         /// </summary>
         public async Task<RepositoryResponse> UpsertAddress(AddressRequest request)
         {
-            var data = await _tagRepository.UpsertAddress(request);
-            return data;
+            return await _tagRepository.UpsertAddress(request);
         }
         public async Task<DataTable> GetAddressDetails(AddressDetailsRequest request)
         {
-            var data = await _tagRepository.GetAddressDetails(request);
-            return data;
+            return await _tagRepository.GetAddressDetails(request);
         }
 
     }

@@ -51,8 +51,7 @@ namespace Ixtenex.Quantum.Api.Services
         }
         public async Task<DataTable> GetDocNo(int docType, int transid, int bE, int type)
         {
-            var response = await _transactionRepository.GetDocNo(docType, transid, bE, type);
-            return response;
+            return await _transactionRepository.GetDocNo(docType, transid, bE, type);
         }
         public async Task<object> GetTransactionSummary(SummaryRequest summaryRequest)
         {
@@ -68,22 +67,18 @@ namespace Ixtenex.Quantum.Api.Services
             {
                 _cache.ClearCache(key);
             }
-            var response = await _cache.GetOrExecute(key, async () =>
+            return await _cache.GetOrExecute(key, async () =>
             {
-                var response = await _transactionRepository.GetTransactionSummary(summaryRequest.DocType, summaryRequest.Be, summaryRequest.Type);
-                return response;
+                return await _transactionRepository.GetTransactionSummary(summaryRequest.DocType, summaryRequest.Be, summaryRequest.Type);
             }, summaryRequest.PageNumber, summaryRequest.PageSize, cacheSlidingExpiration, "", summaryRequest.Search);
-            return response;
         }
         public async Task<DataSet> GetTransactionDetails(int id, DocType docType, int be, int? revision)
         {
-            var response = await _transactionRepository.GetTransactionDetails(id, docType, be, revision);
-            return response;
+            return await _transactionRepository.GetTransactionDetails(id, docType, be, revision);
         }
         public async Task<DataTable> GetTransactionList(TransactionListRequest request)
         {
-            var response = await _transactionRepository.GetTransactionList(request);
-            return response;
+            return await _transactionRepository.GetTransactionList(request);
         }
         public async Task<RepositoryResponse> DeleteTransaction(DeleteTransactionRequest request)
         {
@@ -115,9 +110,7 @@ namespace Ixtenex.Quantum.Api.Services
         }
         public async Task<DataTable> GetDocList(DocListRequest request)
         {
-            var response = await _transactionRepository.GetDocList(request);
-
-            return response;
+            return await _transactionRepository.GetDocList(request);
         }
         public async Task<MultiFileUploadResults> UploadTransactionAttachments(TransactionAttachmentRequest request)
         {
@@ -128,8 +121,6 @@ namespace Ixtenex.Quantum.Api.Services
             // With no attachments, uploadResults is empty, and the checks below answer that
             // uploading failed.
             var uploadResults = request.AttachmentsRequest.Count == 0 ? [] : await _fileService.UploadTransactionAttachments(request.AttachmentsRequest, folder);
-
-            var results = new MultiFileUploadResults();
 
             // Check if all failed
             if (IsFullyFailed(uploadResults))
@@ -162,14 +153,12 @@ namespace Ixtenex.Quantum.Api.Services
 
             fileUploadDetails.Add(_mapper.Map<MultiFileUploadDetails>(filesUpdateProcedure));
 
-            var finalResult = new MultiFileUploadResults()
+            return new MultiFileUploadResults()
             {
                 ErrorType = isPartiallyUploaded && filesUpdateProcedure.ErrorType == ErrorType.Success ? ErrorType.PartiallySuccessful : filesUpdateProcedure.ErrorType,
                 Message = PopulateMessage(isPartiallyUploaded, filesUpdateProcedure.ErrorType, filesUpdateProcedure.OutputMessage),
                 Result = filesUpdateProcedure.ErrorType == ErrorType.Success ? fileUploadDetails : null
             };
-
-            return finalResult;
         }
         public async Task<RepositoryResponse> DeleteTransactionAttachments(DeleteTransactionAttachments deleteRequest)
         {
@@ -254,8 +243,7 @@ namespace Ixtenex.Quantum.Api.Services
         }
         public async Task<string> GetQuotationAnalysis(int headerId_PR, int be)
         {
-            var response = await _transactionRepository.GetQuotationAnalysis(headerId_PR, be);
-            return response;
+            return await _transactionRepository.GetQuotationAnalysis(headerId_PR, be);
         }
         public async Task<RepositoryResponse> UpdateWinningQuotation(int be, List<IdQuantityTableType> idCollection)
         {
@@ -313,17 +301,14 @@ namespace Ixtenex.Quantum.Api.Services
             {
                 _cache.ClearCache(key);
             }
-            var response = await _cache.GetOrExecute(key, async () =>
+            return await _cache.GetOrExecute(key, async () =>
             {
-                var response = await _transactionRepository.GetQuotationHistory(summaryRequest.Id, summaryRequest.Be);
-                return response;
+                return await _transactionRepository.GetQuotationHistory(summaryRequest.Id, summaryRequest.Be);
             }, summaryRequest.PageNumber, summaryRequest.PageSize, cacheSlidingExpiration, "", summaryRequest.Search);
-            return response;
         }
         public async Task<DataTable> GetNegotiationRemarks(DocType docType, int transid, int bE, DateTime? date)
         {
-            var response = await _transactionRepository.GetNegotiationRemarks(docType, transid, bE, date);
-            return response;
+            return await _transactionRepository.GetNegotiationRemarks(docType, transid, bE, date);
         }
         public async Task<RepositoryResponse> ProccessPurchaseOrder(ProccessPORequest request)
         {

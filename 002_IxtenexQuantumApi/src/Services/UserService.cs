@@ -387,9 +387,7 @@ namespace Ixtenex.Quantum.Api.Services
                 return result;
             }
 
-            (RepositoryResponse, bool) emailresult = await _emailService.EmailContent(result);
-
-            var (repoResponse, isEmailSent) = emailresult;
+            var (repoResponse, isEmailSent) = await _emailService.EmailContent(result);
 
             return isEmailSent ? result : repoResponse;
         }

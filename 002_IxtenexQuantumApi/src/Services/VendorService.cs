@@ -62,9 +62,7 @@ namespace Ixtenex.Quantum.Api.Services
                 return result;
             }
 
-            (RepositoryResponse, bool) emailresult = await _emailService.EmailContent(result);
-
-            var (repoResponse, isEmailSent) = emailresult;
+            var (repoResponse, isEmailSent) = await _emailService.EmailContent(result);
 
             return isEmailSent ? result : repoResponse;
         }
@@ -138,9 +136,7 @@ namespace Ixtenex.Quantum.Api.Services
                 dataRow["EmailContent"] = $"<p>Your account has been approved. Below are your login credentials:</p>    \r\n                    <p>\r\n                      <strong>Loginname:</strong> {loginName} <br/>\r\n                      <strong>Password:</strong> {generatedPassword}\r\n                    </p>    \r\n                    <p>\r\n                      Please log in and update your password.\r\n                    </p>\r\n                    <p>\r\n                    <div style='text-align: center;'>\r\n                        <a href='{request.LoginLink}' \r\n                       style='display:inline-block;padding:10px 20px;background-color:#3F51B5;color:white;text-decoration:none;border-radius:4px;'>\r\n                        Login Now\r\n                        </a>\r\n                    </div>\r\n                    </p>";
             }
 
-            (RepositoryResponse, bool) emailresult = await _emailService.EmailContent(result);
-
-            var (repoResponse, isEmailSent) = emailresult;
+            var (repoResponse, isEmailSent) = await _emailService.EmailContent(result);
 
             return isEmailSent ? result : repoResponse;
         }
