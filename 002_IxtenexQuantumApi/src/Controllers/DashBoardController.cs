@@ -125,8 +125,8 @@ namespace Ixtenex.Quantum.Api.Controllers
             catch (Exception ex)
             {
                 _logger.LogError($"Updating Notification Status failed.{ex}");
-                var fResponse = ApiResponse.Failure((int)ResultType.CommonError, ex.ExtractError());
-                return StatusCode(StatusCodes.Status500InternalServerError, fResponse);
+                var apiResponseFail = ApiResponse.Failure((int)ResultType.CommonError, ex.ExtractError());
+                return StatusCode(StatusCodes.Status500InternalServerError, apiResponseFail);
             }
 
         }
@@ -201,8 +201,8 @@ namespace Ixtenex.Quantum.Api.Controllers
             catch (Exception ex)
             {
                 _logger.LogError($"Updating Notification Status failed.{ex}");
-                var fResponse = ApiResponse.Failure((int)ResultType.CommonError, ex.ExtractError());
-                return StatusCode(StatusCodes.Status500InternalServerError, fResponse);
+                var apiResponseFail = ApiResponse.Failure((int)ResultType.CommonError, ex.ExtractError());
+                return StatusCode(StatusCodes.Status500InternalServerError, apiResponseFail);
             }
         }
     }

@@ -104,11 +104,11 @@ namespace Ixtenex.Quantum.Api.Repositories
         {
             try
             {
-                var id = await _authenticationContext.GetUserId();
+                var userId = await _authenticationContext.GetUserId();
 
                 var sqlParameters = new List<SqlParameter>
                 {
-                    new SqlParameter("@User", id),
+                    new SqlParameter("@User", userId),
                     new SqlParameter("@DeviceToken", deviceToken),
                     new SqlParameter("@OutId", SqlDbType.BigInt) { Direction = ParameterDirection.Output },
                     new SqlParameter("@OutMsg", SqlDbType.NVarChar, 500) { Direction = ParameterDirection.Output }
@@ -131,10 +131,10 @@ namespace Ixtenex.Quantum.Api.Repositories
         {
             try
             {
-                var id = await _authenticationContext.GetUserId();
+                var userId = await _authenticationContext.GetUserId();
 
                 var result = new DataTable();
-                var sqlParameters = new List<SqlParameter> { new SqlParameter("@User", id) };
+                var sqlParameters = new List<SqlParameter> { new SqlParameter("@User", userId) };
                 sqlParameters.Add(new SqlParameter("@ChannelId", await _authenticationContext.GetChannelId()));
 
                 result = await _commonEntityService.ExecuteAndFetchDataTable(UserScripts.GetScreensProcedure(), [.. sqlParameters], false);
@@ -150,10 +150,10 @@ namespace Ixtenex.Quantum.Api.Repositories
         {
             try
             {
-                var id = await _authenticationContext.GetUserId();
+                var userId = await _authenticationContext.GetUserId();
 
                 var result = new DataTable();
-                var sqlParameters = new List<SqlParameter> { new SqlParameter("@User", id) };
+                var sqlParameters = new List<SqlParameter> { new SqlParameter("@User", userId) };
                 sqlParameters.Add(new SqlParameter("@ChannelId", await _authenticationContext.GetChannelId()));
                 result = await _commonEntityService.ExecuteAndFetchDataTable(UserScripts.GetUserScreensProcedure(), [.. sqlParameters], false);
                 return result;
@@ -172,13 +172,13 @@ namespace Ixtenex.Quantum.Api.Repositories
         {
             try
             {
-                var id = await _authenticationContext.GetUserId();
+                var userId = await _authenticationContext.GetUserId();
                 var result = new DataTable();
 
                 var sqlParameters = new List<SqlParameter>
                 {
                     new SqlParameter("@Screen", screenId),
-                    new SqlParameter("@UserId", id)
+                    new SqlParameter("@UserId", userId)
                 };
 
                 result = await _commonEntityService.ExecuteAndFetchDataTable(UserScripts.GetUserActionProcedure(), [.. sqlParameters], false);
@@ -200,10 +200,10 @@ namespace Ixtenex.Quantum.Api.Repositories
             try
             {
                 var result = new DataSet();
-                var id = await _authenticationContext.GetUserId();
+                var userId = await _authenticationContext.GetUserId();
                 var sqlParameters = new List<SqlParameter>
                 {
-                    new SqlParameter("@User", id),
+                    new SqlParameter("@User", userId),
                     new SqlParameter("@Search", search),
                     new SqlParameter("@PageNo", pageNo),
                     new SqlParameter("@PageSize", pageSize),
@@ -300,13 +300,13 @@ namespace Ixtenex.Quantum.Api.Repositories
         {
             try
             {
-                var id = await _authenticationContext.GetUserId();
+                var userId = await _authenticationContext.GetUserId();
                 var result = new DataTable();
 
                 var sqlParameters = new List<SqlParameter>
                 {
                     new SqlParameter("@Type", type),
-                    new SqlParameter("@User", id),
+                    new SqlParameter("@User", userId),
                     new SqlParameter("@Search", search),
                 };
 
@@ -324,12 +324,12 @@ namespace Ixtenex.Quantum.Api.Repositories
         {
             try
             {
-                var id = await _authenticationContext.GetUserId();
+                var userId = await _authenticationContext.GetUserId();
                 var result = new DataTable();
 
                 var sqlParameters = new List<SqlParameter>
                 {
-                    new SqlParameter("@User", id),
+                    new SqlParameter("@User", userId),
                     new SqlParameter("@Search", search),
                 };
 

@@ -81,12 +81,12 @@ namespace Ixtenex.Quantum.Api.Services
             }
 
             // All messages go out in one call, so one success flag covers the whole batch.
-            var sendEmailClient = await _mailNotificationClient.SendEmail(new EmailModel
+            var sendEmailResult = await _mailNotificationClient.SendEmail(new EmailModel
             {
                 SendMail = sendEmails
             });
 
-            if (!sendEmailClient.Success)
+            if (!sendEmailResult.Success)
             {
                 return ((RepositoryResponse.PartialSuccess("Request Processed successfully: " + "Sending Email Failed", response.OutputId)), false);
             }

@@ -7,7 +7,7 @@ namespace Ixtenex.Quantum.Api.Services;
 /// </summary>
 public interface IBackgroundApiCaller
 {
-    Task<(string response, string error)> TriggerFocusPostingForResponse(int transId, int docType, int be, string token);
+    Task<(string status, string message)> TriggerFocusPostingForResponse(int transId, int docType, int be, string token);
     /// <summary>
     /// Returns void, so the caller cannot await the delete or see whether it failed.
     /// </summary>
@@ -15,5 +15,5 @@ public interface IBackgroundApiCaller
     /// <summary>
     /// Same as the plain posting call, but also needs a country id.
     /// </summary>
-    Task<(string response, string error)> TriggerFocusPostingForGsg(int transId, int docType, int be, int countryId, string token);
+    Task<(string status, string message)> TriggerFocusPostingForGsg(int transId, int docType, int be, int countryId, string token);
 }

@@ -215,7 +215,7 @@ namespace Ixtenex.Quantum.Api.Services
 
             List<FileUploadResponse>? userFileResults = userFiles.Count != 0 ? await _fileService.UploadFiles(userFiles, fullPath) : [];
 
-            var fileNameInfo = (string?)userFileResults?.FirstOrDefault(x => x.ErrorType == ErrorType.Success && x.FieldType == FieldType.File_Image)?.Data;
+            var fileNameImage = (string?)userFileResults?.FirstOrDefault(x => x.ErrorType == ErrorType.Success && x.FieldType == FieldType.File_Image)?.Data;
 
             var fileNameSignature = (string?)userFileResults?.FirstOrDefault(x => x.ErrorType == ErrorType.Success && x.FieldType == FieldType.File_Signature)?.Data;
 
@@ -248,7 +248,7 @@ namespace Ixtenex.Quantum.Api.Services
                 }
             }
 
-            var response = await _userRepository.UpdateUserFiles(id, fileNameInfo!, fileNameSignature!);
+            var response = await _userRepository.UpdateUserFiles(id, fileNameImage!, fileNameSignature!);
 
             fileUploadDetails.Add(_mapper.Map<FileUploadDetails>(response));
 
