@@ -397,7 +397,7 @@ namespace Ixtenex.Quantum.Api.Controllers
             {
                 _logger.LogError($"Login Failed {ex}");
                 var response = ApiResponse.Failure(ResponseCodes.ExceptionCode, ExceptionExtensions.ExtractError(ex));
-                return StatusCode(StatusCodes.Status500InternalServerError, response);
+                return StatusCode(500, response);
             }
         }
 
